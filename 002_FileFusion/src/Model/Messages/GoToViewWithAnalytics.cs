@@ -1,0 +1,22 @@
+using FileFusion.Model.Enum;
+using FusionGlobal.Models;
+using FusionMonitoring.Models;
+
+namespace FileFusion.Model.Messages;
+
+/// <summary>
+/// Navigates to a view with scan analytics; the type is fully qualified because the using
+/// directives bring in two ScanAnalytics types.
+/// </summary>
+public class GoToViewWithAnalytics
+{
+    public FusionGlobal.Models.ScanAnalytics ScanAnalytics { get; }
+
+    public Enum.View View { get; }
+
+    public GoToViewWithAnalytics(Enum.View view, FusionGlobal.Models.ScanAnalytics scanAnalytics)
+    {
+        View = view;
+        ScanAnalytics = scanAnalytics;
+    }
+}

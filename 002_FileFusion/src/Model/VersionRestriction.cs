@@ -1,0 +1,11 @@
+namespace FileFusion.Model;
+
+/// <summary>
+/// Persisted savings-limit state tied to a version number.
+/// </summary>
+public class VersionRestriction
+{
+    public double RestrictedVersion { get; set; }
+    public long CumulatedSavings { get; set; }
+    public long OffsetSavings { get; set; }
+}

@@ -1,0 +1,25 @@
+using System.ComponentModel;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+
+namespace FileFusion.View.Icons
+{
+    /// <summary>
+    /// Interaction logic for Lock.xaml
+    /// </summary>
+    public partial class Lock : UserControl
+    {
+        public Lock() { InitializeComponent(); }
+        /// <summary>
+        /// The default value is explicitly null, so the icon has no brush until Color is set.
+        /// </summary>
+        public static DependencyProperty ColorProperty = DependencyProperty.Register("Color", typeof(Brush), typeof(Lock), new UIPropertyMetadata(null));
+        [Browsable(true), Category("Common")]
+        public Brush Color
+        {
+            get => (Brush)GetValue(ColorProperty);
+            set => SetValue(ColorProperty, value);
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using FileFusion.Model.Enum;
+
+namespace FileFusion.ViewModel.ViewModels
+{
+    /// <summary>
+    /// Definition of ViewChanged delegate
+    /// </summary>
+    /// <param name="view">Current view.</param>
+    /// <param name="parameter">Parameter passed along with the view change.</param>
+    public delegate void ViewChanged(View view, object parameter);
+}

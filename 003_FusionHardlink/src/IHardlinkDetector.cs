@@ -1,0 +1,7 @@
+namespace FusionHardlink
+{
+    public interface IHardlinkDetector
+    {
+        bool IsHardlink(string filePath);
+    }
+}
