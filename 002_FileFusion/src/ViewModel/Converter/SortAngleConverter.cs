@@ -14,9 +14,9 @@ namespace FileFusion.ViewModel.Converter
         {
             if (value.ToString().Contains("ASC"))
             {
-                return 180;
+                return 180d;
             }
-            return 0;
+            return 0d;
         }
 
 

@@ -106,18 +106,15 @@ namespace FileFusion.ViewModel.ViewModels
             ScannedSources = "";
             Analytics = analytics;
 
-            // The first source is upper-cased. Each later step upper-cases the text built so far
-            // and appends the next source unchanged. For example, "c:\a", "d:\b", "e:\c" gives
-            // "C:\A, D:\B, e:\c".
+            // Every source is upper-cased and the sources are joined with ", ". For example,
+            // "c:\a", "d:\b", "e:\c" gives "C:\A, D:\B, E:\C".
             foreach (string s in analytics.ScannedSources)
             {
                 if (String.IsNullOrWhiteSpace(ScannedSources))
                     ScannedSources = s.ToUpper();
                 else
-                    ScannedSources = ScannedSources.ToUpper() + ", " + s;
+                    ScannedSources = ScannedSources + ", " + s.ToUpper();
             }
-            if (ScannedSources.Length > 1)
-                ScannedSources.Substring(0, (ScannedSources.Length - 2));
 
             // The keyword starts as the localized placeholder, which SearchForInput treats as
             // match-all, so the list begins unfiltered. BlockCollectionView is still null here, so
@@ -213,14 +210,14 @@ namespace FileFusion.ViewModel.ViewModels
 
         /// <summary>
         /// The sort builds a new collection and replaces BlockCollectionView with that collection's
-        /// default view. The new view starts without a Filter, and SearchKeyword's setter attaches
-        /// one when Filter is null.
+        /// default view, which gets the search filter again.
         /// </summary>
         internal async Task SetSorting(ScanSearchSortCriteria property, System.ComponentModel.ListSortDirection sortDirection)
         {
             AbDefault.AbstractApplication.Log.Info("Sorting starts (" + property.ToString() + ")");
             RangeObservableCollection<DuplicateBlock> sortedCollection = await SortCollection(BlockCollectionView.SourceCollection.OfType<DuplicateBlock>(), sortDirection, property);
             BlockCollectionView = (ListCollectionView)CollectionViewSource.GetDefaultView(sortedCollection);
+            BlockCollectionView.Filter = SearchForInput;
             BlockCollectionView.Refresh();
             AbDefault.AbstractApplication.Log.Info("Sorting ends (" + property.ToString() + ")");
         }
