@@ -15,7 +15,7 @@ namespace FusionReversion;
 /// Keeps the index of undoable runs in backup.json under the app's local data folder, and each
 /// run's entries in a separate file under Backups named by the run's ID.
 /// </summary>
-public class ReversionManager
+public partial class ReversionManager
 {
     private readonly string _folderPath;
     private readonly string _backupEntriesPath;
@@ -45,6 +45,7 @@ public class ReversionManager
         // Backups folder.
         _folderPath = ApplicationPathHelper.GetApplicationLocalAppDataPath(appInfo);
         _backupEntriesPath = Path.Combine(_folderPath, "Backups");
+        _revWorker.ProgressUpdated += ReversionUpdate;
         // The Backups folder is created up front because SaveEntries writes straight into it and
         // does not create it.
         if (!Directory.Exists(_backupEntriesPath))
@@ -87,13 +88,13 @@ public class ReversionManager
 
     public void AddBackup(ReversionContainer container)
     {
-        // LoadBackups returns an empty list on a missing or unreadable file, so a bad backup.json
-        // is replaced by a list holding only this container.
+        // LoadBackups returns null for an unreadable backup.json; it is not overwritten, and the
+        // throw lets the caller retry or go on without a backup.
         var backupList = LoadBackups();
         if (backupList == null)
         {
             _log?.Error("Backups cannot be loaded.");
-            backupList = new List<ReversionContainer>();
+            throw new InvalidDataException("Backups cannot be loaded.");
         }
 
         backupList.Add(container);
@@ -248,8 +249,8 @@ public class ReversionManager
     public void RemoveBackup(ReversionContainer obj)
     {
         var backupList = LoadBackups();
-        // First throws when the ID is not present. That exception is not caught here.
-        if (backupList != null) backupList.Remove(backupList.First(backup => backup.ID == obj.ID));
+        var backup = backupList?.FirstOrDefault(x => x.ID == obj.ID);
+        if (backup != null) backupList.Remove(backup);
         else
         {
             _log?.Warn("Not able to Remove Backup!");
@@ -275,7 +276,7 @@ public class ReversionManager
                 catch (Exception ex)
                 {
                     _log?.Error("Cannot load Backup from " + filePath, ex);
-                    return emptyResult;
+                    return null;
                 }
             }
 
@@ -301,6 +302,7 @@ public class ReversionManager
         var entries = LoadEntries(container);
         // IsUndoing is set here but never cleared in this class.
         container.IsUndoing = true;
+        _revWorker.Finished -= ReversionFinished;
         _revWorker.Finished += ReversionFinished;
         _revWorker.EntryFinished -= ReversionEntryFinished;
         _revWorker.Execute(entries);
@@ -313,6 +315,7 @@ public class ReversionManager
     public void RestoreBackupEntry(ReversionEntry entry)
     {
         _revWorker.Finished -= ReversionFinished;
+        _revWorker.EntryFinished -= ReversionEntryFinished;
         _revWorker.EntryFinished += ReversionEntryFinished;
         _revWorker.Execute(new List<ReversionEntry> {entry});
     }
@@ -327,10 +330,12 @@ public class ReversionManager
     private void ReversionFinished()
     {
         Finished?.Invoke();
+        ForwardFinishedEvent?.Invoke();
     }
 
     private void ReversionEntryFinished(UndoAnalytics analytics)
     {
         EntryFinished?.Invoke(analytics);
+        ForwardEntryFinishedEvent?.Invoke(analytics);
     }
 }

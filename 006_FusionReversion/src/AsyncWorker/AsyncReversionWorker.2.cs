@@ -96,7 +96,8 @@ public class AsyncReversionWorker
             _log?.Info($"Found {existingReferences.Count()} existing references");
 
             // When the source file is gone, the first existing reference becomes the copy source.
-            // The old source path goes into References[0] only so that it is recorded.
+            // The old source path takes that reference's place, so it is recorded and the new
+            // source drops out of the lazy existingReferences below.
             if (!File.Exists(itemAnalytics.Entry.SourceFile))
             {
                 _log?.Info(
@@ -105,10 +106,8 @@ public class AsyncReversionWorker
                 if (existingReferences.Any())
                 {
                     var winner = itemAnalytics.Entry.SourceFile;
-                    // existingReferences is a lazy query, so it is evaluated again in the loop
-                    // below. The new source still exists and is then copied onto itself.
                     itemAnalytics.Entry.SourceFile = existingReferences.First();
-                    itemAnalytics.Entry.References[0] = winner;
+                    itemAnalytics.Entry.References[itemAnalytics.Entry.References.IndexOf(itemAnalytics.Entry.SourceFile)] = winner;
                 }
                 else
                 {
@@ -185,9 +184,9 @@ public class AsyncReversionWorker
             Failed?.Invoke(e.Error, null);
         }
 
-        // Completion events still fire after a cancel or an error, and Finished runs when there is
-        // no single-entry result or no EntryFinished subscriber.
-        if (e.Result != null && EntryFinished != null)
+        // After a cancel or an error only Cancelled or Failed is raised: e.Result would throw.
+        // Finished runs when there is no single-entry result or no EntryFinished subscriber.
+        else if (e.Result != null && EntryFinished != null)
             EntryFinished.Invoke((UndoAnalytics) e.Result);
         else
             Finished?.Invoke();
