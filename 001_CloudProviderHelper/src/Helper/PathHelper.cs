@@ -2,7 +2,7 @@ using System;
 using System.Data.SQLite;
 using System.IO;
 using System.Linq;
-using AlbeLix.Helper;
+using AbCommons.Helper;
 using CloudProviderHelper.Models.Dropbox;
 
 using Microsoft.Win32;
@@ -32,13 +32,11 @@ namespace CloudProviderHelper.Helper
             if (!string.IsNullOrWhiteSpace(oneDrivePath))
                 return oneDrivePath;
 
-            // Path.Combine always yields a non-blank string here, so this check always returns and
-            // the settings scan below is never reached.
             oneDrivePath = Path.Combine(
                 Environment.GetFolderPath(Environment.SpecialFolder.UserProfile),
                 "OneDrive");
 
-            if (!string.IsNullOrWhiteSpace(oneDrivePath))
+            if (Directory.Exists(oneDrivePath))
                 return oneDrivePath;
 
 
@@ -85,7 +83,7 @@ namespace CloudProviderHelper.Helper
 
                         try
                         {
-                            var reader = new StreamReader(filePath);
+                            using var reader = new StreamReader(filePath);
 
                             string line;
                             while ((line = reader.ReadLine()) != null)
@@ -157,15 +155,12 @@ namespace CloudProviderHelper.Helper
             try
             {
 
-                using (var reader = new BinaryReader(File.Open(pathToFile, FileMode.Open)))
+                // The file is text, one setting a line; the client may hold it open.
+                using (var reader = new StreamReader(new FileStream(pathToFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
                 {
-                    var length = (int) reader.BaseStream.Length;
-                    // The loop reads length-prefixed strings; once the stream ends, ReadString
-                    // throws and the catch returns null.
-                    for (var i = 0; i < length; i = i + 4)
+                    string str;
+                    while ((str = reader.ReadLine()) != null)
                     {
-                        var str = reader.ReadString();
-
                         if (str.Contains("localPath"))
                         {
                             str.ToString();
@@ -202,9 +197,9 @@ namespace CloudProviderHelper.Helper
 
             string path;
 
-            // New=False keeps a missing database from being created, so a missing file throws and
+            // FailIfMissing keeps a missing database from being created, so a missing file throws and
             // falls to the default folder.
-            var cs = $"Data Source={pathToSql};Version=3;New=False;Compress=True;";
+            var cs = $"Data Source={pathToSql};Version=3;FailIfMissing=True;Read Only=True;";
             try
             {
                 using (var con = new SQLiteConnection(cs))

@@ -1,3 +1,4 @@
+using AbCommons.Commands;
 using System.Windows;
 using System.ComponentModel;
 using System.Windows.Input;
@@ -27,15 +28,16 @@ namespace FusionGlobal.Dialogs
         #region Constructor
         public ContinueCleaningDialog(ResourceDictionary resources, string title, string description)
         {
-            // Each property is registered only once per process, so resource labels, title and
-            // description are default metadata taken from the first dialog built; later dialogs
-            // keep those defaults unless they set the properties themselves.
+            // Each property is registered only once per process, with the first dialog's texts as
+            // default metadata; title and description are therefore set on every dialog below.
             OperationLabelProperty = OperationLabelProperty ?? DependencyProperty.Register("OperationLabel", typeof(string), typeof(ContinueCleaningDialog), new PropertyMetadata((string)resources["FileFusion.Actions.Ignore"]));
             NoVisibilityProperty = NoVisibilityProperty ?? DependencyProperty.Register("NoVisibility", typeof(Visibility), typeof(ContinueCleaningDialog), new PropertyMetadata(Visibility.Visible));
             NoLabelProperty = NoLabelProperty ?? DependencyProperty.Register("NoLabel", typeof(string), typeof(ContinueCleaningDialog), new PropertyMetadata((string)resources["FileFusion.Actions.No"]));
             YesLabelProperty = YesLabelProperty ?? DependencyProperty.Register("YesLabel", typeof(string), typeof(ContinueCleaningDialog), new PropertyMetadata((string)resources["FileFusion.Actions.Yes"]));
             DialogTitleProperty = DialogTitleProperty ?? DependencyProperty.Register("DialogTitle", typeof(string), typeof(ContinueCleaningDialog), new PropertyMetadata(title));
             DialogDescriptionProperty = DialogDescriptionProperty ?? DependencyProperty.Register("DialogDescription", typeof(string), typeof(ContinueCleaningDialog), new PropertyMetadata(description));
+            DialogTitle = title;
+            DialogDescription = description;
 
             // Commands must exist before InitializeComponent so the buttons' bindings find them.
             NoCommand = new RelayCommand(No);

@@ -9,5 +9,6 @@ public enum AutoScanOption
     Fusion,
     Delete,
     Ask,
-    Ignore
+    Ignore,
+    Quick
 }

@@ -1,14 +1,14 @@
 namespace FusionGlobal.Enums
 {
     /// <summary>
-    /// Numbered implicitly from 0, so High is the default value.
+    /// Numbered implicitly from 0, so Highest is the default value.
     /// </summary>
     public enum SavingPotential
     {
-        High,
+        Highest,
 
         Medium,
 
-        Low
+        Lowest
     }
 }

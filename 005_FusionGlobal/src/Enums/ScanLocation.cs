@@ -9,6 +9,10 @@ namespace FusionGlobal.Enums
 
         Drive,
 
-        Folder
+        Folder,
+
+        DefaultLibrary,
+
+        Both
     }
 }

@@ -9,21 +9,21 @@ namespace FusionGlobal.Enums
     public enum ScanSearchSortCriteria
     {
         [Description("Size (ascending)")]
-        SizeASC,
+        FILESIZE_ASC,
 
         [Description("Size (descending)")]
-        SizeDESC,
+        FILESIZE_DESC,
 
         [Description("Filename (ascending)")]
-        FileNameASC,
+        BLOCKNAME_ASC,
 
         [Description("Filename (descending)")]
-        FileNameDESC,
+        BLOCKNAME_DESC,
 
         [Description("Count (ascending)")]
-        CountASC,
+        DUPLICATECOUNT_ASC,
 
         [Description("Count (descending)")]
-        CountDESC
+        DUPLICATECOUNT_DESC
     }
 }

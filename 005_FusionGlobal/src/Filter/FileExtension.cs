@@ -28,7 +28,7 @@ public class FileExtension : BaseModel
     /// System.Text.Json calls this constructor, matching parameters to properties by name.
     /// </summary>
     [JsonConstructor]
-    public FileExtension(string extensionName, bool isChecked)
+    public FileExtension(string extensionName, bool isChecked = true)
     {
         IsChecked = isChecked;
         ExtensionName = extensionName;

@@ -58,7 +58,7 @@ public static class MftHelper
         {
             IgnoreDuplicatedFileIds = true,
         };
-        return scanner.ScanEnumerable(drive);
+        return scanner.ScanEnumerable(drive).ToList();
     }
 
     /// <summary>

@@ -11,6 +11,11 @@ namespace FusionGlobal.Models
     public class ExpertConfiguration
     {
         #region Properties
+        /// <summary>
+        /// SafeScan of a new configuration.
+        /// </summary>
+        public const bool SafeScanDefaultValue = true;
+
         public List<ExpertSettingsExpander> LastOpenedExpanders { get; set; }
 
         public bool IncludeHiddenFiles { get; set; }
@@ -28,6 +33,8 @@ namespace FusionGlobal.Models
         public ReversionType ReversionType { get; set; }
 
         public List<FileFilter> Filters { get; set; }
+
+        public bool IsFileTypeFiltered { get; set; }
         #endregion
     }
 }

@@ -1,6 +1,7 @@
 using FusionGlobal.Enums;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
+using System.Text.Json.Serialization;
 
 namespace FusionGlobal.Models
 {
@@ -27,7 +28,7 @@ namespace FusionGlobal.Models
         /// Derived on every read and not serialized; it goes negative if Replacements ever exceeds
         /// TotalDuplicates.
         /// </summary>
-        [IgnoreDataMember]
+        [IgnoreDataMember, JsonIgnore]
         public long NotAppliedReplacements { get { return TotalDuplicates - Replacements; } }
 
         public long Replacements {
@@ -39,13 +40,13 @@ namespace FusionGlobal.Models
         /// Kept out of data-contract serialization, so this map is empty or reset after a round
         /// trip through that serializer.
         /// </summary>
-        [IgnoreDataMember]
+        [IgnoreDataMember, JsonIgnore]
         public Dictionary<string, List<string>> ReplacedFiles {
             get { return _replacedFiles; }
             set { _replacedFiles = value; InvokePropertyChanged("ReplacedFiles"); }
         }
 
-        [IgnoreDataMember]
+        [IgnoreDataMember, JsonIgnore]
         public List<string> SkippedFiles {
             get { return _skippedFiles; }
             set { _skippedFiles = value; InvokePropertyChanged("SkippedFiles"); }

@@ -23,6 +23,8 @@ namespace FusionGlobal.Models
         public string[] Sources { get; set; }
 
         public ScanLocation ScanLocation { get; set; }
+
+        public AutoScanOption AutoScanOption { get; set; }
         #endregion
     }
 }

@@ -1,5 +1,5 @@
-using NorlaVex.FileSystemScanner;
-using CytaLin.Commons.Interfaces;
+using AbMft.FileSystemScanner;
+using AbLog.Commons.Interfaces;
 using System;
 using System.IO;
 using System.Security.AccessControl;
@@ -15,9 +15,9 @@ namespace FusionGlobal.Models
     {
         #region Constructors
         /// <summary>
-        /// Constructor call with an NorlaVex FileEntry.
+        /// Constructor call with an AbMft FileEntry.
         /// </summary>
-        public FusionFileSecurity(FileEntry entry, ICytaLin logger = null) : this(entry.FullPath ?? string.Empty, logger)
+        public FusionFileSecurity(FileEntry entry, IAbLog logger = null) : this(entry.FullPath ?? string.Empty, logger)
         {
 
         }
@@ -26,7 +26,7 @@ namespace FusionGlobal.Models
         /// Extracts all ACLs.
         /// </summary>
         /// <param name="filePath">Full file path.</param>
-        public FusionFileSecurity(string filePath, ICytaLin logger = null)
+        public FusionFileSecurity(string filePath, IAbLog logger = null)
         {
             // Never set anywhere else in this class, even by the FileEntry constructor.
             FusionEntry = null;
@@ -44,7 +44,7 @@ namespace FusionGlobal.Models
             FileSecurity fileSecurity;
             try
             {
-                fileSecurity = File.GetAccessControl(filePath);
+                fileSecurity = new FileInfo(filePath).GetAccessControl();
             }
             catch(FileNotFoundException fnfe)
             {
@@ -172,7 +172,7 @@ namespace FusionGlobal.Models
         /// </summary>
         private void SetPriority(FileSystemAccessRule rule, FileAccessRole role)
         {
-            if(rule.AccessControlType.HasFlag(AccessControlType.Allow))
+            if(rule.AccessControlType == AccessControlType.Allow)
             {
                 // Checks go from the widest rights to the narrowest, so a rule lands in the first
                 // tier whose flags it fully contains.

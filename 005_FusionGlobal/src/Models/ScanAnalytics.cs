@@ -1,6 +1,9 @@
+using AbLog.Commons.Interfaces;
+using FusionGlobal.Enums;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Runtime.Serialization;
+using System.Text.Json.Serialization;
 
 namespace FusionGlobal.Models
 {
@@ -22,12 +25,34 @@ namespace FusionGlobal.Models
         private ObservableCollection<DuplicateBlock> _scannedDuplicates;
         #endregion
 
+        #region Constructors
+        public ScanAnalytics()
+        {
+        }
+
+        public ScanAnalytics(IAbLog log)
+        {
+            Log = log;
+        }
+        #endregion
+
         #region Properties
+        /// <summary>
+        /// The log of the run, for the workers that get only the analytics.
+        /// </summary>
+        [JsonIgnore]
+        public IAbLog Log { get; set; }
+
+        /// <summary>
+        /// What started the scan.
+        /// </summary>
+        public ScanType OperationScanType { get; set; }
+
         /// <summary>
         /// Progress-only values are excluded from serialization; only PossibleSavings and
         /// ScannedSources are written.
         /// </summary>
-        [IgnoreDataMember]
+        [IgnoreDataMember, JsonIgnore]
         public string CurrentScanSource {
             get { return _currentScanSource; }
             set { _currentScanSource = value; InvokePropertyChanged("CurrentScanSource"); }
@@ -38,19 +63,19 @@ namespace FusionGlobal.Models
             set { _possibleSavings = value; InvokePropertyChanged("PossibleSavings"); }
         }
 
-        [IgnoreDataMember]
+        [IgnoreDataMember, JsonIgnore]
         public int CurrentComparisonCount {
             get { return _currentComparisonCount; }
             set { _currentComparisonCount = value; InvokePropertyChanged("CurrentComparisonCount"); }
         }
 
-        [IgnoreDataMember]
+        [IgnoreDataMember, JsonIgnore]
         public long CurrentComparisonSize {
             get { return _currentComparisonSize; }
             set { _currentComparisonSize = value; InvokePropertyChanged("CurrentComparisonSize"); }
         }
 
-        [IgnoreDataMember]
+        [IgnoreDataMember, JsonIgnore]
         public ObservableCollection<DuplicateBlock> ScannedDuplicates {
             get { return _scannedDuplicates; }
             set { _scannedDuplicates = value; InvokePropertyChanged("ScannedDuplicates"); }

@@ -1,4 +1,4 @@
-using AlbeLix.ViewModels;
+using AbCommons.ViewModels;
 using System;
 
 namespace FusionGlobal.Models

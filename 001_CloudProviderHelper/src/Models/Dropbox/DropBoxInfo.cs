@@ -1,3 +1,5 @@
+using System.Text.Json.Serialization;
+
 namespace CloudProviderHelper.Models.Dropbox
 {
     /// <summary>
@@ -6,7 +8,9 @@ namespace CloudProviderHelper.Models.Dropbox
     /// </summary>
     public class DropBoxInfo
     {
+        [JsonPropertyName("personal")]
         public personal Personal { get; set; }
+        [JsonPropertyName("business")]
         public business Business { get; set; }
     }
     /// <summary>
