@@ -8,9 +8,7 @@ using System.Threading;
 using System.Windows.Threading;
 using AbLanguage.Interface;
 using AbLog.Commons;
-using FusionBackup;
 using FusionGlobal.Dialogs;
-using FusionGlobal.Extensions;
 using FusionGlobal.Helper;
 using FusionGlobal.Models;
 using FusionHardlink;
@@ -179,6 +177,7 @@ public class AsyncReplaceWorker
                             case BackupOperationDialog.Results.Ignore:
                                 Analytics?.ScanAnalytics?.Log?.Info("User chose to ignore error.");
                                 option = false;
+                                ((FusionGlobal.Models.Analytics)Analytics).IsUndoAvailable = false;
                                 break;
                             case BackupOperationDialog.Results.Cancel:
                                 Analytics?.ScanAnalytics?.Log?.Info("User chose to cancel backup.");
@@ -351,7 +350,7 @@ public class AsyncReplaceWorker
 
     private void WorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
     {
-        // In trial mode a cancel raises no Cancelled event and leaves IsCancelled false.
+        // In trial mode a cancel raises Finished instead of Cancelled and leaves IsCancelled false.
         if (e.Cancelled)
         {
             if (!IsTrial)
@@ -367,6 +366,7 @@ public class AsyncReplaceWorker
                 IsCancelled = false;
                 ((FusionGlobal.Models.Analytics)Analytics).ProcessCancelled = false;
                 Analytics?.ScanAnalytics?.Log?.Info("Trial Version Operation Cancelled");
+                Finished?.Invoke(Analytics);
             }
         }
         else if (e.Error != null)
@@ -394,6 +394,8 @@ public class AsyncReplaceWorker
         // A null analytics object gets a fresh one; WorkerCompleted and CreateBackupList cast it
         // to FusionGlobal.Models.Analytics, which the passed instance must support.
         Analytics = analytics ?? new FusionAnalytics();
+        Analytics.ScanAnalytics ??= new ScanAnalytics();
+        IsCancelled = false;
 
         Duplicates = duplicateBlocks;
         foreach (var duplicateBlock in duplicateBlocks)
@@ -468,8 +470,7 @@ public class AsyncReplaceWorker
         // Replace File
         try
         {
-            // Both names must exist for File.Replace; if either is missing this logs only and
-            // still falls through to count the savings.
+            // Both names must exist for File.Replace; if either is missing the target is skipped.
             if (File.Exists(targetFile) && File.Exists(tmpFile))
             {
                 // 2. Replace the temp copy with the file itself using File.Replace()
@@ -489,6 +490,9 @@ public class AsyncReplaceWorker
             {
                 Analytics?.ScanAnalytics?.Log?.Warn(
                     $"Cannot replace:\n{targetFile} exists: {File.Exists(targetFile)}\n{tmpFile} exists: {File.Exists(tmpFile)}");
+                File.Delete(tmpFile);
+                Analytics.SkippedFiles.Add(targetFile);
+                return null;
             }
         }
         catch (Exception e)
