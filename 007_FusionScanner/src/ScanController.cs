@@ -13,70 +13,68 @@ namespace FusionScanner
     public class ScanController
     {
         private IAbLog log;
+        private AppInformation appInfo;
         private AsyncScanWorker scanWorker;
         /// <summary>
-        /// These are public delegate fields, not events, so any assignment replaces the previous
-        /// subscriber.
+        /// Subscribers attach to the controller's events; each Scan builds a new worker whose
+        /// callbacks are relayed here.
         /// </summary>
-        public ScanFinishedEvent DuplicateScanFinishedEvent;
-        public ScanProgressEvent ProgressUpdateEvent;
-        public ScanCancelEvent ProcessCancelEvent;
+        public event ScanFinishedEvent Finished;
+        public event ScanProgressEvent ProgressUpdated;
+        public event ScanCancelEvent Cancelled;
 
         public bool IsScanActive
         {
-            get { return scanWorker.IsActive; }
+            get { return scanWorker != null && scanWorker.IsActive; }
         }
 
-        /// <summary>
-        /// Routes the worker's callbacks through this class, so subscribers attach to the
-        /// controller's fields and never touch the worker.
-        /// </summary>
-        public ScanController(FusionConfiguration config, Analytics analytics, IAbLog log, AppInformation appInfo)
+        public ScanController(IAbLog log, AppInformation appInfo)
         {
             this.log = log;
-            this.scanWorker = new AsyncScanWorker(config, analytics, log, appInfo);
-            this.scanWorker.DuplicateScanFinishedEvent = new AsyncScanWorker.ScanFinishedEvent(ResultEvent);
-            this.scanWorker.ProgressUpdateEvent = new AsyncScanWorker.ScanProgressEvent(ProgressEvent);
-            this.scanWorker.ProcessCancelEvent = new AsyncScanWorker.ScanCancelEvent(CancelEvent);
+            this.appInfo = appInfo;
         }
 
         /// <summary>
         /// Each relay drops the callback when nobody has subscribed, so the worker can raise it
         /// without a null check of its own.
         /// </summary>
-        private void CancelEvent(Analytics analytics)
+        private void CancelEvent(ScanAnalytics analytics)
         {
-            if(ProcessCancelEvent != null)
+            if(Cancelled != null)
             {
-                ProcessCancelEvent.Invoke(analytics);
+                Cancelled.Invoke(analytics);
             }
         }
 
-        private void ProgressEvent(int progress, Analytics analytics)
+        private void ProgressEvent(int progress, ScanAnalytics analytics)
         {
-            if(ProgressUpdateEvent != null)
+            if(ProgressUpdated != null)
             {
-                ProgressUpdateEvent.Invoke(progress, analytics);
+                ProgressUpdated.Invoke(progress, analytics);
             }
         }
 
         /// <summary>
         /// Candidates arrive keyed by drive. Each list holds the entries found on that drive.
         /// </summary>
-        private void ResultEvent(Dictionary<DriveInfo, List<FileEntry>> driveCandidates, Analytics analytics)
+        private void ResultEvent(Dictionary<DriveInfo, List<FileEntry>> driveCandidates, ScanAnalytics analytics)
         {
-            if(DuplicateScanFinishedEvent != null)
+            if(Finished != null)
             {
-                DuplicateScanFinishedEvent.Invoke(driveCandidates, analytics);
+                Finished.Invoke(driveCandidates, analytics);
             }
         }
 
         /// <summary>
-        /// Starts the worker and returns; progress, cancel and results arrive later through the
-        /// event fields.
+        /// Starts a new worker for this configuration and returns; progress, cancel and results
+        /// arrive later through the events.
         /// </summary>
-        public void Scan()
+        public void Scan(FusionConfiguration config, ScanAnalytics analytics)
         {
+            this.scanWorker = new AsyncScanWorker(config, analytics, log, appInfo);
+            this.scanWorker.DuplicateScanFinishedEvent = new AsyncScanWorker.ScanFinishedEvent(ResultEvent);
+            this.scanWorker.ProgressUpdateEvent = new AsyncScanWorker.ScanProgressEvent(ProgressEvent);
+            this.scanWorker.ProcessCancelEvent = new AsyncScanWorker.ScanCancelEvent(CancelEvent);
             scanWorker.Execute();
         }
 
@@ -84,14 +82,14 @@ namespace FusionScanner
         {
             // The check skips a second cancel request while one is already pending, and skips
             // cancelling when no scan is running.
-            if(scanWorker.IsActive && scanWorker.IsCanceled == false)
+            if(IsScanActive && scanWorker.IsCanceled == false)
             {
                 scanWorker.Cancel();
             }
         }
         
-        public delegate void ScanCancelEvent(Analytics analytics);
-        public delegate void ScanFinishedEvent(Dictionary<DriveInfo, List<FileEntry>> driveCandidates, Analytics analytics);
-        public delegate void ScanProgressEvent(int progress, Analytics analytics);
+        public delegate void ScanCancelEvent(ScanAnalytics analytics);
+        public delegate void ScanFinishedEvent(Dictionary<DriveInfo, List<FileEntry>> driveCandidates, ScanAnalytics analytics);
+        public delegate void ScanProgressEvent(int progress, ScanAnalytics analytics);
     }
 }

@@ -120,9 +120,9 @@ public static class MftHelper
             // second parameter of scan method is prefix of path which can be used else you will get an Argumentexception like "Second path fragment must not be a drive or UNC name." 
             // https://stackoverflow.com/questions/1755911/dotnettutorials-argumentexception-second-path-fragment-must-not-be-a-drive-or-u
             if (includeSubFolders)
-                return scanner.Scan(normalisedDriveLetter, folderPath.Substring(2, folderPath.Length - 2)).FilterForOnlyFiles().FixShortNames();
+                return scanner.Scan(normalisedDriveLetter, folderPath.Substring(directory.Root.FullName.Length - 1)).FilterForOnlyFiles().FixShortNames();
             else
-                return scanner.Scan(normalisedDriveLetter, folderPath.Substring(2, folderPath.Length - 2)).FilterOnlyCurrentFolderFiles(folderPath).FixShortNames();
+                return scanner.Scan(normalisedDriveLetter, folderPath.Substring(directory.Root.FullName.Length - 1)).FilterOnlyCurrentFolderFiles(folderPath).FixShortNames();
         }
         catch
         {   // Fallback to scanning the complete drive an filter for all files which are inside the current file path.

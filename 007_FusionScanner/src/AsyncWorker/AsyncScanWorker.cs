@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
-using FusionScanner.Helper;
 
 namespace FusionScanner.AsyncWorker
 {
@@ -12,12 +11,11 @@ namespace FusionScanner.AsyncWorker
     using FusionGlobal.Enums;
     using FusionGlobal.Filter;
     using FusionGlobal.Models;
-    using zNTFS;
     using static FusionGlobal.Filter.Blacklists;
-    using AlbeLix.Models;
+    using AbCommons.Models;
     using ZetaLongPaths;
-    using NorlaVex.FileSystemScanner;
-    using CytaLin.Commons.Interfaces;
+    using AbMft.FileSystemScanner;
+    using AbLog.Commons.Interfaces;
     using FusionGlobal.Helper;
 
     /// <summary>
@@ -28,8 +26,7 @@ namespace FusionScanner.AsyncWorker
     internal class AsyncScanWorker
     {
         private readonly FusionConfiguration config;
-        private readonly ICytaLin log;
-        private readonly MftHelper mftScanner;
+        private readonly IAbLog log;
         private readonly BackgroundWorker worker;
         private readonly NetworkDriveHelper ntHelper;
         /// <summary>
@@ -72,12 +69,11 @@ namespace FusionScanner.AsyncWorker
         /// </summary>
         public ScanAnalytics Analytics { get; set; }
 
-        public AsyncScanWorker(FusionConfiguration configuration, ScanAnalytics analytics, ICytaLin log, AppInformation appInfo)
+        public AsyncScanWorker(FusionConfiguration configuration, ScanAnalytics analytics, IAbLog log, AppInformation appInfo)
         {
             this.log = log;
             Analytics = analytics;
             config = configuration;
-            mftScanner = new MftHelper();
             ntHelper = new NetworkDriveHelper(appInfo, log, "");
 
             // Handlers are wired once here, so the same worker serves every Execute call on this
@@ -93,10 +89,15 @@ namespace FusionScanner.AsyncWorker
         /// </summary>
         private void WorkerFinished(object sender, RunWorkerCompletedEventArgs e)
         {
-            if (e.Cancelled)
+            if (e.Cancelled || e.Error != null)
             {
-                // The return below is required, because reading e.Result on a cancelled run throws
-                // InvalidOperationException.
+                // The return below is required, because reading e.Result on a cancelled or failed
+                // run throws. A failed run ends like a cancelled one.
+                if (e.Error != null)
+                {
+                    log.Error("Scan failed", e.Error);
+                }
+
                 IsCanceled = true;
                 // Set Process canceled and fire event for UI update
                 Analytics.ProcessCanceled = true;
@@ -126,8 +127,15 @@ namespace FusionScanner.AsyncWorker
             switch (config.ScanLocation)
             {
                 case ScanLocation.Computer: e.Result = ScanComputer(config, e); break;
-                case ScanLocation.Drives: e.Result = ScanDrives(config, e); break;
-                case ScanLocation.Folder: e.Result = ScanFolders(config, e); break;
+                case ScanLocation.Drive: e.Result = ScanDrives(config, e); break;
+                // A folder scan also takes a drive root, so drives and folders can be mixed.
+                case ScanLocation.Folder:
+                case ScanLocation.Both: e.Result = ScanFolders(config, e); break;
+                // The user's document, music, picture and video folders, unless sources are given.
+                case ScanLocation.DefaultLibrary:
+                    config.Sources ??= new[] { Environment.SpecialFolder.MyDocuments, Environment.SpecialFolder.MyMusic, Environment.SpecialFolder.MyPictures, Environment.SpecialFolder.MyVideos }
+                        .Select(Environment.GetFolderPath).Where(Directory.Exists).Distinct().ToArray();
+                    e.Result = ScanFolders(config, e); break;
                 // Unknown locations leave e.Result unset, so the finished event receives null.
                 default: break;
             }
@@ -219,7 +227,7 @@ namespace FusionScanner.AsyncWorker
 
                 // Reads the whole file table of the drive. Cancellation cannot interrupt this
                 // call, only the checks around it.
-                List<FileEntry> allEntries = mftScanner.ScanDriveFileEntries(config.Sources[i]);
+                List<FileEntry> allEntries = MftHelper.ScanDriveFileEntries(config.Sources[i]).ToList();
                 log.Info($"Total MFT Items: {allEntries.Count}");
 
 
@@ -246,8 +254,8 @@ namespace FusionScanner.AsyncWorker
                             try
                             {
                                 info = new FileInfo(allEntries[j].FullPath);
-                                // Entries are mutated in place. An entry stays even if the length
-                                // read here is at or below the threshold.
+                                // Entries are mutated in place and checked again against the
+                                // threshold below.
                                 allEntries[j].RealSize = info.Length;
                             }
                             catch (Exception)
@@ -257,7 +265,10 @@ namespace FusionScanner.AsyncWorker
                             }
                         }
 
-                        cleanedEntries.Add(allEntries[j]);
+                        if (allEntries[j].RealSize > config.UserConfig.MinSizeThreshold)
+                        {
+                            cleanedEntries.Add(allEntries[j]);
+                        }
                     }
                 }
                 
@@ -473,7 +484,7 @@ namespace FusionScanner.AsyncWorker
                 int scanStep = i + 1;
                 // Unlike the drive scan, the attribute filter runs first and uses
                 // System.IO.FileInfo.
-                var allEntries = mftScanner.ScanFolderFileEntries(config.Sources[i]);
+                var allEntries = MftHelper.ScanFolderFileEntries(config.Sources[i]).ToList();
                 log.Info($"Scanning Folder: " + scanStep + "/" + config.Sources.Count());
                 log.Info($"Current Folder: {config.Sources[i]}");
                 log.Info($"Total MFT Items: {allEntries.Count}");
@@ -515,7 +526,10 @@ namespace FusionScanner.AsyncWorker
                             }
                         }
 
-                        cleanedEntries.Add(allEntries[j]);
+                        if (allEntries[j].RealSize > config.UserConfig.MinSizeThreshold)
+                        {
+                            cleanedEntries.Add(allEntries[j]);
+                        }
                     }
                 }
 
@@ -593,10 +607,12 @@ namespace FusionScanner.AsyncWorker
                     List<FileEntry> masterEntries = new List<FileEntry>();
 
                     // TryGetValue returns the stored list itself, so the AddRange below changes
-                    // the dictionary entry in place. The list created above is discarded.
+                    // the dictionary entry in place. The list created above is discarded. The
+                    // merged list is sorted again, as the comparison expects size order.
                     driveCandidates.TryGetValue(driveCandidates.Keys.Single(x => x.Name == currentDrive.Name), out masterEntries);
 
                     masterEntries.AddRange(allEntries);
+                    masterEntries.Sort((a, b) => a.RealSize.CompareTo(b.RealSize));
                 }
                 else
                 {
@@ -719,9 +735,8 @@ namespace FusionScanner.AsyncWorker
         {
             foreach (var b in fileList)
             {
-                // No dot is added, so whether one is required depends on how the filter stores its
-                // extensions.
-                if (path.EndsWith(b, StringComparison.OrdinalIgnoreCase))
+                // The dot is added, so "c" matches "main.c" but not "x.doc".
+                if (path.EndsWith("." + b, StringComparison.OrdinalIgnoreCase))
                 {
                     return true;
                 }
@@ -731,16 +746,22 @@ namespace FusionScanner.AsyncWorker
         }
 
         /// <summary>
-        /// Extensions of all filters are pooled regardless of FilterType. An entry is kept if any
-        /// of them matches, and an empty pool keeps nothing.
+        /// Only when file types are filtered: checked extensions of all selected filters are pooled
+        /// regardless of FilterType. An entry is kept if any of them matches, and an empty pool
+        /// keeps nothing.
         /// </summary>
         private List<FileEntry> ApplyFiletypeFilter(List<FileEntry> allEntries, List<FileFilter> filters)
         {
+            if (!config.UserConfig.IsFileTypeFiltered)
+            {
+                return allEntries;
+            }
+
             var entryList = new List<FileEntry>();
             var entrySelectionFilter = new List<string>();
-            foreach (FileFilter fileFilter in filters)
+            foreach (FileFilter fileFilter in filters.Where(x => x.IsSelected))
             {
-                entrySelectionFilter.AddRange(fileFilter.FileExtensions);
+                entrySelectionFilter.AddRange(fileFilter.FileExtensions.Where(x => x.IsChecked).Select(x => x.ExtensionName));
             }
 
             for (int i = 0; i < allEntries.Count; i++)
