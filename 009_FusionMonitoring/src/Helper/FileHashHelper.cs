@@ -60,7 +60,7 @@ internal static class FileHashHelper
             using var fileStream =
                 new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.Read);
 
-            var accessRights = File.GetAccessControl(filePath);
+            var accessRights = new FileInfo(filePath).GetAccessControl();
             var accessRightsHash = GetSortedAccessRightsHash(filePath);
 
             // Unknown enum values fall back to SHA-256.
@@ -100,7 +100,7 @@ internal static class FileHashHelper
     /// </summary>
     private static byte[] GetSortedAccessRightsHash(string filePath)
     {
-        var accessRules = File.GetAccessControl(filePath)
+        var accessRules = new FileInfo(filePath).GetAccessControl()
             .GetAccessRules(true, true, typeof(System.Security.Principal.SecurityIdentifier))
             .Cast<FileSystemAccessRule>()
             .OrderBy(r => r.IdentityReference.Value)

@@ -1,6 +1,6 @@
-using AlbeLix.Helper;
-using AlbeLix.Models;
-using CytaLin.Commons.Interfaces;
+using AbCommons.Helper;
+using AbCommons.Models;
+using AbLog.Commons.Interfaces;
 using Dapper;
 using FusionGlobal.Models;
 using FusionMonitoring.Model;
@@ -12,7 +12,6 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using zNTFS;
 
 namespace FusionMonitoring.Services
 {
@@ -22,7 +21,7 @@ namespace FusionMonitoring.Services
         /// Takes the constructor arguments other than the log and app information.
         /// </summary>
         public delegate StorageService Factory(string databaseFileName, string? alternativePath = null);
-        private readonly ICytaLin? _log;
+        private readonly IAbLog? _log;
         private readonly string _databasePath;
         private SQLiteConnection? _connection;
         private bool _disposedValue;
@@ -31,7 +30,7 @@ namespace FusionMonitoring.Services
         /// methods do not take it.
         /// </summary>
         private readonly SemaphoreSlim _semaphore = new(1, 1);
-        public StorageService(ICytaLin? log,AppInformation appInfo, string databaseFileName, string? alternativePath = null)
+        public StorageService(IAbLog? log,AppInformation appInfo, string databaseFileName, string? alternativePath = null)
         {
             var path = alternativePath ?? ApplicationPathHelper.GetApplicationLocalAppDataPath(appInfo);
             _databasePath = Path.Combine(path, databaseFileName);
@@ -140,13 +139,12 @@ namespace FusionMonitoring.Services
             try
             {
                 EstablishConnection();
-                // Path is not in the filter, so every row with the old name and this hash is
-                // renamed, in any folder.
-                string query = @"UPDATE FileMetaData SET Name=@Name WHERE Name = @OldName AND Hash=@Hash;";
+                string query = @"UPDATE FileMetaData SET Name=@Name WHERE Name = @OldName AND Path = @Path AND Hash=@Hash;";
                 await _connection.ExecuteAsync(query,
                     new
                     {
                         metaData.Name,
+                        metaData.Path,
                         OldName,
                         metaData.Hash
                     });
@@ -260,7 +258,7 @@ namespace FusionMonitoring.Services
             {
                 EstablishConnection();
                 // Identify duplicate groups based on (Hash, RealSize, AccessRightsHash)
-                var duplicates = @"SELECT  Hash, RealSize, AccessRightsHash, COUNT(*) FROM FileMetaData GROUP BY  Hash, RealSize, AccessRightsHash HAVING COUNT(*) > 1;";
+                var duplicates = @"SELECT  Hash, RealSize as Size, AccessRightsHash, COUNT(*) FROM FileMetaData GROUP BY  Hash, RealSize, AccessRightsHash HAVING COUNT(*) > 1;";
                 return _connection.Query<AutoScanDuplicate>(duplicates).ToList();
             }
             catch (Exception ex)

@@ -1,0 +1,110 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using FusionGlobal.Enums;
+using FusionGlobal.Models;
+using FusionMonitoring;
+using FusionMonitoring.Model;
+using FusionMonitoring.Services;
+using Xunit;
+
+namespace FileFusion.Tests
+{
+    public class MonitoringTests
+    {
+        /// <summary>
+        /// The duplicate key includes the file's ACL hash, which only Windows can read.
+        /// </summary>
+        public sealed class WindowsFactAttribute : FactAttribute
+        {
+            public WindowsFactAttribute()
+            {
+                if (!OperatingSystem.IsWindows()) Skip = "File ACLs can only be read on Windows";
+            }
+        }
+
+        private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(20);
+        private readonly string _folder = Directory.CreateTempSubdirectory().FullName;
+        private readonly string _dataFolder;
+        private readonly StorageService.Factory _storageFactory;
+        private readonly FusionConfiguration _config = new(ScanLocation.Folder, null,
+            new ExpertConfiguration { Algorithm = ComparisonAlgorithm.SHA256 });
+
+        public MonitoringTests()
+        {
+            _dataFolder = Directory.CreateDirectory(Path.Combine(_folder, "data")).FullName;
+            _storageFactory = (name, _) => new StorageService(null, null, name, _folder);
+        }
+
+        private List<DuplicateResults> RunBaseline(MonitorController controller)
+        {
+            var finished = new TaskCompletionSource<List<DuplicateResults>>();
+            controller.BaselineScanFinished += results => finished.TrySetResult(results.ToList());
+            controller.StartScan(null, [new FileMonitorJob(_dataFolder) { IncludeSubDirectory = true }], _config);
+            Assert.True(finished.Task.Wait(Timeout), "baseline scan did not finish");
+            return finished.Task.Result;
+        }
+
+        [WindowsFact]
+        public void BaselineScanFindsTheDuplicatesInTheJobFolder()
+        {
+            File.WriteAllText(Path.Combine(_dataFolder, "a.txt"), "same content");
+            Directory.CreateDirectory(Path.Combine(_dataFolder, "sub"));
+            File.WriteAllText(Path.Combine(_dataFolder, "sub", "b.txt"), "same content");
+            File.WriteAllText(Path.Combine(_dataFolder, "c.txt"), "other content");
+
+            var result = Assert.Single(RunBaseline(new MonitorController(_storageFactory)));
+
+            var block = Assert.Single(result.DuplicateBlocks);
+            Assert.Equal(new[] { "a.txt", "b.txt" }, result.DuplicateList.Select(d => d.Name).OrderBy(n => n));
+            Assert.Equal(2, block.Duplicates.Length);
+        }
+
+        [WindowsFact]
+        public void FileWrittenAfterTheBaselineIsReportedAsDuplicate()
+        {
+            File.WriteAllText(Path.Combine(_dataFolder, "a.txt"), "same content");
+            var controller = new MonitorController(_storageFactory);
+            var detected = new TaskCompletionSource<DuplicateResults>();
+            controller.DuplicatesDetected += results => detected.TrySetResult(results);
+            Assert.Empty(RunBaseline(controller)[0].DuplicateBlocks);
+
+            File.WriteAllText(Path.Combine(_dataFolder, "b.txt"), "same content");
+
+            Assert.True(detected.Task.Wait(Timeout), "the new file was not reported");
+            controller.Stop();
+            Assert.Equal("b.txt", detected.Task.Result.ChangeDetectedFileName);
+            Assert.Equal(2, Assert.Single(detected.Task.Result.DuplicateBlocks).Duplicates.Length);
+        }
+
+        [WindowsFact]
+        public void BlacklistedFileIsNotReported()
+        {
+            var blacklisted = Path.Combine(_dataFolder, "a.txt");
+            File.WriteAllText(blacklisted, "same content");
+            File.WriteAllText(Path.Combine(_dataFolder, "b.txt"), "same content");
+            var blacklist = new MonitoringBlacklistManagerService(_storageFactory);
+            blacklist.AddFileToBlacklist(new FileMetaData(blacklisted, _dataFolder, ComparisonAlgorithm.SHA256));
+
+            Assert.Empty(RunBaseline(new MonitorController(_storageFactory))[0].DuplicateBlocks);
+
+            blacklist.ResetBlacklist();
+            Assert.Single(RunBaseline(new MonitorController(_storageFactory))[0].DuplicateBlocks);
+        }
+
+        [Fact]
+        public async Task RenameChangesOnlyTheFileInItsOwnFolder()
+        {
+            using var storage = _storageFactory("test.db");
+            foreach (var folder in new[] { "/one/", "/two/" })
+                await storage.AddOrUpdateAsync(new FileMetaData { Name = "old.txt", Path = folder, MonitorPath = "/", Hash = "h" });
+
+            await storage.UpdateAsync(new FileMetaData { Name = "new.txt", Path = "/one/", Hash = "h" }, "old.txt");
+
+            Assert.Equal("new.txt", Assert.Single(storage.GetFilesFromFolder("/one/")).Name);
+            Assert.Equal("old.txt", Assert.Single(storage.GetFilesFromFolder("/two/")).Name);
+        }
+    }
+}
