@@ -60,6 +60,14 @@ namespace FileFusion.Model.Enum
         /// <summary>
         /// Candidate's view
         /// </summary>
-        Candidates
+        Candidates,
+        /// <summary>
+        /// AutoScan's view with the monitored folders
+        /// </summary>
+        AutoScan,
+        /// <summary>
+        /// Developer's view, only in debug mode
+        /// </summary>
+        DevView
     }
 }

@@ -1,12 +1,10 @@
 using FileFusion.Model.Enum;
 using FusionGlobal.Models;
-using FusionMonitoring.Models;
 
 namespace FileFusion.Model.Messages;
 
 /// <summary>
-/// Navigates to a view with scan analytics; the type is fully qualified because the using
-/// directives bring in two ScanAnalytics types.
+/// Navigates to a view with scan analytics.
 /// </summary>
 public class GoToViewWithAnalytics
 {

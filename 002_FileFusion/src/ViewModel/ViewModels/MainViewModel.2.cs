@@ -5,6 +5,7 @@ using System.Windows.Interop;
 using System.Windows.Threading;
 using AbCommons;
 using AbCommons.Commands;
+using AbCommons.Helper;
 using AbCommons.Models;
 using AbCommons.ViewModels;
 using AbGui.Controls.Dialogs.AbMessageBox;
@@ -14,6 +15,7 @@ using Easy.MessageHub;
 using FileFusion.Interfaces;
 using FileFusion.Model;
 using FileFusion.Model.Enum;
+using FileFusion.Model.Mediator;
 using FileFusion.Model.Messages;
 using FileFusion.View.Dialogs;
 using FileFusion.View.Windows;
@@ -28,7 +30,7 @@ namespace FileFusion.ViewModel.ViewModels
     ///     MainViewModel aggregates Main-Window specific logic
     ///     Mostly used for navigation
     /// </summary>
-    public class MainViewModel : BaseViewModel
+    public partial class MainViewModel : BaseViewModel
     {
         readonly IMessageHub _messageHub;
         readonly IAbLog? _log;
@@ -54,6 +56,10 @@ namespace FileFusion.ViewModel.ViewModels
         /// </summary>
         int _isBusyCounter;
         bool _isCancelling;
+        /// <summary>
+        /// The payload of the message that asked for the page change; handed on with ViewChanged.
+        /// </summary>
+        object _viewPayload;
 
         /// <summary>
         /// Bound state that is only refreshed by the thread-modal events hooked in the constructor,
@@ -65,10 +71,16 @@ namespace FileFusion.ViewModel.ViewModels
         public bool IsWebsite { get; }
         public bool ShowProBadge { get; }
         public int MenuItems { get; private set; }
+        public bool IsShuttingDown { get; private set; }
         public string SelectedView
         {
             get => _selectedView;
-            set => SetProperty(ref _selectedView, value);
+            set
+            {
+                var changed = _selectedView != value;
+                SetProperty(ref _selectedView, value);
+                if (changed) RaiseViewChanged(value);
+            }
         }
 
 
@@ -114,13 +126,15 @@ namespace FileFusion.ViewModel.ViewModels
             InitCommands();
             InitMenuItemCount();
             SubscribeToMessages();
+            RegisterMediatorHandlers();
+            ViewChanged += SyncSelectedView;
         }
 
         void InitCommands()
         {
             // Navigation is disabled while a cancellation is running, so the page being torn down
             // can report completion before another one is entered.
-            ChangeViewCommand = new RelayCommandGeneric<View>(ChangeView, _ => !_isCancelling);
+            ChangeViewCommand = new RelayCommandGeneric<View>(view => ChangeView(view, null), _ => !_isCancelling);
             ShutdownCommand = new RelayCommand(ShutdownApplication);
             CancelShutdownCommand = new RelayCommand(CancelShutdownApplication);
             RaiseCloseDialogCommand = new RelayCommand(RaiseCloseDialog);
@@ -144,14 +158,15 @@ namespace FileFusion.ViewModel.ViewModels
 
         void SubscribeToMessages()
         {
-            _messageHub.Subscribe<GoToView>(msg => { ChangeView(msg.View); });
-            _messageHub.Subscribe<GoToSettingsViewItem>(msg => { ChangeViewToSetting(msg.View); });
-            _messageHub.Subscribe<GoToViewWithAnalytics>(msg => { ChangeView(msg.View); });
+            _messageHub.Subscribe<GoToView>(msg => { ChangeView(msg.View, null); });
+            _messageHub.Subscribe<GoToSettingsViewItem>(msg => { ChangeViewToSetting(msg.View, msg); });
+            _messageHub.Subscribe<GoToViewWithAnalytics>(msg => { ChangeView(msg.View, msg.ScanAnalytics); });
             _messageHub.Subscribe<GoToViewWithConfig>(msg => { ChangeViewWithConfig(msg.View, msg.Configuration); });
-            _messageHub.Subscribe<GoToReportView>(_ => { ChangeView(View.Report); });
-            _messageHub.Subscribe<GoToUndoDetails>(_ => { ChangeView(View.UndoDetails); });
+            _messageHub.Subscribe<GoToReportView>(msg => { ChangeView(View.Report, msg.Analytics); });
+            _messageHub.Subscribe<GoToUndoDetails>(msg => { ChangeView(View.UndoDetails, msg.ReversionContainer); });
             _messageHub.Subscribe<GoToPreviousView>(_ => { ChangeViewToPrevious(); });
             _messageHub.Subscribe<IsBusyChanged>(msg => { OnIsBusyChanged(msg.IsBusy, msg.IsCancelling); });
+            _messageHub.Subscribe<ShowBuyScreen>(_ => { InternetHelper.OpenUrl(Properties.Settings.Default.BuyLink); });
         }
 
         void OpenBuyScreen(object obj)
@@ -173,6 +188,7 @@ namespace FileFusion.ViewModel.ViewModels
         void ShutdownApplication(object obj)
         {
             _log?.Info("[CMD] Shutting down application...");
+            IsShuttingDown = true;
             // Exit code 1 is passed even for a user-requested shutdown.
             Application.Current.Shutdown(1);
         }
@@ -220,6 +236,7 @@ namespace FileFusion.ViewModel.ViewModels
             // Cleared before showing, so the automatic first-run path will not show the tutorial
             // again even if this dialog is closed early.
             _appSettings.ShowTutorial = false;
+            _appSettings.Save();
             _log?.Info("Show Tutorial");
 
             var dlg = new TutorialWindow
@@ -227,6 +244,15 @@ namespace FileFusion.ViewModel.ViewModels
                 Owner = Application.Current.MainWindow
             };
             dlg.ShowDialog();
+        }
+
+        void ChangeView(View view, object payload)
+        {
+            _viewPayload = payload;
+            ChangeView(view);
+            // Lets the menu entry that was clicked follow the page that is showing, also when the
+            // change was refused.
+            InvokePropertyChanged(nameof(SelectedView));
         }
 
         void ChangeView(View view)
@@ -294,7 +320,7 @@ namespace FileFusion.ViewModel.ViewModels
             _configurationService.SetFusionConfiguration(configuration);
             // The configuration is stored before navigating so the target page can read it when it
             // opens.
-            ChangeView(view);
+            ChangeView(view, configuration);
 
             // The scan is started only after the navigation attempt, and it is published even if a
             // busy dialog or the buy screen kept the view from changing.
@@ -311,12 +337,37 @@ namespace FileFusion.ViewModel.ViewModels
             SelectedView = _lastView;
         }
 
-        void ChangeViewToSetting(View view)
+        void ChangeViewToSetting(View view, GoToSettingsViewItem message)
         {
             // pseudo views to only highlight the menu point...
             if (view == View.ExpertSettings) view = View.Settings;
 
-            ChangeView(view);
+            ChangeView(view, message);
+        }
+
+        /// <summary>
+        /// Raises ViewChanged for the page now selected, with the payload that asked for it.
+        /// </summary>
+        void RaiseViewChanged(string selectedView)
+        {
+            var payload = _viewPayload;
+            _viewPayload = null;
+            if (!Enum.TryParse(selectedView, out View view)) return;
+
+            ViewChanged?.Invoke(view, payload);
+            mediator.NotifyColleagues(MediatorToken.UpdateBreadcrumb, view);
+        }
+
+        /// <summary>
+        /// The mediator handlers raise ViewChanged themselves; the menu follows them here.
+        /// </summary>
+        void SyncSelectedView(View view, object parameter)
+        {
+            if (view.ToString() == _selectedView) return;
+
+            _lastView = _selectedView;
+            _selectedView = view.ToString();
+            InvokePropertyChanged(nameof(SelectedView));
         }
 
         void OnIsBusyChanged(bool isBusy, bool isCancelling)

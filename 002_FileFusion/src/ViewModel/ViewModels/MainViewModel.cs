@@ -7,22 +7,24 @@ using FusionGlobal.Models;
 
 namespace FileFusion.ViewModel.ViewModels
 {
+    using View = FileFusion.Model.Enum.View;
+
     /// <summary>
     /// Switches the main screen by raising ViewChanged for handlers registered on the mediator. It
     /// also dims the window while dialogs are open and keeps the navigation breadcrumb current.
     /// </summary>
-    public class MainViewModel : BaseViewModel
+    public partial class MainViewModel : BaseViewModel
     {
         #region Properties
 
-        private readonly IMediator mediator;
+        private readonly IMediator mediator = Mediator.Instance;
         private View _actualView;
         /// <summary>
         /// Starts collapsed, so the window is not dimmed until an Eclipse token arrives.
         /// </summary>
         private System.Windows.Visibility _eclipseWindowVisibility = System.Windows.Visibility.Collapsed;
         private System.Windows.Visibility _expiredDialogVisibility;
-        private View _lastView;
+        private View _previousView;
 
         public System.Windows.Visibility EclipseWindowVisibility
         {
@@ -41,13 +43,10 @@ namespace FileFusion.ViewModel.ViewModels
         /// </summary>
         public View LastView
         {
-            get => _lastView;
-            set => SetProperty(ref _lastView, value);
+            get => _previousView;
+            set => SetProperty(ref _previousView, value);
         }
 
-        public System.Windows.Input.ICommand ToggleNavigationPanelCommand { get; set; }
-        public System.Windows.Input.ICommand ShutdownCommand { get; set; }
-        public System.Windows.Input.ICommand CancelShutdownCommand { get; set; }
         public System.Windows.Input.ICommand ApproveExpirationCommand { get; set; }
 
         public event ViewChanged ViewChanged;
@@ -64,9 +63,11 @@ namespace FileFusion.ViewModel.ViewModels
         }
         #endregion
 
-        public MainViewModel()
+        /// <summary>
+        /// Called by the constructor, so the old pages keep navigating through the mediator.
+        /// </summary>
+        private void RegisterMediatorHandlers()
         {
-            mediator = Mediator.Instance;
             // Handlers receive the raw mediator payload as object, so each one checks the type
             // itself.
             mediator.Register(MediatorToken.ChangeView, ChangeView);
@@ -83,8 +84,6 @@ namespace FileFusion.ViewModel.ViewModels
             mediator.Register(MediatorToken.Eclipse, EclipseWindow);
             mediator.Register(MediatorToken.Sunrise, SunriseWindow);
             ToggleNavigationPanelCommand = new RelayCommand(ToggleNavigationPanel);
-            ShutdownCommand = new RelayCommand(ShutdownApplication);
-            CancelShutdownCommand = new RelayCommand(CancelShutdownApplication);
             ApproveExpirationCommand = new RelayCommand(ApproveExpiration);
             ExpiredDialogVisibility = System.Windows.Visibility.Collapsed;
         }
@@ -95,17 +94,6 @@ namespace FileFusion.ViewModel.ViewModels
             // dialog.
             mediator.NotifyColleagues(MediatorToken.Sunrise);
             ExpiredDialogVisibility = System.Windows.Visibility.Collapsed;
-        }
-
-        private void CancelShutdownApplication(object obj)
-        {
-            mediator.NotifyColleagues(MediatorToken.CloseShutdownDialog);
-        }
-
-        private void ShutdownApplication(object obj)
-        {
-            // The exit code 1 passed here is the process exit code.
-            System.Windows.Application.Current.Shutdown(1);
         }
 
         private void EclipseWindow(object obj)

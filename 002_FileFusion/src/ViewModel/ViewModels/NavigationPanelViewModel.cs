@@ -9,6 +9,8 @@ using FileFusion.Model.Mediator;
 
 namespace FileFusion.ViewModel.ViewModels
 {
+    using View = FileFusion.Model.Enum.View;
+
     /// <summary>
     /// Keeps the localized breadcrumb text in step with the active view and the current UI
     /// language.

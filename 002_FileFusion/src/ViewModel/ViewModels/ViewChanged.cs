@@ -2,6 +2,8 @@ using FileFusion.Model.Enum;
 
 namespace FileFusion.ViewModel.ViewModels
 {
+    using View = FileFusion.Model.Enum.View;
+
     /// <summary>
     /// Definition of ViewChanged delegate
     /// </summary>

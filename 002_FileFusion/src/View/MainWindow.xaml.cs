@@ -1,0 +1,102 @@
+using System;
+using System.ComponentModel;
+using System.Linq;
+using System.Windows;
+using Autofac;
+using Autofac.Core;
+using FileFusion.Model.Mediator;
+using FileFusion.ViewModel.ViewModels;
+
+namespace FileFusion.View
+{
+    using View = FileFusion.Model.Enum.View;
+
+    /// <summary>
+    /// The frame: menu, breadcrumb and the host of the page that MainViewModel.ViewChanged names.
+    /// </summary>
+    public partial class MainWindow : Window
+    {
+        private readonly MainViewModel _viewModel;
+        private readonly ILifetimeScope _scope;
+
+        public MainWindow(MainViewModel viewModel, NavigationPanelViewModel navigationPanelViewModel, ILifetimeScope scope)
+        {
+            InitializeComponent();
+            _viewModel = viewModel;
+            _scope = scope;
+            DataContext = viewModel;
+            BreadcrumbBar.DataContext = navigationPanelViewModel;
+
+            _viewModel.ViewChanged += OnViewChanged;
+            Mediator.Instance.Register(MediatorToken.ToggleNavigationPanel, _ => NavigationPanel.Visibility = NavigationPanel.IsVisible ? Visibility.Collapsed : Visibility.Visible);
+            Mediator.Instance.Register(MediatorToken.HideNavigation, _ => NavigationPanel.Visibility = Visibility.Collapsed);
+            Mediator.Instance.Register(MediatorToken.ShowNavigation, _ => NavigationPanel.Visibility = Visibility.Visible);
+        }
+
+        private void MainWindow_Loaded(object sender, RoutedEventArgs e)
+        {
+            OnViewChanged(View.OneClick, null);
+            // A parameter shows the tutorial only on the first start.
+            _viewModel.OpenTutorialCommand.Execute(this);
+        }
+
+        /// <summary>
+        /// A close from the window itself goes through the close dialog; the shutdown that follows
+        /// closes it for good.
+        /// </summary>
+        private void MainWindow_Closing(object sender, CancelEventArgs e)
+        {
+            if (_viewModel.IsShuttingDown) return;
+
+            e.Cancel = true;
+            Dispatcher.BeginInvoke(new Action(() => _viewModel.RaiseCloseDialogCommand.Execute(null)));
+        }
+
+        /// <summary>
+        /// Builds the page for the view and hands it the payload of the message that caused the
+        /// change. Each page area adds its cases in its block.
+        /// </summary>
+        private void OnViewChanged(View view, object parameter)
+        {
+            if (!Dispatcher.CheckAccess())
+            {
+                Dispatcher.Invoke(() => OnViewChanged(view, parameter));
+                return;
+            }
+
+            FrameworkElement page = null;
+            switch (view)
+            {
+                // area: scan pages
+
+                // area: undo
+
+                // area: replace+report
+
+                // area: autoscan/notifications/devview
+
+                // area: settings
+
+                // area: trial/tutorial/reminder
+
+                default:
+                    break;
+            }
+
+            PageHost.Content = page;
+        }
+
+        /// <summary>
+        /// A page whose view model comes from the container; a constructor parameter that takes
+        /// the payload's type gets the payload.
+        /// </summary>
+        private TView CreatePage<TView, TViewModel>(object parameter) where TView : FrameworkElement, new()
+        {
+            var parameters = parameter == null
+                ? Enumerable.Empty<Parameter>()
+                : new Parameter[] { new ResolvedParameter((p, _) => p.ParameterType.IsInstanceOfType(parameter), (_, _) => parameter) };
+
+            return new TView { DataContext = _scope.Resolve<TViewModel>(parameters) };
+        }
+    }
+}
