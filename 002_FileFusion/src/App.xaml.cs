@@ -126,6 +126,18 @@ namespace FileFusion
             // area: trial/tutorial/reminder
 
             // area: engine
+            builder.RegisterType<FusionHardlink.HardlinkWrapper>().As<FusionHardlink.IHardlinkManager, FusionHardlink.IHardlinkDetector>().SingleInstance();
+            builder.RegisterType<FusionReversion.AsyncWorker.AsyncReversionWorker>();
+            builder.RegisterType<FusionReversion.ReversionManager>();
+            builder.RegisterType<FusionLogic.AsyncWorker.AsyncReplaceWorker>();
+            builder.RegisterType<FusionReplacement.ReplacementController>();
+            builder.RegisterType<FusionScanner.ScanController>();
+            builder.RegisterType<FusionComparison.ComparisonController>();
+            builder.RegisterType<FusionMonitoring.Services.StorageService>();
+            builder.RegisterType<FusionMonitoring.Services.MonitoringBlacklistManagerService>().SingleInstance();
+            builder.RegisterType<FusionMonitoring.MonitorController>().SingleInstance();
+            builder.RegisterGeneric(typeof(FusionGlobal.Services.ConfigService<>));
+            builder.RegisterType<FusionGlobal.Helper.NetworkDriveHelper>();
 
             return builder.Build();
         }
