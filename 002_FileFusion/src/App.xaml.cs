@@ -114,6 +114,13 @@ namespace FileFusion
             builder.RegisterType<MainWindow>();
 
             // area: scan pages
+            builder.RegisterType<FusionDrive>();
+            builder.RegisterType<DashboardViewModel>();
+            builder.RegisterType<DriveSelectionViewModel>();
+            builder.RegisterType<FolderSelectionViewModel>();
+            // One page model for every scan page shown: it subscribes to ExecuteScan once.
+            builder.RegisterType<ScanViewModel>().SingleInstance();
+            builder.RegisterType<CandidatesViewModel>();
 
             // area: undo
 

@@ -68,6 +68,24 @@ namespace FileFusion.View
             switch (view)
             {
                 // area: scan pages
+                case View.OneClick:
+                    page = CreatePage<Views.OneClickView, DashboardViewModel>(parameter);
+                    break;
+                case View.Drives:
+                    page = CreatePage<Views.DriveSelectionView, DriveSelectionViewModel>(parameter);
+                    break;
+                case View.Folders:
+                    page = CreatePage<Views.FolderSelectionView, FolderSelectionViewModel>(parameter);
+                    break;
+                case View.ConnectDriveView:
+                    page = new Views.ConnectDriveView();
+                    break;
+                case View.ScanView:
+                    page = CreatePage<Views.ScanView, ScanViewModel>(parameter);
+                    break;
+                case View.Candidates:
+                    page = CreatePage<Views.CandidatesView, CandidatesViewModel>(parameter);
+                    break;
 
                 // area: undo
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using System.Windows.Input;
@@ -87,9 +86,10 @@ namespace FileFusion.ViewModel.ViewModels
 
             _scanner.ProgressUpdated += OnScanProgressUpdated;
             _scanner.Finished += OnScanFinished;
-            _scanner.Cancelled += OnScanCancelled;
+            _scanner.Cancelled += OnCancelled;
             _comparer.ProgressUpdated += OnComparisonProgressUpdated;
             _comparer.ComparisonFinished += OnComparisonFinished;
+            _comparer.Cancelled += OnCancelled;
 
             _messageHub.Subscribe<ExecuteScan>(msg => _dispatcher.Invoke(() => StartScan(msg.Configuration)));
             _messageHub.Subscribe<CancelCurrentProcess>(_ => _dispatcher.Invoke(() => { if (IsScanning) Cancel(null); }));
@@ -138,11 +138,9 @@ namespace FileFusion.ViewModel.ViewModels
             // Keeps the navigation locked until the scan reports that it has stopped.
             _messageHub.Publish(new IsBusyChanged(false, true));
 
-            if (_scanner.IsScanActive)
-            {
-                _scanner.Cancel();
-            }
-            // The comparison has no cancel: its result is dropped when it finishes.
+            // Only the step that runs takes the request; it then raises its Cancelled event.
+            _scanner.Cancel();
+            _comparer.Cancel();
         }
 
         private void OnScanProgressUpdated(int progress, ScanAnalytics analytics)
@@ -166,9 +164,24 @@ namespace FileFusion.ViewModel.ViewModels
             });
         }
 
-        private void OnScanCancelled()
+        /// <summary>
+        /// The scan and the comparison also end this way when they fail.
+        /// </summary>
+        private void OnCancelled(ScanAnalytics analytics)
         {
-            _dispatcher.Invoke(EndCancelled);
+            _dispatcher.Invoke(() =>
+            {
+                if (_isCancelling)
+                {
+                    EndCancelled();
+                    return;
+                }
+
+                _log?.Warn("Scan ended without a result");
+                IsScanning = false;
+                StatusText = _language.GetTranslation("FileFusion.Scan.Failed");
+                _messageHub.Publish(new IsBusyChanged(false));
+            });
         }
 
         private void OnComparisonProgressUpdated(int progress, ScanAnalytics analytics)
@@ -197,7 +210,6 @@ namespace FileFusion.ViewModel.ViewModels
                     return;
                 }
 
-                analytics.ScannedDuplicates ??= new ObservableCollection<DuplicateBlock>(result);
                 _log?.Info("Scan finished with " + result.Count + " duplicate blocks");
                 _messageHub.Publish(new GoToViewWithAnalytics(View.Candidates, analytics));
             });
