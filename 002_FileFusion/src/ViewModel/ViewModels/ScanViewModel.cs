@@ -108,6 +108,8 @@ namespace FileFusion.ViewModel.ViewModels
                 (config.Sources == null || config.Sources.Length == 0))
             {
                 _log?.Info("Scan requested without a selected source");
+                Analytics = null;
+                Progress = 0;
                 StatusText = _language.GetTranslation("FileFusion.Scan.NothingSelected");
                 return;
             }
