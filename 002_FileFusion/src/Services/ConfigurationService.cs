@@ -27,7 +27,7 @@ namespace FileFusion.Services
         private readonly AppInformation _appInformation;
         private FusionConfiguration _configuration;
         private ExpertConfiguration _expertConfiguration;
-        public bool IsCobi => App.IsCobi || App.IsCobiPrint;
+        public bool IsCobi => App.IsLanvenex || App.IsLanvenexPrint;
         private readonly object _lock = new object();
         private readonly object _lockExpert = new object();
 
@@ -171,12 +171,12 @@ namespace FileFusion.Services
                     IncludeHiddenFiles = Convert.ToBoolean(json.GetProperty("IncludeHiddenFiles").GetRawText()),
                     SafeScan = Convert.ToBoolean(json.GetProperty("SafeScan").GetRawText()),
                     Algorithm = (ComparisonAlgorithm)Convert.ToInt32(json.GetProperty("Algorithm").GetRawText()),
-                    MinSizeThreshold = Convert.ToInt32(json.GetProperty("Algorithm").GetRawText()),
+                    MinSizeThreshold = Convert.ToInt32(json.GetProperty("MinSizeThreshold").GetRawText()),
                     OnlyMediaFiles = Convert.ToBoolean(json.GetProperty("OnlyMediaFiles").GetRawText()),
                     LastOpenedExpanders = new List<ExpertSettingsExpander>(),
                     Blacklist = json.GetProperty("Blacklist").EnumerateArray().Cast<object>().Select(x => x.ToString()).ToList(),
                     Filters = allFilters,
-                    IsFileTypeFiltered = allFilters.Any()
+                    IsFileTypeFiltered = allFilters.Any(f => f.IsSelected)
                 };
 
                 // Writing the V2 file here means later starts skip this migration.
@@ -210,7 +210,7 @@ namespace FileFusion.Services
             {
                 IncludeHiddenFiles = false,
                 SafeScan = ExpertConfiguration.SafeScanDefaultValue,
-                Algorithm = ComparisonAlgorithm.MD5,
+                Algorithm = ComparisonAlgorithm.Hash,
                 MinSizeThreshold = 4096,
                 OnlyMediaFiles = IsCobi,
                 LastOpenedExpanders = new List<ExpertSettingsExpander>(),

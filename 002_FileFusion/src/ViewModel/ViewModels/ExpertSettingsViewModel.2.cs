@@ -609,7 +609,7 @@ public class ExpertSettingsViewModel : BaseViewModel
     
     private void RemoveCustomFilter(object obj)
     {
-	    var filterItem = (FileExtension)obj;
+	    var filterItem = obj as FileExtension ?? new FileExtension((string)obj);
 	    _log?.Info($"[CMD] Removing filter item: {filterItem}");
 
 	    // If the extension belongs to a template rather than to the custom filter, that template
@@ -659,15 +659,13 @@ public class ExpertSettingsViewModel : BaseViewModel
 		    }
 	    }
 
-	    // The removal from the custom filter matches by object, not by name. This differs from the
-	    // name-based Any check above it.
 	    if (FilterCollection.Contains(filterItem.ExtensionName))
 	    {
 		    FilterCollection.Remove(filterItem.ExtensionName);
 	    }
 	    if (CustomFilter.FileExtensions.Any(a => a.ExtensionName == filterItem.ExtensionName))
 	    {
-		    CustomFilter.FileExtensions.Remove(filterItem);
+		    CustomFilter.FileExtensions.Remove(CustomFilter.FileExtensions.First(a => a.ExtensionName == filterItem.ExtensionName));
 	    }
 
 	    SaveExpertSettings();

@@ -27,7 +27,7 @@ namespace FileFusion.ViewModel.ViewModels
 	/// View model for the settings page; each toggle saves settings and publishes
 	/// AppSettingsChanged so other views stay in sync.
 	/// </summary>
-	public class SettingsViewModel : SettingsViewModelBase
+	public partial class SettingsViewModel : SettingsViewModelBase
 	{
 		private readonly IMessageHub _messageHub;
 		private readonly AppInformation _appInformation;

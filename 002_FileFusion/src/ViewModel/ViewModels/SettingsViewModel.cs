@@ -4,7 +4,7 @@ using FileFusion;
 
 namespace FileFusion.ViewModel.ViewModels
 {
-    public class SettingsViewModel : SettingsViewModelBase
+    public partial class SettingsViewModel : SettingsViewModelBase
     { 
         /// <summary>
         /// All settings state lives in the base class. This only supplies the shared application

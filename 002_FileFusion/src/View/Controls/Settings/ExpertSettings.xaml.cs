@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 
-namespace FileFusion.View.Views
+namespace FileFusion.View.Controls.Settings
 {
 
     /// <summary>

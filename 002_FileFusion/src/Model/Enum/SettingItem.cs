@@ -1,0 +1,12 @@
+namespace FileFusion.Model.Enum
+{
+    /// <summary>
+    /// Sections of the settings page
+    /// </summary>
+    public enum SettingItem
+    {
+        General,
+        AutoScan,
+        Advanced
+    }
+}
