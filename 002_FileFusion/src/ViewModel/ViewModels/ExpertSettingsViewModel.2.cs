@@ -546,6 +546,7 @@ public class ExpertSettingsViewModel : BaseViewModel
 	    ImageFilter.IsSelected    = false;
 	    DocumentFilter.IsSelected = false;
 	    MediaFilter.IsSelected    = false;
+	    SaveExpertSettings();
     }
     
     private void UpdateFilter(object? sender, PropertyChangedEventArgs e)

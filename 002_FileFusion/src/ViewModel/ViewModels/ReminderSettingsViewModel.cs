@@ -28,6 +28,7 @@ namespace FileFusion.ViewModel.ViewModels
                 if (_appSettings.ShowReminderNotification != value)
                 {
                     _appSettings.ShowReminderNotification = value;
+                    _appSettings.Save();
                     InvokePropertyChanged(nameof(IsReminderEnabled));
                 }
             }
