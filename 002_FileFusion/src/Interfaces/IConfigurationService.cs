@@ -1,18 +1,18 @@
 using FusionGlobal.Models;
 
-namespace FileFusion.Interfaces;
-
-/// <summary>
-/// Holds the expert configuration (ExpertConfigurationV2.json) and the configuration of the
-/// current scan.
-/// </summary>
-public interface IConfigurationService
+namespace FileFusion.Interfaces
 {
-    void SetFusionConfiguration(FusionConfiguration fc);
+    /// <summary>
+    /// Holds the expert configuration (saved) and the configuration of the next scan.
+    /// </summary>
+    public interface IConfigurationService
+    {
+        void SetFusionConfiguration(FusionConfiguration fc);
 
-    FusionConfiguration GetFusionConfiguration();
+        FusionConfiguration GetFusionConfiguration();
 
-    ExpertConfiguration GetExpertConfiguration();
+        ExpertConfiguration GetExpertConfiguration();
 
-    bool SaveExpertSettings(ExpertConfiguration expertConfiguration);
+        bool SaveExpertSettings(ExpertConfiguration expertConfiguration);
+    }
 }

@@ -1,7 +1,7 @@
 namespace FileFusion.Model.Enum
 {
     /// <summary>
-    /// Sections of the settings page
+    /// Sections of the settings view
     /// </summary>
     public enum SettingItem
     {
