@@ -122,6 +122,11 @@ namespace FileFusion
             // area: autoscan/notifications/devview
 
             // area: settings
+            builder.RegisterType<Services.ConfigurationService>().As<Interfaces.IConfigurationService>().SingleInstance();
+            // Created with the container, so it hears GoToSettingsViewItem before its page exists.
+            builder.RegisterType<SettingsViewModel>().SingleInstance().AutoActivate();
+            builder.RegisterType<ExpertSettingsViewModel>().SingleInstance();
+            builder.RegisterType<ReminderSettingsViewModel>();
 
             // area: trial/tutorial/reminder
 

@@ -76,6 +76,19 @@ namespace FileFusion.View
                 // area: autoscan/notifications/devview
 
                 // area: settings
+                case View.Settings:
+                case View.ExpertSettings:
+                    var settingsPage = CreatePage<Views.SettingsView, SettingsViewModel>(null);
+                    settingsPage.reminderSettings.DataContext = _scope.Resolve<ReminderSettingsViewModel>();
+                    settingsPage.expertSettings.DataContext = _scope.Resolve<ExpertSettingsViewModel>();
+                    // The view model takes a GoToSettingsViewItem's section itself; the old expert
+                    // settings view stands for the Advanced section.
+                    if (view == View.ExpertSettings)
+                    {
+                        ((SettingsViewModel)settingsPage.DataContext).SetSettingsViewCommand.Execute(Model.Enum.SettingItem.Advanced);
+                    }
+                    page = settingsPage;
+                    break;
 
                 // area: trial/tutorial/reminder
 

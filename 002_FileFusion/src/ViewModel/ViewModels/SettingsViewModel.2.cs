@@ -11,7 +11,6 @@ using AbLanguage.Interface;
 using AbLog.Commons.Interfaces;
 using AbCommons.Helper;
 using AbDefault.ViewModel.ViewModels.Settings;
-using AbDefault.Model;
 using FusionGlobal.Enums;
 using FileFusion.Model;
 using Easy.MessageHub;
