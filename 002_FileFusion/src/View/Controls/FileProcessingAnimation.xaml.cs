@@ -13,6 +13,8 @@ public partial class FileProcessingAnimation : UserControl
 		BeginAnimation();
 	}
 
+	public void StartPulsating() => BeginAnimation();
+
 	public void BeginAnimation()
 	{
 		// A renamed key yields null, and Begin then throws.

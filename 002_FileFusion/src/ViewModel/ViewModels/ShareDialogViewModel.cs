@@ -1,6 +1,8 @@
 using AbCommons.Commands;
+using AbCommons.Helper;
 using AbCommons.ViewModels;
 using AbDefault;
+using FileFusion.Helpers;
 using FileFusion.Model.Mediator;
 using FileFusion.ViewModel.Converter;
 using FusionReversion;
@@ -21,7 +23,6 @@ namespace FileFusion.ViewModel.ViewModels
         #region [Fields]
         private readonly IMediator mediator;
         private Visibility _dialogVisibility;
-        private readonly ByteConverter converter;
         private long actualsavings;
         private string _shareInformation;
         #endregion
@@ -62,7 +63,6 @@ namespace FileFusion.ViewModel.ViewModels
             CopyToClipboardCommand = new RelayCommand(CopyToClipboard);
             DialogVisibility = Visibility.Collapsed;
 
-            converter = new ByteConverter();
             // Until SetShareInformation runs, the savings text shows "?" in place of a size.
             ShareInformation = String.Format((string)Application.Current.FindResource("FileFusion.ShareDialog.Savings"), "?");
         }
@@ -75,7 +75,7 @@ namespace FileFusion.ViewModel.ViewModels
             // Builds plain text with real line breaks. The mail body in SendMail uses the
             // URL-encoded resource instead.
             System.Windows.Forms.Clipboard.SetDataObject((string)Application.Current.FindResource("FileFusion.ShareDialog.Email.Greeting") + Environment.NewLine +
-                                            String.Format((string)Application.Current.FindResource("FileFusion.ShareDialog.Savings"), converter.Convert(actualsavings, typeof(string), null, System.Globalization.CultureInfo.CurrentCulture)) + Environment.NewLine + Environment.NewLine +
+                                            String.Format((string)Application.Current.FindResource("FileFusion.ShareDialog.Savings"), DataSizeStringHelper.GetStringForDataSize(actualsavings, culture: System.Globalization.CultureInfo.CurrentCulture)) + Environment.NewLine + Environment.NewLine +
                                             (string)Application.Current.FindResource("FileFusion.ShareDialog.Savings.Clipboard.Interest") + Environment.NewLine + Environment.NewLine +
                                             (string)Application.Current.FindResource("FileFusion.ShareDialog.Savings.Clipboard.RedeemHere") + " https://go.vendor.example/filefusion-tell-a-friend-20");
         }
@@ -86,7 +86,7 @@ namespace FileFusion.ViewModel.ViewModels
             string greeting = (string)Application.Current.FindResource("FileFusion.ShareDialog.Email.Greeting");
             string subject = (string)Application.Current.FindResource("FileFusion.ShareDialog.Email.Subject");
 
-            string message = String.Format((string)Application.Current.FindResource("FileFusion.ShareDialog.Savings.URLEncoded"), converter.Convert(actualsavings, typeof(string), null, System.Globalization.CultureInfo.CurrentCulture));
+            string message = String.Format((string)Application.Current.FindResource("FileFusion.ShareDialog.Savings.URLEncoded"), DataSizeStringHelper.GetStringForDataSize(actualsavings, culture: System.Globalization.CultureInfo.CurrentCulture));
 
             // %0D%0A is a URL-encoded CR LF, so the greeting is followed by one empty line in the
             // mailto body.
@@ -96,7 +96,7 @@ namespace FileFusion.ViewModel.ViewModels
             {
                 // Starting a mailto URI hands it to the default mail handler. If that fails, the
                 // same message goes to the clipboard and the view is told to switch share method.
-                Process.Start("mailto:?subject=" + subject + "&body=" + content);
+                InternetHelper.OpenUrl("mailto:?subject=" + subject + "&body=" + content);
             }
             catch (Exception)
             {
@@ -130,7 +130,7 @@ namespace FileFusion.ViewModel.ViewModels
             // The payload must be a boxed long, or the cast throws. The stored value also feeds
             // the later clipboard and mail texts.
             actualsavings = (long)obj;
-            ShareInformation = String.Format((string)Application.Current.FindResource("FileFusion.ShareDialog.Savings"), converter.Convert((long)obj, typeof(string), null,System.Globalization.CultureInfo.CurrentCulture));
+            ShareInformation = String.Format((string)Application.Current.FindResource("FileFusion.ShareDialog.Savings"), DataSizeStringHelper.GetStringForDataSize((long)obj, culture: System.Globalization.CultureInfo.CurrentCulture));
         }
         #endregion
     }

@@ -4,7 +4,6 @@ using AbDefault;
 using FileFusion.Model.Mediator;
 using FusionGlobal.Models;
 using FusionReversion;
-using FusionReversion.Enums;
 using FusionReversion.Models;
 using System;
 using System.Collections.Generic;
@@ -83,7 +82,7 @@ namespace FileFusion.ViewModel.ViewModels
             mediator = Mediator.Instance;
             DialogVisibility = Visibility.Collapsed;
             reversionManager = new ReversionManager(AbstractApplication.AppInformation, AbstractApplication.Log);
-            var tmpBackups = new ObservableCollection<ReversionContainer>(reversionManager.LoadBackups());
+            var tmpBackups = reversionManager.LoadBackups();
             try
             {
                 if (tmpBackups != null)
@@ -116,7 +115,7 @@ namespace FileFusion.ViewModel.ViewModels
             }
 
             RemoveCommand = new RelayCommand(RemoveReversionItem);
-            UndoCommand = new RelayCommand(UndoChanges);
+            UndoCommand = new RelayCommand(UndoChanges, _ => SelectedContainer?.IsUndoing != true);
             DeleteUndoCommand = new RelayCommand(ContinueUndoDeletion);
             CancelUndoDeletionCommand = new RelayCommand(CancelUndoDeletion);
             ShowDetailsCommand = new RelayCommand(OpenDetails);
