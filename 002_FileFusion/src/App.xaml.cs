@@ -116,8 +116,12 @@ namespace FileFusion
             // area: scan pages
 
             // area: undo
+            builder.RegisterType<UndoViewModel>();
+            builder.RegisterType<UndoDetailsViewModel>();
 
             // area: replace+report
+            builder.RegisterType<DeduplicationViewModel>();
+            builder.RegisterType<ReportViewModel>();
 
             // area: autoscan/notifications/devview
 

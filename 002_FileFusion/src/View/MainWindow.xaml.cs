@@ -70,8 +70,20 @@ namespace FileFusion.View
                 // area: scan pages
 
                 // area: undo
+                case View.Undo:
+                    page = CreatePage<Views.UndoView, UndoViewModel>(parameter);
+                    break;
+                case View.UndoDetails:
+                    page = CreatePage<Views.UndoDetailsView, UndoDetailsViewModel>(parameter);
+                    break;
 
                 // area: replace+report
+                case View.Deduplication:
+                    page = CreatePage<Views.DeduplicationView, DeduplicationViewModel>(parameter);
+                    break;
+                case View.Report:
+                    page = CreatePage<Views.ReportView, ReportViewModel>(parameter);
+                    break;
 
                 // area: autoscan/notifications/devview
 

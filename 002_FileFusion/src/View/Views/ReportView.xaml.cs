@@ -15,9 +15,10 @@ namespace FileFusion.View.Views
         public ReportView()
         {
             InitializeComponent();
-            // Both buttons start collapsed, and nothing in this file makes them visible again.
+            // Both buttons start collapsed and show once the report's data arrives.
             ShareButton.Visibility = Visibility.Collapsed;
             ToStartViewButton.Visibility = Visibility.Collapsed;
+            DataContextChanged += (_, _) => ShareButton.Visibility = ToStartViewButton.Visibility = Visibility.Visible;
         }
     }
 }

@@ -136,6 +136,7 @@ namespace FileFusion.ViewModel.ViewModels
         {
             DialogVisibility = Visibility.Collapsed;
             mediator.NotifyColleagues(MediatorToken.Sunrise);
+            mediator.NotifyColleagues(MediatorToken.ShowNavigation);
             deletionCandidate = null;
         }
 
@@ -188,6 +189,7 @@ namespace FileFusion.ViewModel.ViewModels
             deletionCandidate = null;
             DialogVisibility = Visibility.Collapsed;
             mediator.NotifyColleagues(MediatorToken.Sunrise);
+            mediator.NotifyColleagues(MediatorToken.ShowNavigation);
         }
 
         /// <summary>
