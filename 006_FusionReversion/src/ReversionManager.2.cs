@@ -37,6 +37,8 @@ public partial class ReversionManager
         remove => _revWorker.Cancelled -= value;
     }
 
+    public bool IsActive => _revWorker.IsActive;
+
     public ReversionManager(AppInformation appInfo, IAbLog log, AsyncReversionWorker reversionWorker)
     {
         _log = log;

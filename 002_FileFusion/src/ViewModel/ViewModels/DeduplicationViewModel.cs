@@ -7,6 +7,7 @@ using AbCommons.ViewModels;
 using AbLog.Commons.Interfaces;
 using Easy.MessageHub;
 using FileFusion.Interfaces;
+using FileFusion.Model.Mediator;
 using FileFusion.Model.Messages;
 using FileFusion.View.Controls;
 using FusionGlobal.Models;
@@ -112,6 +113,8 @@ namespace FileFusion.ViewModel.ViewModels
             _limitationService.AddSavings(fusionAnalytics.ActualSavings);
             _messageHub.Publish(new IsBusyChanged(false));
             _messageHub.Publish(new StatisticsChanged());
+            // The candidates page hid the navigation when the replace was started.
+            Mediator.Instance.NotifyColleagues(MediatorToken.ShowNavigation);
 
             if (toReport)
                 _messageHub.Publish(new GoToReportView(fusionAnalytics));

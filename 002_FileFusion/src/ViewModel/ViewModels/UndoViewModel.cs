@@ -115,7 +115,8 @@ namespace FileFusion.ViewModel.ViewModels
             }
 
             RemoveCommand = new RelayCommand(RemoveReversionItem);
-            UndoCommand = new RelayCommand(UndoChanges, _ => SelectedContainer?.IsUndoing != true);
+            // One restore at a time: the worker throws when it is started while busy.
+            UndoCommand = new RelayCommand(UndoChanges, _ => !reversionManager.IsActive);
             DeleteUndoCommand = new RelayCommand(ContinueUndoDeletion);
             CancelUndoDeletionCommand = new RelayCommand(CancelUndoDeletion);
             ShowDetailsCommand = new RelayCommand(OpenDetails);
