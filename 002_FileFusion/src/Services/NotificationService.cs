@@ -58,13 +58,14 @@ public class NotificationService : BaseNotificationService, IStartable
     /// </summary>
     private void ShowNotification(ShowNotification msg)
     {
-        // Only these three types are handled here; any other value throws from inside the hub
-        // handler.
+        // Any other value throws from inside the hub handler.
         switch (msg.NotificationType)
         {
             case NotificationType.Detection:
             case NotificationType.AutoScan:
             case NotificationType.Monitoring:
+            case NotificationType.DuplicateDetected:
+            case NotificationType.DuplicateFused:
                 var notificationModel = new NotificationModel(msg.NotificationType);
                 ShowNotificationInternal(notificationModel, msg.DuplicateBlocks, msg.ReplacedFiles, msg.MonitorPath);
                 return;
@@ -106,11 +107,12 @@ public class NotificationService : BaseNotificationService, IStartable
             // block.
             duplicateBlocks1.Remove(vm.CurrentBlock);
 
-            // Only Detection notifications offer fuse, skip and remember; auto-scan and monitoring
-            // notifications are informational only.
+            // Only Detection notifications offer fuse, skip and remember; auto-scan, monitoring
+            // and fused notifications are informational only.
             switch (notificationModel.NotificationType)
             {
                 case NotificationType.Detection:
+                case NotificationType.DuplicateDetected:
                     {
                         vm.IsDetectionNotification = true;
                         vm.ShowFuseButton = true;
@@ -121,6 +123,7 @@ public class NotificationService : BaseNotificationService, IStartable
                     }
                 case NotificationType.AutoScan:
                 case NotificationType.Monitoring:
+                case NotificationType.DuplicateFused:
                     {
                         vm.IsDetectionNotification = false;
                         vm.ShowFuseButton = false;
