@@ -120,6 +120,12 @@ namespace FileFusion
             // area: replace+report
 
             // area: autoscan/notifications/devview
+            builder.RegisterType<AbNotification.NotificationManager>().SingleInstance();
+            builder.RegisterType<FileFusion.ViewModel.Notifications.NotificationViewModel>();
+            builder.RegisterType<FileFusion.Services.NotificationService>().As<IStartable>().SingleInstance();
+            // Started with the container: monitoring runs from the start when AutoScan is enabled.
+            builder.RegisterType<AutoScanViewModel>().AsSelf().As<IStartable>().SingleInstance();
+            builder.RegisterType<DevViewViewModel>();
 
             // area: settings
 

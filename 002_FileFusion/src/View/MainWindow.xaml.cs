@@ -74,6 +74,12 @@ namespace FileFusion.View
                 // area: replace+report
 
                 // area: autoscan/notifications/devview
+                case View.AutoScan:
+                    page = CreatePage<Views.AutoScanView, AutoScanViewModel>(parameter);
+                    break;
+                case View.DevView:
+                    page = CreatePage<Views.DevView, DevViewViewModel>(parameter);
+                    break;
 
                 // area: settings
 

@@ -8,6 +8,7 @@ using System.Collections.ObjectModel;
 using AbGui.Controls.Dialogs.AbMessageBox;
 using FileFusion.Interfaces;
 using FileFusion.View.Dialogs;
+using FileFusion.ViewModel.Dialogs;
 using System.Windows;
 using System.Windows.Input;
 using FusionGlobal.Services;
@@ -134,9 +135,9 @@ public class DevViewViewModel : BaseViewModel
         // The configuration is rebuilt on every call, so it picks up the current first job's path.
         // If there are no jobs, the path list holds a single null entry. Only the first job's path
         // goes into this configuration; the monitor scans still receive the whole Jobs collection.
-        _fusionConfig = new FusionConfiguration(ScanLocation.SpecificDirectory, [Jobs?.FirstOrDefault()?.Path], expertConfig)
+        _fusionConfig = new FusionConfiguration(ScanLocation.Folder, [Jobs?.FirstOrDefault()?.Path], expertConfig)
         {
-            AutoScanOption = AutoScanOption.Fused
+            AutoScanOption = AutoScanOption.Fusion
         };
 
         _scanner.ProgressUpdated -= OnScanProgressUpdated;
@@ -485,6 +486,7 @@ public class DevViewViewModel : BaseViewModel
     private void OnBaselineScanCancelled()
     {
         _log?.Debug("Process Cancelled.");
+        IsScanning = false;
     }
 
     private void OnBaselineScanFinished(IEnumerable<DuplicateResults> result)
