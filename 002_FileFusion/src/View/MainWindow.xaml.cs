@@ -86,6 +86,12 @@ namespace FileFusion.View
                     break;
 
                 // area: autoscan/notifications/devview
+                case View.AutoScan:
+                    page = CreatePage<Views.AutoScanView, AutoScanViewModel>(parameter);
+                    break;
+                case View.DevView:
+                    page = CreatePage<Views.DevView, DevViewViewModel>(parameter);
+                    break;
 
                 // area: settings
 
