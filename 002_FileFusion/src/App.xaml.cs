@@ -116,10 +116,20 @@ namespace FileFusion
             // area: scan pages
 
             // area: undo
+            builder.RegisterType<UndoViewModel>();
+            builder.RegisterType<UndoDetailsViewModel>();
 
             // area: replace+report
+            builder.RegisterType<DeduplicationViewModel>();
+            builder.RegisterType<ReportViewModel>();
 
             // area: autoscan/notifications/devview
+            builder.RegisterType<AbNotification.NotificationManager>().SingleInstance();
+            builder.RegisterType<FileFusion.ViewModel.Notifications.NotificationViewModel>();
+            builder.RegisterType<FileFusion.Services.NotificationService>().As<IStartable>().SingleInstance();
+            // Started with the container: monitoring runs from the start when AutoScan is enabled.
+            builder.RegisterType<AutoScanViewModel>().AsSelf().As<IStartable>().SingleInstance();
+            builder.RegisterType<DevViewViewModel>();
 
             // area: settings
             builder.RegisterType<Services.ConfigurationService>().As<Interfaces.IConfigurationService>().SingleInstance();
