@@ -123,12 +123,27 @@ namespace FileFusion
             builder.RegisterType<CandidatesViewModel>();
 
             // area: undo
+            builder.RegisterType<UndoViewModel>();
+            builder.RegisterType<UndoDetailsViewModel>();
 
             // area: replace+report
+            builder.RegisterType<DeduplicationViewModel>();
+            builder.RegisterType<ReportViewModel>();
 
             // area: autoscan/notifications/devview
+            builder.RegisterType<AbNotification.NotificationManager>().SingleInstance();
+            builder.RegisterType<FileFusion.ViewModel.Notifications.NotificationViewModel>();
+            builder.RegisterType<FileFusion.Services.NotificationService>().As<IStartable>().SingleInstance();
+            // Started with the container: monitoring runs from the start when AutoScan is enabled.
+            builder.RegisterType<AutoScanViewModel>().AsSelf().As<IStartable>().SingleInstance();
+            builder.RegisterType<DevViewViewModel>();
 
             // area: settings
+            builder.RegisterType<Services.ConfigurationService>().As<Interfaces.IConfigurationService>().SingleInstance();
+            // Created with the container, so it hears GoToSettingsViewItem before its page exists.
+            builder.RegisterType<SettingsViewModel>().SingleInstance().AutoActivate();
+            builder.RegisterType<ExpertSettingsViewModel>().SingleInstance();
+            builder.RegisterType<ReminderSettingsViewModel>();
 
             // area: trial/tutorial/reminder
 

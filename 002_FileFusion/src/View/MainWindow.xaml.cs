@@ -88,12 +88,43 @@ namespace FileFusion.View
                     break;
 
                 // area: undo
+                case View.Undo:
+                    page = CreatePage<Views.UndoView, UndoViewModel>(parameter);
+                    break;
+                case View.UndoDetails:
+                    page = CreatePage<Views.UndoDetailsView, UndoDetailsViewModel>(parameter);
+                    break;
 
                 // area: replace+report
+                case View.Deduplication:
+                    page = CreatePage<Views.DeduplicationView, DeduplicationViewModel>(parameter);
+                    break;
+                case View.Report:
+                    page = CreatePage<Views.ReportView, ReportViewModel>(parameter);
+                    break;
 
                 // area: autoscan/notifications/devview
+                case View.AutoScan:
+                    page = CreatePage<Views.AutoScanView, AutoScanViewModel>(parameter);
+                    break;
+                case View.DevView:
+                    page = CreatePage<Views.DevView, DevViewViewModel>(parameter);
+                    break;
 
                 // area: settings
+                case View.Settings:
+                case View.ExpertSettings:
+                    var settingsPage = CreatePage<Views.SettingsView, SettingsViewModel>(null);
+                    settingsPage.reminderSettings.DataContext = _scope.Resolve<ReminderSettingsViewModel>();
+                    settingsPage.expertSettings.DataContext = _scope.Resolve<ExpertSettingsViewModel>();
+                    // The view model takes a GoToSettingsViewItem's section itself; the old expert
+                    // settings view stands for the Advanced section.
+                    if (view == View.ExpertSettings)
+                    {
+                        ((SettingsViewModel)settingsPage.DataContext).SetSettingsViewCommand.Execute(Model.Enum.SettingItem.Advanced);
+                    }
+                    page = settingsPage;
+                    break;
 
                 // area: trial/tutorial/reminder
 

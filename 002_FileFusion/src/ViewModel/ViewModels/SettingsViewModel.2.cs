@@ -11,7 +11,6 @@ using AbLanguage.Interface;
 using AbLog.Commons.Interfaces;
 using AbCommons.Helper;
 using AbDefault.ViewModel.ViewModels.Settings;
-using AbDefault.Model;
 using FusionGlobal.Enums;
 using FileFusion.Model;
 using Easy.MessageHub;
@@ -27,7 +26,7 @@ namespace FileFusion.ViewModel.ViewModels
 	/// View model for the settings page; each toggle saves settings and publishes
 	/// AppSettingsChanged so other views stay in sync.
 	/// </summary>
-	public class SettingsViewModel : SettingsViewModelBase
+	public partial class SettingsViewModel : SettingsViewModelBase
 	{
 		private readonly IMessageHub _messageHub;
 		private readonly AppInformation _appInformation;
