@@ -16,7 +16,7 @@ namespace FileFusion.ViewModel.ViewModels
 	/// <summary>
 	/// Popup model that reports disk space already freed and can launch the main application.
 	/// </summary>
-	public class ReminderPopupViewModel : BaseViewModel
+	public partial class ReminderPopupViewModel : BaseViewModel
 	{
 		private readonly IAbLog _log;
 		private readonly ILanguage _language;

@@ -7,6 +7,7 @@ using AbCommons.Commands;
 using AbCommons.Helper;
 using AbCommons.ViewModels;
 using FileFusion.Helper;
+using FileFusion.Helpers;
 using FileFusion.Model;
 using FileFusion.Model.Mediator;
 using FileFusion.ViewModel.Converter;
@@ -87,21 +88,21 @@ namespace FileFusion.ViewModel.ViewModels
                     }
                 }
             }
-            ByteConverter bc = new ByteConverter();
             VersionRestrictionHelper versionRestrictionHelper = new VersionRestrictionHelper();
             VersionRestriction versionRestriction = versionRestrictionHelper.getVersionRestriction();
             if (versionRestriction != null)
             {
                 // Subtracts the savings already achieved; without a version restriction the full
                 // used space is shown.
-                totalSpaceAmount = totalSpaceAmount - versionRestriction.Analytics.ActualSavings;
+                totalSpaceAmount = totalSpaceAmount - versionRestriction.CumulatedSavings;
             }
-            string convertedByte = (string)bc.Convert(totalSpaceAmount, typeof(System.String), true, CultureInfo.CurrentCulture);
+            string convertedByte = DataSizeStringHelper.GetStringForDataSize(totalSpaceAmount, culture: CultureInfo.CurrentCulture);
             // The resource text needs a {0} placeholder for the formatted size, and the key must
             // exist or FindResource throws.
             IsExpiredDescription = string.Format((string)Application.Current.FindResource("FileFusion.Trial.ExpiredView.UpgradeNow"), convertedByte);
         }
     }
+#if OLD_REMINDER_SETTINGS // an older repeat of ReminderSettingsViewModel.cs, which the program uses
     /// <summary>
     /// Turns the scheduled reminder task on or off.
     /// </summary>
@@ -177,4 +178,5 @@ namespace FileFusion.ViewModel.ViewModels
             return AutostartEntryFactory.GetAutostartTaskSchedulerEntry(AbDefault.AbstractApplication.AppInformation, "FileFusion", Path.Combine(ApplicationPathHelper.GetApplicationPath(), "FileFusion.exe"), "-remind -silent", null, (string)Application.Current.Resources["FileFusion.TaskSchedulerDescription"], StartTrigger.OnEvent, false, true, null, timeTrigger);
         }
     }
+#endif
 }
