@@ -65,7 +65,6 @@ public class SavingsLimitationService : ISavingsLimitationService
 
     private void Save()
     {
-        Directory.CreateDirectory(Path.GetDirectoryName(_filePath));
         SerializationHelper.JsonSerializeToFile(_restriction, _filePath);
     }
 }

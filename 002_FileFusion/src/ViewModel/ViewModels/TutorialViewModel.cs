@@ -202,19 +202,17 @@ namespace FileFusion.ViewModel.ViewModels
                 HandleNoInternetConnection();
             }
 
-            // The flag is cleared on the first showing even when offline. It stays false in memory
+            // The flag is cleared and saved on every showing, even when offline: the opener
+            // (MainViewModel.OpenTutorial) already clears it in memory. It stays false in memory
             // even if saving fails. Only an ArgumentException from Save is caught.
-            if (_appSettings.ShowTutorial)
+            _appSettings.ShowTutorial = false;
+            try
             {
-                _appSettings.ShowTutorial = false;
-                try
-                {
-                    _appSettings.Save();
-                }
-                catch (ArgumentException ex)
-                {
-                    _log?.Error("Error saving settings.", ex);
-                }
+                _appSettings.Save();
+            }
+            catch (ArgumentException ex)
+            {
+                _log?.Error("Error saving settings.", ex);
             }
         }
 

@@ -1,0 +1,85 @@
+using System;
+using System.IO;
+using AbCommons.Models;
+using FileFusion.Interfaces;
+using FileFusion.Services;
+using Xunit;
+
+namespace FileFusion.Tests;
+
+/// <summary>
+/// The trial's savings limit, through vr.ff under a temporary LocalAppData folder.
+/// </summary>
+[Collection("LocalAppData")]
+public class SavingsLimitationTests : IDisposable
+{
+    private readonly string _folder = Path.Combine(Path.GetTempPath(), "ff-trial-" + Guid.NewGuid().ToString("N"));
+    private readonly string _oldDataHome = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+    private readonly AppInformation _appInformation = new AppInformation { CompanyName = "Obrotia", ApplicationName = "FileFusion" };
+
+    public SavingsLimitationTests()
+    {
+        Environment.SetEnvironmentVariable("XDG_DATA_HOME", _folder);
+    }
+
+    public void Dispose()
+    {
+        Environment.SetEnvironmentVariable("XDG_DATA_HOME", _oldDataHome);
+        if (Directory.Exists(_folder))
+        {
+            Directory.Delete(_folder, true);
+        }
+    }
+
+    private SavingsLimitationService NewService() => new SavingsLimitationService(_appInformation);
+
+    [Fact]
+    public void Savings_up_to_the_limit_are_allowed_and_one_byte_more_exceeds_it()
+    {
+        var service = NewService();
+        Assert.True(service.IsLimited());
+
+        service.AddSavings(service.SavingLimit - 1);
+        Assert.False(service.IsLimitExceeded());
+        Assert.True(service.WouldExceedLimit(2));
+
+        service.AddSavings(1);
+        Assert.False(service.IsLimitExceeded());
+        Assert.Equal(1.0, service.GetPercentReached());
+
+        service.AddSavings(1);
+        Assert.True(service.IsLimitExceeded());
+    }
+
+    [Fact]
+    public void State_survives_a_reload_from_vr_ff()
+    {
+        var service = NewService();
+        service.LimitVersion(8.0);
+        service.AddSavings(service.SavingLimit + 1);
+
+        var path = Path.Combine(_folder, "Obrotia", "FileFusion", "vr.ff");
+        Assert.True(File.Exists(path));
+
+        var reloaded = NewService();
+        Assert.Equal(service.SavingLimit + 1, reloaded.CumulatedSavings);
+        Assert.Equal(8.0, reloaded.Restriction.RestrictedVersion);
+        Assert.True(reloaded.IsLimitExceeded());
+    }
+
+    [Fact]
+    public void LimitVersion_sets_the_version_only_while_the_savings_are_within_the_limit()
+    {
+        var service = NewService();
+        service.AddSavings(service.SavingLimit);
+        service.LimitVersion(8.0);
+        Assert.Equal(8.0, NewService().Restriction.RestrictedVersion);
+
+        service.AddSavings(1);
+        service.LimitVersion(9.0);
+
+        var reloaded = NewService();
+        Assert.Equal(8.0, reloaded.Restriction.RestrictedVersion);
+        Assert.True(reloaded.IsLimitExceeded());
+    }
+}
