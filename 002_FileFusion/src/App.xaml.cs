@@ -93,8 +93,8 @@ namespace FileFusion
         /// </summary>
         private void ShowReminderPopup()
         {
-            // area: trial/tutorial/reminder: replace this Shutdown with new View.Windows.ReminderPopup { DataContext = _container.Resolve<ReminderPopupViewModel>() }.Show();
-            Shutdown();
+            // area: trial/tutorial/reminder
+            new View.Windows.ReminderPopup { DataContext = _container.Resolve<ReminderPopupViewModel>() }.Show();
         }
 
         private IContainer BuildContainer()
@@ -134,6 +134,12 @@ namespace FileFusion
             // area: settings
 
             // area: trial/tutorial/reminder
+            // Created with the container, so the restriction is tied to this version at start.
+            builder.RegisterType<FileFusion.Services.SavingsLimitationService>().As<FileFusion.Interfaces.ISavingsLimitationService>().SingleInstance()
+                   .AutoActivate().OnActivated(e => e.Instance.LimitVersion(FileFusion.Properties.Settings.Default.Version));
+            builder.RegisterType<TrialExpiredViewModel>();
+            builder.RegisterType<TrialExpertSettingsViewModel>();
+            builder.RegisterType<ReminderPopupViewModel>();
 
             // area: engine
             builder.RegisterType<FusionHardlink.HardlinkWrapper>().As<FusionHardlink.IHardlinkManager, FusionHardlink.IHardlinkDetector>().SingleInstance();

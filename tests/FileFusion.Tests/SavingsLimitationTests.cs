@@ -19,6 +19,8 @@ public class SavingsLimitationTests : IDisposable
 
     public SavingsLimitationTests()
     {
+        // .NET resolves LocalApplicationData to XDG_DATA_HOME on Linux only when it exists.
+        Directory.CreateDirectory(_folder);
         Environment.SetEnvironmentVariable("XDG_DATA_HOME", _folder);
     }
 

@@ -96,6 +96,12 @@ namespace FileFusion.View
                 // area: settings
 
                 // area: trial/tutorial/reminder
+                case View.TrialExpired:
+                    page = CreatePage<Views.TrialExpiredView, TrialExpiredViewModel>(parameter);
+                    break;
+                case View.TrialExpertSettings:
+                    page = CreatePage<Views.TrialExpertSettings, TrialExpertSettingsViewModel>(parameter);
+                    break;
 
                 default:
                     break;

@@ -3,7 +3,6 @@ using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Input;
 using AbCommons.Commands;
-using AbCommons.Configuration;
 using AbCommons.Helper;
 using AbCommons.ViewModels;
 using AbDefault;
