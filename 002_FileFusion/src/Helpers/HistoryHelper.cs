@@ -12,7 +12,7 @@ public static class HistoryHelper
     public static GeneralStatistics LoadHistorySavings()
     {
         var statistics = new GeneralStatistics();
-        var reversionManager = new ReversionManager(AbstractApplication.AppInformation, AbstractApplication.Log, null);
+        var reversionManager = new ReversionManager(AbstractApplication.AppInformation, AbstractApplication.Log);
 
         foreach (var container in reversionManager.LoadBackups() ?? [])
         {
