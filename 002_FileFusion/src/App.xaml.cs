@@ -132,6 +132,11 @@ namespace FileFusion
             builder.RegisterType<DevViewViewModel>();
 
             // area: settings
+            builder.RegisterType<Services.ConfigurationService>().As<Interfaces.IConfigurationService>().SingleInstance();
+            // Created with the container, so it hears GoToSettingsViewItem before its page exists.
+            builder.RegisterType<SettingsViewModel>().SingleInstance().AutoActivate();
+            builder.RegisterType<ExpertSettingsViewModel>().SingleInstance();
+            builder.RegisterType<ReminderSettingsViewModel>();
 
             // area: trial/tutorial/reminder
             // Created with the container, so the restriction is tied to this version at start.
