@@ -8,32 +8,25 @@ using Xunit;
 namespace FileFusion.Tests;
 
 /// <summary>
-/// The trial's savings limit, through vr.ff under a temporary LocalAppData folder.
+/// The trial's savings limit, through vr.ff in a temporary folder.
 /// </summary>
-[Collection("LocalAppData")]
 public class SavingsLimitationTests : IDisposable
 {
     private readonly string _folder = Path.Combine(Path.GetTempPath(), "ff-trial-" + Guid.NewGuid().ToString("N"));
-    private readonly string _oldDataHome = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
-    private readonly AppInformation _appInformation = new AppInformation { CompanyName = "Obrotia", ApplicationName = "FileFusion" };
 
-    public SavingsLimitationTests()
-    {
-        // .NET resolves LocalApplicationData to XDG_DATA_HOME on Linux only when it exists.
-        Directory.CreateDirectory(_folder);
-        Environment.SetEnvironmentVariable("XDG_DATA_HOME", _folder);
-    }
+    // The LocalAppData path is LocalAppData/Company/Application: a rooted company folder puts
+    // vr.ff under the temporary folder.
+    private AppInformation AppInfo => new AppInformation { CompanyName = _folder, ApplicationName = "FileFusion" };
 
     public void Dispose()
     {
-        Environment.SetEnvironmentVariable("XDG_DATA_HOME", _oldDataHome);
         if (Directory.Exists(_folder))
         {
             Directory.Delete(_folder, true);
         }
     }
 
-    private SavingsLimitationService NewService() => new SavingsLimitationService(_appInformation);
+    private SavingsLimitationService NewService() => new SavingsLimitationService(AppInfo);
 
     [Fact]
     public void Savings_up_to_the_limit_are_allowed_and_one_byte_more_exceeds_it()
@@ -60,7 +53,7 @@ public class SavingsLimitationTests : IDisposable
         service.LimitVersion(8.0);
         service.AddSavings(service.SavingLimit + 1);
 
-        var path = Path.Combine(_folder, "Obrotia", "FileFusion", "vr.ff");
+        var path = Path.Combine(_folder, "FileFusion", "vr.ff");
         Assert.True(File.Exists(path));
 
         var reloaded = NewService();
