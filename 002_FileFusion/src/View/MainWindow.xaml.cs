@@ -127,6 +127,12 @@ namespace FileFusion.View
                     break;
 
                 // area: trial/tutorial/reminder
+                case View.TrialExpired:
+                    page = CreatePage<Views.TrialExpiredView, TrialExpiredViewModel>(parameter);
+                    break;
+                case View.TrialExpertSettings:
+                    page = CreatePage<Views.TrialExpertSettings, TrialExpertSettingsViewModel>(parameter);
+                    break;
 
                 default:
                     break;
