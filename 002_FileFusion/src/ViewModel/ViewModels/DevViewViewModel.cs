@@ -430,10 +430,10 @@ public class DevViewViewModel : BaseViewModel
                 foreach (var job in Jobs)
                 {
                     // A folder is refused only when an existing job already covers subdirectories
-                    // and the selected path begins with that job's path. For example, with job
-                    // C:\Data, selecting C:\Data\Sub is refused. Jobs without subdirectories never
-                    // block a new entry.
-                    if (job.IncludeSubDirectory && selectedPath.StartsWith(job.Path, StringComparison.OrdinalIgnoreCase))
+                    // and the selected path is that job's folder or lies inside it. For example, with
+                    // job C:\Data, selecting C:\Data\Sub is refused and C:\Database is not. Jobs
+                    // without subdirectories never block a new entry.
+                    if (job.IncludeSubDirectory && (selectedPath.TrimEnd('\\') + "\\").StartsWith(job.Path.TrimEnd('\\') + "\\", StringComparison.OrdinalIgnoreCase))
                     {
                         System.Windows.MessageBox.Show("The parent folder is already added to the autoscan job.");
                         return;

@@ -60,6 +60,10 @@ namespace FileFusion.ViewModel.ViewModels
         /// The payload of the message that asked for the page change; handed on with ViewChanged.
         /// </summary>
         object _viewPayload;
+        /// <summary>
+        /// The payloads of the page shown and of _lastView, so going back rebuilds that page as it was.
+        /// </summary>
+        object _shownPayload, _lastPayload;
 
         /// <summary>
         /// Bound state that is only refreshed by the thread-modal events hooked in the constructor,
@@ -268,6 +272,7 @@ namespace FileFusion.ViewModel.ViewModels
                 _messageHub.Publish(new ShowBuyScreen());
             } else if (_isBusyCounter > 0)
             {
+                var payload = _viewPayload;
                 _dispatcher.Invoke(async () =>
                 {
                     var viewModel = _generalDialogVmFactory(MessageBoxButton.OKCancel, "FileFusion.Actions.Yes", "FileFusion.Actions.No", "FileFusionPrimaryButtonStyle", "FileFusionPrimaryButtonStyle", false);
@@ -296,6 +301,7 @@ namespace FileFusion.ViewModel.ViewModels
                             SelectedView = view.ToString();
                         }
                         _lastView = view.ToString();
+                        _lastPayload = payload;
                     }
                     else
                     {
@@ -308,6 +314,7 @@ namespace FileFusion.ViewModel.ViewModels
             else
             {
                 _lastView = SelectedView;
+                _lastPayload = _shownPayload;
                 SelectedView = view.ToString();
                 // Republishes GoToView, which this class also subscribes to; the equality check at
                 // the top stops that from recursing.
@@ -334,6 +341,7 @@ namespace FileFusion.ViewModel.ViewModels
         {
             // Sets the view directly without publishing GoToView and without updating _lastView,
             // so repeated calls bounce to the same page.
+            _viewPayload = _lastPayload;
             SelectedView = _lastView;
         }
 
@@ -352,6 +360,7 @@ namespace FileFusion.ViewModel.ViewModels
         {
             var payload = _viewPayload;
             _viewPayload = null;
+            _shownPayload = payload;
             if (!Enum.TryParse(selectedView, out View view)) return;
 
             ViewChanged?.Invoke(view, payload);
@@ -366,6 +375,8 @@ namespace FileFusion.ViewModel.ViewModels
             if (view.ToString() == _selectedView) return;
 
             _lastView = _selectedView;
+            _lastPayload = _shownPayload;
+            _shownPayload = parameter;
             _selectedView = view.ToString();
             InvokePropertyChanged(nameof(SelectedView));
         }
