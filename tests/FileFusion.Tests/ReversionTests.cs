@@ -137,16 +137,16 @@ namespace FileFusion.Tests
         {
             var worker = new AsyncReversionWorker(null, new AnyFileIsLink());
             var manager = new ReversionManager(AppInfo, null, worker);
-            var failed = new ManualResetEventSlim();
-            var finished = false;
+            using var failed = new ManualResetEventSlim();
+            using var finished = new ManualResetEventSlim();
             worker.Failed += (error, message) => failed.Set();
-            manager.ForwardFinishedEvent = () => finished = true;
+            manager.ForwardFinishedEvent = finished.Set;
 
             var container = new ReversionContainer { ID = Guid.NewGuid(), BackupPath = Path.Combine(folder, "missing") };
             Task.Run(() => manager.RestoreBackup(container)).Wait();
 
             Assert.True(failed.Wait(TimeSpan.FromSeconds(30)));
-            Assert.False(finished);
+            Assert.False(finished.Wait(TimeSpan.FromMilliseconds(200)));
         }
     }
 }

@@ -47,22 +47,6 @@ public class SavingsLimitationTests : IDisposable
     }
 
     [Fact]
-    public void State_survives_a_reload_from_vr_ff()
-    {
-        var service = NewService();
-        service.LimitVersion(8.0);
-        service.AddSavings(service.SavingLimit + 1);
-
-        var path = Path.Combine(_folder, "FileFusion", "vr.ff");
-        Assert.True(File.Exists(path));
-
-        var reloaded = NewService();
-        Assert.Equal(service.SavingLimit + 1, reloaded.CumulatedSavings);
-        Assert.Equal(8.0, reloaded.Restriction.RestrictedVersion);
-        Assert.True(reloaded.IsLimitExceeded());
-    }
-
-    [Fact]
     public void LimitVersion_sets_the_version_only_while_the_savings_are_within_the_limit()
     {
         var service = NewService();

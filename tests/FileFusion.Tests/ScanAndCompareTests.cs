@@ -23,7 +23,7 @@ namespace FileFusion.Tests
     public class ScanAndCompareTests
     {
         private static readonly FileLogger Log = new FileLogger(Path.Combine(Directory.CreateTempSubdirectory().FullName, "scan.log"));
-        private static readonly AppInformation AppInfo = new AppInformation { CompanyName = "FileFusionTests", ApplicationName = "ScanAndCompare" };
+        private static readonly AppInformation AppInfo = new AppInformation { CompanyName = Directory.CreateTempSubdirectory().FullName, ApplicationName = "ScanAndCompare" };
 
         /// <summary>
         /// Raises the workers' events inline on the worker thread: a handler can cancel before the

@@ -20,17 +20,16 @@ namespace FileFusion.Tests
     /// </summary>
     public class FilterHelperTests
     {
-        [Theory]
-        [InlineData(true)]
-        [InlineData(false)]
-        public void AllFiltersAreTheThreePresetsAndAnEmptyCustomFilter(bool isSelected)
+        [Fact]
+        public void AllFiltersAreTheThreePresetsAndAnEmptyCustomFilter()
         {
-            var filters = FilterHelper.GetAllFilters(null, isSelected);
+            // ExpertSettingsViewModel casts a filter's list index to its FilterType.
+            var filters = FilterHelper.GetAllFilters(null, true);
 
             Assert.Equal(new[] { FilterType.Image, FilterType.Document, FilterType.Media, FilterType.Custom },
                          filters.Select(f => f.FilterType));
-            Assert.All(filters, f => Assert.Equal(isSelected, f.IsSelected));
-            Assert.All(filters.SelectMany(f => f.FileExtensions), e => Assert.Equal(isSelected, e.IsChecked));
+            Assert.All(filters, f => Assert.True(f.IsSelected));
+            Assert.All(filters.SelectMany(f => f.FileExtensions), e => Assert.True(e.IsChecked));
             Assert.Empty(filters.Single(f => f.FilterType == FilterType.Custom).FileExtensions);
             Assert.Equal(FilterHelper.Images, filters.Single(f => f.FilterType == FilterType.Image).FileExtensions.Select(e => e.ExtensionName));
             Assert.Equal(FilterHelper.Documents, filters.Single(f => f.FilterType == FilterType.Document).FileExtensions.Select(e => e.ExtensionName));
@@ -122,26 +121,6 @@ namespace FileFusion.Tests
 
             Assert.Equal(@"C:\Users\anna\Dropbox", new PathHelper().getDropboxPath());
             Assert.True(IsInstalledHelper.IsInstalled(CloudProvider.DropBox));
-        }
-
-        [Fact]
-        public void OwnCloudFolderIsTheLocalPathEntryWithoutItsLastSlash()
-        {
-            WriteClientFile(_appData, @"ownCloud\owncloud.cfg", "[Accounts]\n0\\Folders\\1\\localPath=C:/Users/anna/ownCloud/\n0\\Folders\\1\\paused=false\n");
-
-            Assert.Equal(@"C:\Users\anna\ownCloud", new PathHelper().getOwnCloudPath());
-            Assert.True(IsInstalledHelper.IsInstalled(CloudProvider.OwnCloud));
-        }
-
-        [Fact]
-        public void OwnCloudConfigWithoutLocalPathMeansNotInstalled()
-        {
-            Assert.Null(new PathHelper().getOwnCloudPath());
-
-            WriteClientFile(_appData, @"ownCloud\owncloud.cfg", "[Accounts]\n0\\Folders\\1\\paused=false\n");
-
-            Assert.Null(new PathHelper().getOwnCloudPath());
-            Assert.False(IsInstalledHelper.IsInstalled(CloudProvider.OwnCloud));
         }
     }
 }

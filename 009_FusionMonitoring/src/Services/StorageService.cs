@@ -258,7 +258,7 @@ namespace FusionMonitoring.Services
             {
                 EstablishConnection();
                 // Identify duplicate groups based on (Hash, RealSize, AccessRightsHash)
-                var duplicates = @"SELECT  Hash, RealSize as Size, AccessRightsHash, COUNT(*) FROM FileMetaData GROUP BY  Hash, RealSize, AccessRightsHash HAVING COUNT(*) > 1;";
+                var duplicates = @"SELECT  Hash, RealSize, AccessRightsHash, COUNT(*) FROM FileMetaData GROUP BY  Hash, RealSize, AccessRightsHash HAVING COUNT(*) > 1;";
                 return _connection.Query<AutoScanDuplicate>(duplicates).ToList();
             }
             catch (Exception ex)

@@ -63,8 +63,8 @@ public class AsyncReplaceWorker
     {
         _language = language;
         _dispatcher = dispatcher;
-        // The helper is created with a null argument; it is only used for CleanDeadReferences
-        // after a run.
+        // The helper is created with a null argument; after a run it records the files linked on
+        // network drives and forgets dead ones.
         _ntHelper = networkDriveHelperFactory.Invoke(null);
         _hardlinkManager = hardlinkManager;
         _reversionManager = reversionManager;
@@ -383,6 +383,8 @@ public class AsyncReplaceWorker
         // Entries are cleared so the next Execute starts with an empty list; the cleanup thread
         // starts regardless of how the run ended.
         _reversionEntries.Clear();
+        _ntHelper.SaveNetworkFiles(_networkFiles);
+        _networkFiles.Clear();
 
         // cleanup duplicate files in the background
         var cleanupThread = new Thread(CleanupFiles);
