@@ -29,7 +29,7 @@ public class SavingsLimitationTests : IDisposable
     private SavingsLimitationService NewService() => new SavingsLimitationService(AppInfo);
 
     [Fact]
-    public void Savings_up_to_the_limit_are_allowed_and_one_byte_more_exceeds_it()
+    public void SavingsUpToTheLimitAreAllowedAndOneByteMoreExceedsIt()
     {
         var service = NewService();
         Assert.True(service.IsLimited());
@@ -47,7 +47,7 @@ public class SavingsLimitationTests : IDisposable
     }
 
     [Fact]
-    public void LimitVersion_sets_the_version_only_while_the_savings_are_within_the_limit()
+    public void LimitVersionSetsTheVersionOnlyWhileTheSavingsAreWithinTheLimit()
     {
         var service = NewService();
         service.AddSavings(service.SavingLimit);
