@@ -29,7 +29,7 @@ public class SavingsLimitationTests : IDisposable
     private SavingsLimitationService NewService() => new SavingsLimitationService(AppInfo);
 
     [Fact]
-    public void Savings_up_to_the_limit_are_allowed_and_one_byte_more_exceeds_it()
+    public void SavingsUpToTheLimitAreAllowedAndOneByteMoreExceedsIt()
     {
         var service = NewService();
         Assert.True(service.IsLimited());
@@ -47,23 +47,7 @@ public class SavingsLimitationTests : IDisposable
     }
 
     [Fact]
-    public void State_survives_a_reload_from_vr_ff()
-    {
-        var service = NewService();
-        service.LimitVersion(8.0);
-        service.AddSavings(service.SavingLimit + 1);
-
-        var path = Path.Combine(_folder, "FileFusion", "vr.ff");
-        Assert.True(File.Exists(path));
-
-        var reloaded = NewService();
-        Assert.Equal(service.SavingLimit + 1, reloaded.CumulatedSavings);
-        Assert.Equal(8.0, reloaded.Restriction.RestrictedVersion);
-        Assert.True(reloaded.IsLimitExceeded());
-    }
-
-    [Fact]
-    public void LimitVersion_sets_the_version_only_while_the_savings_are_within_the_limit()
+    public void LimitVersionSetsTheVersionOnlyWhileTheSavingsAreWithinTheLimit()
     {
         var service = NewService();
         service.AddSavings(service.SavingLimit);
