@@ -136,7 +136,8 @@ namespace FileFusion
             builder.RegisterType<FileFusion.Services.NotificationService>().As<IStartable>().SingleInstance();
             // Started with the container: monitoring runs from the start when AutoScan is enabled.
             builder.RegisterType<AutoScanViewModel>().AsSelf().As<IStartable>().SingleInstance();
-            builder.RegisterType<DevViewViewModel>();
+            // Single: it attaches handlers to the shared MonitorController, once.
+            builder.RegisterType<DevViewViewModel>().SingleInstance();
 
             // area: settings
             builder.RegisterType<Services.ConfigurationService>().As<Interfaces.IConfigurationService>().SingleInstance();
