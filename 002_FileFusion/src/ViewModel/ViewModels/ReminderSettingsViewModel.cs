@@ -48,6 +48,9 @@ namespace FileFusion.ViewModel.ViewModels
             _appSettings = appSettings;
 
             SetReminderCommand = new RelayCommand(SetReminder);
+            // The setting follows the scheduler entry, which the toggle also goes by, so the
+            // checkbox shows the real task (none exists on a first start).
+            IsReminderEnabled = TaskSchedulerHelper.GetTaskSchedulerEntry(_appInformation, _language).IsAutostartEnabled;
         }
 
         private void SetReminder(object para)
