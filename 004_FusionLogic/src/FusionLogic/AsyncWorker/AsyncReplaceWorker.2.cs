@@ -232,6 +232,8 @@ public class AsyncReplaceWorker
 
         if (_worker.CancellationPending)
         {
+            // Nothing was replaced, so a backup saved just before the cancel is not kept as a run.
+            if (reversionContainer != null) _reversionManager.RemoveBackup(reversionContainer);
             e.Result = Analytics;
             e.Cancel = true;
             return;
@@ -257,7 +259,8 @@ public class AsyncReplaceWorker
                 {
                     e.Result = Analytics;
                     // This break only leaves the inner loop; the results so far are still recorded
-                    // and the check below sets e.Cancel.
+                    // and the check below sets e.Cancel. The references not reached leave the entry.
+                    notFoundList.AddRange(revision.References.Skip(i));
                     break;
                 }
 
@@ -335,7 +338,10 @@ public class AsyncReplaceWorker
             }
         }
 
-        // Runs even after a cancel, so the backup reflects only the references actually replaced.
+        // Runs even after a cancel, so the backup reflects only the references actually replaced:
+        // the entries not reached and those left without a reference are dropped.
+        _reversionEntries.RemoveRange(itemProcessed, _reversionEntries.Count - itemProcessed);
+        _reversionEntries.RemoveAll(x => x.References.Count == 0);
         if (reversionContainer != null)
         {
             _reversionManager.UpdateBackup(reversionContainer, _reversionEntries);
