@@ -240,7 +240,6 @@ namespace FileFusion.ViewModel.ViewModels
             // Cleared before showing, so the automatic first-run path will not show the tutorial
             // again even if this dialog is closed early.
             _appSettings.ShowTutorial = false;
-            _appSettings.Save();
             _log?.Info("Show Tutorial");
 
             var dlg = new TutorialWindow
