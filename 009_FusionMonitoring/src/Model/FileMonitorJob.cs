@@ -1,3 +1,5 @@
+using System;
+
 namespace FusionMonitoring.Model;
 
 /// <summary>
@@ -15,5 +17,14 @@ public class FileMonitorJob
     public FileMonitorJob(string path)
     {
         Path = path;
+    }
+
+    /// <summary>
+    /// True when the folder is this job's folder or lies inside it, without regard to case: with
+    /// job C:\Data, C:\Data\Sub is inside and C:\Database is not.
+    /// </summary>
+    public bool Contains(string folder)
+    {
+        return (folder.TrimEnd('\\') + "\\").StartsWith(Path.TrimEnd('\\') + "\\", StringComparison.OrdinalIgnoreCase);
     }
 }

@@ -142,8 +142,7 @@ public class AutoScanViewModel : BaseViewModel, IStartable
         var path = browser.SelectedPath;
         // A folder already monitored, itself or through a parent that includes subfolders, is not
         // added again.
-        if (Jobs.Any(job => string.Equals(job.Path, path, StringComparison.OrdinalIgnoreCase) ||
-                            job.IncludeSubDirectory && path.StartsWith(job.Path.TrimEnd('\\') + "\\", StringComparison.OrdinalIgnoreCase)))
+        if (Jobs.Any(job => string.Equals(job.Path, path, StringComparison.OrdinalIgnoreCase) || job.IncludeSubDirectory && job.Contains(path)))
         {
             return;
         }

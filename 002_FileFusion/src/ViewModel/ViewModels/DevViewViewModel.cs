@@ -433,7 +433,7 @@ public class DevViewViewModel : BaseViewModel
                     // and the selected path is that job's folder or lies inside it. For example, with
                     // job C:\Data, selecting C:\Data\Sub is refused and C:\Database is not. Jobs
                     // without subdirectories never block a new entry.
-                    if (job.IncludeSubDirectory && (selectedPath.TrimEnd('\\') + "\\").StartsWith(job.Path.TrimEnd('\\') + "\\", StringComparison.OrdinalIgnoreCase))
+                    if (job.IncludeSubDirectory && job.Contains(selectedPath))
                     {
                         System.Windows.MessageBox.Show("The parent folder is already added to the autoscan job.");
                         return;
