@@ -84,10 +84,10 @@ namespace FileFusion.ViewModel.ViewModels
 
             CancelCommand = new RelayCommand(Cancel, _ => !_isCancelling);
 
-            _scanner.ProgressUpdated += OnScanProgressUpdated;
+            _scanner.ProgressUpdated += OnProgressUpdated;
             _scanner.Finished += OnScanFinished;
             _scanner.Cancelled += OnCancelled;
-            _comparer.ProgressUpdated += OnComparisonProgressUpdated;
+            _comparer.ProgressUpdated += OnProgressUpdated;
             _comparer.ComparisonFinished += OnComparisonFinished;
             _comparer.Cancelled += OnCancelled;
 
@@ -145,7 +145,10 @@ namespace FileFusion.ViewModel.ViewModels
             _comparer.Cancel();
         }
 
-        private void OnScanProgressUpdated(int progress, ScanAnalytics analytics)
+        /// <summary>
+        /// The scan's and then the comparison's progress.
+        /// </summary>
+        private void OnProgressUpdated(int progress, ScanAnalytics analytics)
         {
             _dispatcher.BeginInvoke(() => Progress = progress);
         }
@@ -184,11 +187,6 @@ namespace FileFusion.ViewModel.ViewModels
                 StatusText = _language.GetTranslation("FileFusion.Scan.Failed");
                 _messageHub.Publish(new IsBusyChanged(false));
             });
-        }
-
-        private void OnComparisonProgressUpdated(int progress, ScanAnalytics analytics)
-        {
-            _dispatcher.BeginInvoke(() => Progress = progress);
         }
 
         private void OnComparisonFinished(HashSet<DuplicateBlock> result, ScanAnalytics analytics)
