@@ -93,7 +93,6 @@ namespace FileFusion
         /// </summary>
         private void ShowReminderPopup()
         {
-            // area: trial/tutorial/reminder
             new View.Windows.ReminderPopup { DataContext = _container.Resolve<ReminderPopupViewModel>() }.Show();
         }
 

@@ -54,7 +54,7 @@ namespace FileFusion.View
 
         /// <summary>
         /// Builds the page for the view and hands it the payload of the message that caused the
-        /// change. Each page area adds its cases in its block.
+        /// change.
         /// </summary>
         private void OnViewChanged(View view, object parameter)
         {
