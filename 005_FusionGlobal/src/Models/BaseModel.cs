@@ -1,31 +1,11 @@
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Runtime.CompilerServices;
+using AbCommons.ViewModels;
 
 namespace FusionGlobal.Models;
 
 /// <summary>
-/// Base of the bindable models: raises PropertyChanged when a property changes.
+/// Base of the bindable models: raises PropertyChanged when a property changes, as the view
+/// models' base does.
 /// </summary>
-public class BaseModel : INotifyPropertyChanged
+public class BaseModel : BaseViewModel
 {
-    public event PropertyChangedEventHandler PropertyChanged;
-
-    public void InvokePropertyChanged(string propertyName)
-    {
-        PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
-    }
-
-    /// <summary>
-    /// Returns false and raises nothing when the value is unchanged.
-    /// </summary>
-    protected bool SetProperty<T>(ref T field, T value, [CallerMemberName] string propertyName = null)
-    {
-        if (EqualityComparer<T>.Default.Equals(field, value))
-            return false;
-
-        field = value;
-        InvokePropertyChanged(propertyName);
-        return true;
-    }
 }
