@@ -6,26 +6,15 @@ using System.Windows.Input;
 
 namespace AbCommons.Commands
 {
-    public class RelayCommand : ICommand
+    /// <summary>
+    /// A command whose parameter is passed on as it is.
+    /// </summary>
+    public class RelayCommand : RelayCommandGeneric<object>
     {
-        private readonly Action<object> _execute;
-        private readonly Predicate<object> _canExecute;
-
         public RelayCommand(Action<object> execute, Predicate<object> canExecute = null)
+            : base(execute, canExecute)
         {
-            _execute = execute;
-            _canExecute = canExecute;
         }
-
-        public event EventHandler CanExecuteChanged
-        {
-            add => CommandManager.RequerySuggested += value;
-            remove => CommandManager.RequerySuggested -= value;
-        }
-
-        public bool CanExecute(object parameter) => _canExecute?.Invoke(parameter) ?? true;
-
-        public void Execute(object parameter) => _execute(parameter);
     }
 
     /// <summary>
