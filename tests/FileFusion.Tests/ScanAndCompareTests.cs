@@ -169,6 +169,19 @@ namespace FileFusion.Tests
         }
 
         [Fact]
+        public void CompareBulkFiles_LeavesOutOnlyTheFileThatCannotBeRead()
+        {
+            var root = Directory.CreateTempSubdirectory().FullName;
+            var files = Enumerable.Range(0, 3).Select(i => new FileInfo(Write(root, i + ".bin", new string('a', 500)))).ToArray();
+            files[0].Delete();
+
+            var result = new FileComparisonService().CompareBulkFiles(files, ComparisonAlgorithm.Hash, new NeverCancelled());
+
+            Assert.Equal(new[] { files[1] }, result.Keys);
+            Assert.Equal(new[] { files[2] }, result[files[1]]);
+        }
+
+        [Fact]
         public void CancelAndFailure_EndInCancelled()
         {
             var root = Directory.CreateTempSubdirectory().FullName;

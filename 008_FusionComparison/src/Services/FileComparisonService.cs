@@ -48,6 +48,9 @@ namespace FusionComparison.Services
                     var original = result.Keys.FirstOrDefault(x => IsEqual(x, bulk[i], algorithm, hashes));
                     if (original == null)
                     {
+                        // Only a file that opens becomes a key, so an unreadable one cannot hide
+                        // the later files of its content.
+                        using (bulk[i].OpenRead()) { }
                         result.Add(bulk[i], new List<FileInfo>());
                     }
                     else

@@ -1,11 +1,15 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Input;
 using System.Windows.Threading;
 using AbCommons.Commands;
+using AbCommons.Helper;
+using AbCommons.Models;
 using AbCommons.ViewModels;
 using AbLanguage.Interface;
+using AbLog.Commons;
 using AbLog.Commons.Interfaces;
 using AbMft.FileSystemScanner;
 using Easy.MessageHub;
@@ -26,6 +30,7 @@ namespace FileFusion.ViewModel.ViewModels
     public class ScanViewModel : BaseViewModel
     {
         private readonly IAbLog _log;
+        private readonly AppInformation _appInformation;
         private readonly ILanguage _language;
         private readonly IMessageHub _messageHub;
         private readonly Dispatcher _dispatcher;
@@ -69,6 +74,7 @@ namespace FileFusion.ViewModel.ViewModels
         public ICommand CancelCommand { get; }
 
         public ScanViewModel(IAbLog log,
+                             AppInformation appInformation,
                              ILanguage language,
                              IMessageHub messageHub,
                              Dispatcher dispatcher,
@@ -76,6 +82,7 @@ namespace FileFusion.ViewModel.ViewModels
                              ComparisonController comparisonController)
         {
             _log = log;
+            _appInformation = appInformation;
             _language = language;
             _messageHub = messageHub;
             _dispatcher = dispatcher;
@@ -116,13 +123,15 @@ namespace FileFusion.ViewModel.ViewModels
 
             _config = config;
             _isCancelling = false;
-            Analytics = new ScanAnalytics(_log);
+            // Each run logs to its own file in the Scans folder, which the settings page lists.
+            Analytics = new ScanAnalytics(new FileLogger(Path.Combine(ApplicationPathHelper.GetApplicationLocalAppDataPath(_appInformation),
+                StringConstants.ScanProcessLogDirectoryName, $"{StringConstants.ScanProcessLogFilePrefix}_{DateTime.Now:yyyyMMdd_HHmmss}.log")));
             Progress = 0;
             StatusText = _language.GetTranslation("FileFusion.Scan.Scanning");
             IsScanning = true;
             _messageHub.Publish(new IsBusyChanged(true));
 
-            _log?.Info("Scan started (" + config.ScanLocation + ")");
+            Analytics.Log.Info("Scan started (" + config.ScanLocation + ")");
             _scanner.Scan(config, Analytics);
         }
 
@@ -146,11 +155,12 @@ namespace FileFusion.ViewModel.ViewModels
         }
 
         /// <summary>
-        /// The scan's and then the comparison's progress.
+        /// The scan's and then the comparison's progress. Both workers raise it on the UI thread, so
+        /// it is set in order and the scan's last value cannot land after the comparison's reset.
         /// </summary>
         private void OnProgressUpdated(int progress, ScanAnalytics analytics)
         {
-            _dispatcher.BeginInvoke(() => Progress = progress);
+            Progress = progress;
         }
 
         private void OnScanFinished(Dictionary<DriveInfo, List<FileEntry>> result, ScanAnalytics analytics)

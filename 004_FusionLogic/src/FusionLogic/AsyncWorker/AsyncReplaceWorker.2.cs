@@ -339,12 +339,14 @@ public class AsyncReplaceWorker
         }
 
         // Runs even after a cancel, so the backup reflects only the references actually replaced:
-        // the entries not reached and those left without a reference are dropped.
+        // the entries not reached and those left without a reference are dropped, and a run that
+        // linked nothing leaves no record.
         _reversionEntries.RemoveRange(itemProcessed, _reversionEntries.Count - itemProcessed);
         _reversionEntries.RemoveAll(x => x.References.Count == 0);
         if (reversionContainer != null)
         {
-            _reversionManager.UpdateBackup(reversionContainer, _reversionEntries);
+            if (_reversionEntries.Count > 0) _reversionManager.UpdateBackup(reversionContainer, _reversionEntries);
+            else _reversionManager.RemoveBackup(reversionContainer);
         }
     }
 
