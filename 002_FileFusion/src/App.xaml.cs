@@ -79,6 +79,8 @@ namespace FileFusion
                 return;
             }
 
+            // Monitoring runs in the main window's process only, not in the reminder's.
+            _container.Resolve<AutoScanViewModel>().Start();
             _container.Resolve<MainWindow>().Show();
         }
 
@@ -133,8 +135,8 @@ namespace FileFusion
             builder.RegisterType<AbNotification.NotificationManager>().SingleInstance();
             builder.RegisterType<FileFusion.ViewModel.Notifications.NotificationViewModel>();
             builder.RegisterType<FileFusion.Services.NotificationService>().As<IStartable>().SingleInstance();
-            // Started with the container: monitoring runs from the start when AutoScan is enabled.
-            builder.RegisterType<AutoScanViewModel>().AsSelf().As<IStartable>().SingleInstance();
+            // Started with the main window: monitoring runs from the start when AutoScan is enabled.
+            builder.RegisterType<AutoScanViewModel>().SingleInstance();
             // Single: it attaches handlers to the shared MonitorController, once.
             builder.RegisterType<DevViewViewModel>().SingleInstance();
 

@@ -6,6 +6,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using AbLog.Commons.Interfaces;
 using FusionGlobal.Models;
+using FusionHardlink;
 using FusionMonitoring.Helper;
 using FusionMonitoring.Model;
 using FusionMonitoring.Services;
@@ -28,6 +29,7 @@ public class MonitorController
     public event Action<DuplicateResults> DuplicatesDetected;
 
     private readonly StorageService _storageService;
+    private readonly IHardlinkDetector _hardlinkDetector;
     private readonly List<FileSystemWatcher> _watchers = new();
     // One database user at a time: a baseline scan or one watcher event.
     private readonly SemaphoreSlim _gate = new(1, 1);
@@ -36,9 +38,10 @@ public class MonitorController
     private List<FileMonitorJob> _jobs = new();
     private FusionConfiguration _config;
 
-    public MonitorController(StorageService.Factory storageServiceFactory)
+    public MonitorController(StorageService.Factory storageServiceFactory, IHardlinkDetector hardlinkDetector)
     {
         _storageService = storageServiceFactory(StringConstants.AutoScanDatabaseFileName);
+        _hardlinkDetector = hardlinkDetector;
     }
 
     /// <summary>
@@ -161,7 +164,7 @@ public class MonitorController
             var metaData = new FileMetaData(e.FullPath, folder, config.UserConfig.Algorithm) { MonitorPath = e.MonitorPath };
             if (metaData.Hash == null) return;
             if (e.ChangeType == WatcherChangeTypes.Renamed)
-                await _storageService.UpdateAsync(metaData, e.OldFileName);
+                _storageService.Delete(e.OldFileName, folder);
             if (_storageService.GetFilesFromFolder(folder)?.Find(file => file.Name == metaData.Name)?.Hash == metaData.Hash) return;
 
             await _storageService.AddOrUpdateAsync(metaData);
@@ -181,15 +184,17 @@ public class MonitorController
     }
 
     /// <summary>
-    /// Leaves out blacklisted files (same name, folder and hash), then makes one block for each
-    /// group of two or more files with the same content.
+    /// Leaves out blacklisted files (same name, folder and hash) and, as the replace run skips them,
+    /// the later files of a group that are already hard links; then makes one block for each group
+    /// of two or more files with the same content.
     /// </summary>
     private DuplicateResults ToResults(string monitorPath, IEnumerable<AutoScanDuplicate> duplicates, string changedFileName)
     {
         var groups = duplicates
             .Where(duplicate => _storageService.GetBlacklistFile(duplicate.Name, duplicate.Path)?.Hash != duplicate.Hash)
             .GroupBy(duplicate => (duplicate.Size, duplicate.Hash, duplicate.AccessRightsHash))
-            .Where(group => group.Count() > 1)
+            .Select(group => group.Take(1).Concat(group.Skip(1).Where(duplicate => !_hardlinkDetector.IsHardlink(duplicate.FilePath))).ToList())
+            .Where(group => group.Count > 1)
             .ToList();
         return new DuplicateResults
         {
@@ -198,10 +203,10 @@ public class MonitorController
             DuplicateList = groups.SelectMany(group => group).ToList(),
             DuplicateBlocks = groups.Select(group => new DuplicateBlock
             {
-                BlockName = group.First().Name,
+                BlockName = group[0].Name,
                 Duplicates = group.ToArray<Duplicate>(),
-                DuplicateCount = group.Count(),
-                AllocatedSpace = long.Parse(group.Key.Size) * group.Count(),
+                DuplicateCount = group.Count,
+                AllocatedSpace = long.Parse(group[0].Size) * group.Count,
                 IsSelected = true,
             }).ToList(),
         };

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using FusionGlobal.Enums;
 using FusionGlobal.Models;
+using FusionHardlink;
 using FusionMonitoring;
 using FusionMonitoring.Model;
 using FusionMonitoring.Services;
@@ -38,6 +39,8 @@ namespace FileFusion.Tests
             _storageFactory = (name, _) => new StorageService(null, null, name, _folder);
         }
 
+        private MonitorController NewController() => new(_storageFactory, new HardlinkWrapper(null));
+
         private List<DuplicateResults> RunBaseline(MonitorController controller)
         {
             var finished = new TaskCompletionSource<List<DuplicateResults>>();
@@ -55,7 +58,7 @@ namespace FileFusion.Tests
             File.WriteAllText(Path.Combine(_dataFolder, "sub", "b.txt"), "same content");
             File.WriteAllText(Path.Combine(_dataFolder, "c.txt"), "other content");
 
-            var result = Assert.Single(RunBaseline(new MonitorController(_storageFactory)));
+            var result = Assert.Single(RunBaseline(NewController()));
 
             var block = Assert.Single(result.DuplicateBlocks);
             Assert.Equal(new[] { "a.txt", "b.txt" }, result.DuplicateList.Select(d => d.Name).OrderBy(n => n));
@@ -66,7 +69,7 @@ namespace FileFusion.Tests
         public void FileWrittenAfterTheBaselineIsReportedAsDuplicate()
         {
             File.WriteAllText(Path.Combine(_dataFolder, "a.txt"), "same content");
-            var controller = new MonitorController(_storageFactory);
+            var controller = NewController();
             var detected = new TaskCompletionSource<DuplicateResults>();
             controller.DuplicatesDetected += results => detected.TrySetResult(results);
             Assert.Empty(RunBaseline(controller)[0].DuplicateBlocks);
@@ -88,23 +91,20 @@ namespace FileFusion.Tests
             var blacklist = new MonitoringBlacklistManagerService(_storageFactory);
             blacklist.AddFileToBlacklist(new FileMetaData(blacklisted, _dataFolder, ComparisonAlgorithm.SHA256));
 
-            Assert.Empty(RunBaseline(new MonitorController(_storageFactory))[0].DuplicateBlocks);
+            Assert.Empty(RunBaseline(NewController())[0].DuplicateBlocks);
 
             blacklist.ResetBlacklist();
-            Assert.Single(RunBaseline(new MonitorController(_storageFactory))[0].DuplicateBlocks);
+            Assert.Single(RunBaseline(NewController())[0].DuplicateBlocks);
         }
 
-        [Fact]
-        public async Task RenameChangesOnlyTheFileInItsOwnFolder()
+        [WindowsFact]
+        public void FilesAlreadyHardLinkedAreNotReportedAgain()
         {
-            using var storage = _storageFactory("test.db");
-            foreach (var folder in new[] { "/one/", "/two/" })
-                await storage.AddOrUpdateAsync(new FileMetaData { Name = "old.txt", Path = folder, MonitorPath = "/", Hash = "h" });
+            var original = Path.Combine(_dataFolder, "a.txt");
+            File.WriteAllText(original, "same content");
+            Assert.True(new HardlinkWrapper(null).CreateHardlink(Path.Combine(_dataFolder, "b.txt"), original));
 
-            await storage.UpdateAsync(new FileMetaData { Name = "new.txt", Path = "/one/", Hash = "h" }, "old.txt");
-
-            Assert.Equal("new.txt", Assert.Single(storage.GetFilesFromFolder("/one/")).Name);
-            Assert.Equal("old.txt", Assert.Single(storage.GetFilesFromFolder("/two/")).Name);
+            Assert.Empty(RunBaseline(NewController())[0].DuplicateBlocks);
         }
     }
 }

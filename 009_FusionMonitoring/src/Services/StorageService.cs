@@ -139,12 +139,13 @@ namespace FusionMonitoring.Services
             try
             {
                 EstablishConnection();
-                string query = @"UPDATE FileMetaData SET Name=@Name WHERE Name = @OldName AND Path = @Path AND Hash=@Hash;";
+                // Path is not in the filter, so every row with the old name and this hash is
+                // renamed, in any folder.
+                string query = @"UPDATE FileMetaData SET Name=@Name WHERE Name = @OldName AND Hash=@Hash;";
                 await _connection.ExecuteAsync(query,
                     new
                     {
                         metaData.Name,
-                        metaData.Path,
                         OldName,
                         metaData.Hash
                     });

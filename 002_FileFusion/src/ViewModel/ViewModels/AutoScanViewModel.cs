@@ -7,7 +7,6 @@ using System.Windows.Threading;
 using AbCommons.Commands;
 using AbCommons.ViewModels;
 using AbLog.Commons.Interfaces;
-using Autofac;
 using Easy.MessageHub;
 using FileFusion.Interfaces;
 using FileFusion.Model;
@@ -25,11 +24,11 @@ namespace FileFusion.ViewModel.ViewModels;
 
 /// <summary>
 /// The AutoScan page: the monitored folders (AutoScanJobs.json) and the switch that starts and
-/// stops monitoring. The container starts it, so monitoring runs from the program's start when
-/// AutoScan is enabled. Found duplicates are fused or shown as notifications, as
+/// stops monitoring. The main window's start starts it, so monitoring runs from the program's start
+/// when AutoScan is enabled. Found duplicates are fused or shown as notifications, as
 /// AppSettings.AutoScanOption and ShowNotifications say.
 /// </summary>
-public class AutoScanViewModel : BaseViewModel, IStartable
+public class AutoScanViewModel : BaseViewModel
 {
     private readonly IAbLog _log;
     private readonly IMessageHub _messageHub;
@@ -108,7 +107,7 @@ public class AutoScanViewModel : BaseViewModel, IStartable
     }
 
     /// <summary>
-    /// Called by the container once it is built.
+    /// Called once the container is built, for the main window only.
     /// </summary>
     public void Start()
     {
@@ -124,8 +123,8 @@ public class AutoScanViewModel : BaseViewModel, IStartable
         {
             AutoScanOption = _appSettings.AutoScanOption
         };
-        _monitorController.StartScan(_log, Jobs.ToList(), config);
         IsAutoScanRunning = true;
+        _monitorController.StartScan(_log, Jobs.ToList(), config);
     }
 
     private void StopMonitoring()
@@ -166,12 +165,13 @@ public class AutoScanViewModel : BaseViewModel, IStartable
     }
 
     /// <summary>
-    /// Runs on the monitor's worker thread.
+    /// Runs on the monitor's worker thread. Runs of the shared monitor that AutoScan did not start
+    /// (the developer page's) are left alone while AutoScan is off.
     /// </summary>
     private void OnDuplicatesFound(NotificationType type, IEnumerable<DuplicateResults> results)
     {
         var blocks = results.SelectMany(result => result.DuplicateBlocks).ToList();
-        if (blocks.Count == 0 || _appSettings.AutoScanOption == AutoScanOption.Ignore) return;
+        if (!IsAutoScanRunning || blocks.Count == 0 || _appSettings.AutoScanOption == AutoScanOption.Ignore) return;
 
         if (_appSettings.AutoScanOption == AutoScanOption.Fusion && !_savingsLimitationService.IsLimitExceeded() &&
             _dispatcher.Invoke(() => Fuse(blocks)))
@@ -199,7 +199,7 @@ public class AutoScanViewModel : BaseViewModel, IStartable
     {
         _savingsLimitationService.AddSavings(analytics.ActualSavings);
         _messageHub.Publish(new StatisticsChanged());
-        Notify(new ShowNotification(NotificationType.DuplicateFused, _fusingBlocks, analytics.ReplacedFiles));
+        if (analytics.ActualSavings > 0) Notify(new ShowNotification(NotificationType.DuplicateFused, _fusingBlocks, analytics.ReplacedFiles));
     }
 
     private void Notify(ShowNotification message)

@@ -78,7 +78,7 @@ public class ExpertSettingsViewModel : BaseViewModel
 
     public ExpertSettingsViewModel(IAbLog log, IMessageHub messageHub, ILanguage? language, Dispatcher dispatcher, 
     	IConfigurationService configurationService, 
-    	MonitoringBlacklistManagerService monitoringBlacklistManagerService)
+    	MonitoringBlacklistManagerService monitoringBlacklistManagerService, AutoScanViewModel autoScanViewModel)
     {
         _log  				  = log;
         _messageHub              = messageHub;
@@ -189,6 +189,8 @@ public class ExpertSettingsViewModel : BaseViewModel
         {
 	        SetIsAutoScanActive(r.IsAutoScanRunning);
         });
+        // A start before this instance existed has already been announced.
+        SetIsAutoScanActive(autoScanViewModel.IsAutoScanRunning);
     }
 
   private void InitCloudProviders()

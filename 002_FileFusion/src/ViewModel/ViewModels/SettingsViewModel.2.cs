@@ -105,7 +105,7 @@ namespace FileFusion.ViewModel.ViewModels
 
 		public ICommand SetSettingsViewCommand { get; }
 
-		public SettingsViewModel(IMessageHub messageHub, AppInformation appInformation, AppSettings appSettings, IAbLog log, ILanguage language, MainViewModel mainViewModel, MonitoringBlacklistManagerService monitoringBlacklistManagerService)
+		public SettingsViewModel(IMessageHub messageHub, AppInformation appInformation, AppSettings appSettings, IAbLog log, ILanguage language, MainViewModel mainViewModel, MonitoringBlacklistManagerService monitoringBlacklistManagerService, AutoScanViewModel autoScanViewModel)
 			: base(appInformation, appSettings, log, language as Language, AbRegistration.AbRegistrationFacade.GetUserEmail())
 		{
 			_messageHub = messageHub;
@@ -124,6 +124,8 @@ namespace FileFusion.ViewModel.ViewModels
 			// instance is built.
 			SetAdditionalLogfiles();
 			SubscribeToMessages();
+			// A start before this instance existed has already been announced.
+			SetIsAutoScanActive(autoScanViewModel.IsAutoScanRunning);
 		}
 
 		private void SubscribeToMessages()
