@@ -2,6 +2,7 @@
 // player control. This one plays through WPF's own MediaElement and reports the same state,
 // position, time, volume and mute changes.
 using System;
+using System.ComponentModel;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using MediaState = Meta.Vlc.Interop.Media.MediaState;
@@ -121,7 +122,10 @@ namespace Meta.Vlc
 
 namespace Meta.Vlc.Wpf
 {
-    public class VlcPlayer : ContentControl
+    /// <summary>
+    /// Volume and IsMute also raise PropertyChanged, so controls bound to them follow the changes.
+    /// </summary>
+    public class VlcPlayer : ContentControl, INotifyPropertyChanged
     {
         private readonly MediaElement _element = new MediaElement
         {
@@ -147,11 +151,13 @@ namespace Meta.Vlc.Wpf
         public event EventHandler TimeChanged;
         public event EventHandler VolumeChanged;
         public event EventHandler IsMuteChanged;
+        public event PropertyChangedEventHandler PropertyChanged;
 
         public VlcMediaPlayer VlcMediaPlayer { get; }
 
         /// <summary>
-        /// Playback position as a fraction of the length, from 0 to 1.
+        /// Playback position as a fraction of the length, from 0 to 1. Setting a position within one
+        /// timer tick of the current one, as when the reported position is written back, does not seek.
         /// </summary>
         public float Position
         {
@@ -160,7 +166,8 @@ namespace Meta.Vlc.Wpf
                 : 0f;
             set
             {
-                if (_element.NaturalDuration.HasTimeSpan)
+                if (_element.NaturalDuration.HasTimeSpan &&
+                    (_element.NaturalDuration.TimeSpan * value - _element.Position).Duration() > _timer.Interval)
                 {
                     _element.Position = _element.NaturalDuration.TimeSpan * value;
                 }
@@ -181,6 +188,7 @@ namespace Meta.Vlc.Wpf
                 {
                     _element.Volume = value / 100.0;
                     VolumeChanged?.Invoke(this, EventArgs.Empty);
+                    PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Volume)));
                 }
             }
         }
@@ -194,6 +202,7 @@ namespace Meta.Vlc.Wpf
                 {
                     _element.IsMuted = value;
                     IsMuteChanged?.Invoke(this, EventArgs.Empty);
+                    PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(IsMute)));
                 }
             }
         }
