@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 
 namespace FileFusion.Helpers;
@@ -21,9 +22,10 @@ public static class FolderHelper
 
         while (childInfo.Parent != null) 
         {
-            // The comparison is ordinal and case-sensitive, and a path equal to the parent returns
-            // false.
-            if (childInfo.Parent.FullName == parentInfo.FullName)
+            // The comparison ignores case and a trailing separator, and a path equal to the parent
+            // returns false.
+            if (string.Equals(Path.TrimEndingDirectorySeparator(childInfo.Parent.FullName),
+                    Path.TrimEndingDirectorySeparator(parentInfo.FullName), StringComparison.OrdinalIgnoreCase))
             {
                 return true;
             }

@@ -352,7 +352,7 @@ public class DevViewViewModel : BaseViewModel
             _log?.Debug($"Total duplicates InMemoryScan:{totalDuplicates}");
         }
 
-        _stopwatchDBScan.Start();
+        _stopwatchDBScan.Restart();
 
         _monitorController.StartScan(_log, Jobs, _fusionConfig);
     }
@@ -382,7 +382,7 @@ public class DevViewViewModel : BaseViewModel
 
         InitializeControllers();
 
-        _stopwatchInMemoryScan.Start();
+        _stopwatchInMemoryScan.Restart();
 
         // Each comparison run starts with fresh analytics.
         _scanner.Scan(_fusionConfig, new ScanAnalytics(_log));
@@ -480,6 +480,7 @@ public class DevViewViewModel : BaseViewModel
 
         InitializeControllers();
 
+        _stopwatchDBScan.Restart();
         _monitorController.StartScan(_log, Jobs, _fusionConfig);
     }
 

@@ -545,6 +545,7 @@ public class ExpertSettingsViewModel : BaseViewModel
     {
 	    _log?.Info("[CMD] Clearing filter list...");
 	    FilterCollection.Clear();
+	    CustomFilter.FileExtensions.Clear();
 	    ImageFilter.IsSelected    = false;
 	    DocumentFilter.IsSelected = false;
 	    MediaFilter.IsSelected    = false;

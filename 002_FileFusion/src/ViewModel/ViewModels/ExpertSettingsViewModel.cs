@@ -354,7 +354,7 @@ namespace FileFusion.ViewModel.ViewModels {
 					Provider = provider,
 					Type = item.Key,
 					Path = item.Value,
-					IsBlacklisted = true
+					IsBlacklisted = false
 				};
 				CloudProviderItems?.Add(itm);
 			}

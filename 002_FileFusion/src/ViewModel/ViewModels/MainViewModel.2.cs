@@ -298,6 +298,8 @@ namespace FileFusion.ViewModel.ViewModels
                         else
                         {
                             SelectedView = view.ToString();
+                            // A scan asked for while busy starts only once it is confirmed.
+                            if (view == View.ScanView) _messageHub.Publish(new ExecuteScan((FusionConfiguration)payload));
                         }
                         _lastView = view.ToString();
                         _lastPayload = payload;
@@ -328,9 +330,9 @@ namespace FileFusion.ViewModel.ViewModels
             // opens.
             ChangeView(view, configuration);
 
-            // The scan is started only after the navigation attempt, and it is published even if a
-            // busy dialog or the buy screen kept the view from changing.
-            if (view == View.ScanView)
+            // The scan is started only after the navigation attempt, and only when the scan page
+            // is now shown; a busy dialog starts it once confirmed.
+            if (view == View.ScanView && SelectedView == view.ToString())
             {
                 _messageHub.Publish(new ExecuteScan(configuration));
             }

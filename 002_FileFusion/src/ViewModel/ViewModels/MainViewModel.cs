@@ -195,7 +195,7 @@ namespace FileFusion.ViewModel.ViewModels
             // the call.
             if (source == null || source.GetType() != typeof(FusionConfiguration)) return;
             ViewChanged?.Invoke(View.ExpertSettings, source);
-            mediator.NotifyColleagues(MediatorToken.UpdateBreadcrumb, View.Report);
+            mediator.NotifyColleagues(MediatorToken.UpdateBreadcrumb, View.ExpertSettings);
         }
 
         private void ChangeToTrialView(object analytics)

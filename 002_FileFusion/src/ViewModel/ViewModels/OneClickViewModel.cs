@@ -64,8 +64,8 @@ namespace FileFusion.ViewModel.ViewModels
             mediator = Mediator.Instance;
             StartOneClickCommand = new RelayCommand(InitiateOneClick);
             ExpertSettingsCommand = new RelayCommand(GotoExpertSettings);
-            // Expert settings are read once here. The scan request in InitiateOneClick sends this
-            // copy, which is loaded at construction.
+            // Expert settings are read once here; InitiateOneClick loads them again for the scan
+            // request.
             userConfig = ExpertConfigHelper.LoadExpertConfiguration(AbstractApplication.AppInformation, AbstractApplication.Log);
         }
 
@@ -113,7 +113,7 @@ namespace FileFusion.ViewModel.ViewModels
             {
                 AbstractApplication.Log.Info("This is a trial version, but free quota not yet used up");
                 mediator.NotifyColleagues(MediatorToken.HideNavigation);
-                mediator.NotifyColleagues(MediatorToken.ChangeToScanView, new FusionConfiguration(ScanLocation.WholeSystem, null, this.userConfig));
+                mediator.NotifyColleagues(MediatorToken.ChangeToScanView, fConfig);
             }
             
         }

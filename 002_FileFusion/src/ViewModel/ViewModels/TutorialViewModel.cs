@@ -286,7 +286,8 @@ namespace FileFusion.ViewModel.ViewModels
         {
             if (!IsPositionUpdateBlocked)
             {
-                MediaPosition = _mediaPlayer.Position;
+                // The backing field is set, so the player's own position is not written back as a seek.
+                SetProperty(ref _mediaPosition, _mediaPlayer.Position, nameof(MediaPosition));
             }
         }
 

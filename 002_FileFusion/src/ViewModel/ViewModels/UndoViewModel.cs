@@ -82,9 +82,9 @@ namespace FileFusion.ViewModel.ViewModels
             mediator = Mediator.Instance;
             DialogVisibility = Visibility.Collapsed;
             reversionManager = new ReversionManager(AbstractApplication.AppInformation, AbstractApplication.Log);
-            var tmpBackups = reversionManager.LoadBackups();
             try
             {
+                var tmpBackups = reversionManager.LoadBackups();
                 if (tmpBackups != null)
                 {
                    // Sorted by Date descending, so the newest backup is listed first.
