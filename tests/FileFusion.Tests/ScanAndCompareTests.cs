@@ -138,6 +138,14 @@ namespace FileFusion.Tests
             Write(root, "x.doc", new string('d', 200));
             Write(root, "y.txt", new string('t', 200));
             Write(root, "z.png", new string('p', 200));
+            // A file whose path is too long for its attributes to be read (over 4096 characters
+            // on Linux): its folders are made short and renamed long from the bottom up.
+            var dir = Path.GetDirectoryName(Write(root, string.Join("/", Enumerable.Repeat("d", 16)) + "/" + new string('l', 250) + ".doc", new string('l', 200)));
+            for (; dir != root; dir = Path.GetDirectoryName(dir))
+            {
+                Directory.Move(dir, dir + new string('d', 249));
+            }
+
             var settings = Settings();
             settings.IncludeHiddenFiles = false;
             settings.Blacklist = new List<string> { Path.Combine(root, "skip") };

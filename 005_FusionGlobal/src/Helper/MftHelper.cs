@@ -79,7 +79,8 @@ public static class MftHelper
     public static IEnumerable<FileEntry> ScanFolderEntries(string folderPath)
     {
         DirectoryInfo directory = new(folderPath);
-        // For "C:\Data" the root is "C:\", and that root is passed as the drive to scan.
+        // For "C:\Data" the root is "C:\", and that root is passed as the drive to scan, with
+        // "\Data" as the path on it, since the scanner rejects a path that includes the drive.
         var drive = directory.Root.FullName;
 
         using NtfsScanner ntfsScanner = new()
@@ -88,7 +89,7 @@ public static class MftHelper
         };
         // Entries whose names contain "~" are replaced with their long names as they are
         // enumerated.
-        return ntfsScanner.Scan(drive, folderPath).FixShortNames();
+        return ntfsScanner.Scan(drive, folderPath.Substring(drive.Length - 1)).FixShortNames();
     }
 
     /// <summary>

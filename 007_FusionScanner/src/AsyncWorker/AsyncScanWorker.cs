@@ -371,16 +371,15 @@ namespace FusionScanner.AsyncWorker
                             try
                             {
                                 info = new FileInfo(s.FullPath);
+
+                                if (!info.Attributes.HasFlag(FileAttributes.Hidden))
+                                {
+                                    entryList.Add(s);
+                                }
                             }
                             catch (Exception)
                             {
-                                // Entries whose FileInfo cannot be created are dropped.
-                                continue;
-                            }
-
-                            if (!info.Attributes.HasFlag(FileAttributes.Hidden))
-                            {
-                                entryList.Add(s);
+                                // Entries whose attributes cannot be read are dropped.
                             }
                         }
 
@@ -489,9 +488,38 @@ namespace FusionScanner.AsyncWorker
                 log.Info($"Current Folder: {config.Sources[i]}");
                 log.Info($"Total MFT Items: {allEntries.Count}");
 
-                allEntries = allEntries
+                try
+                {
+                    allEntries = allEntries
                                             .Where(x => !new FileInfo(x.FullPath).Attributes.HasFlag(FileAttributes.ReparsePoint))
                                             .Where(x => !new FileInfo(x.FullPath).Attributes.HasFlag(FileAttributes.System)).ToList();
+                }
+                catch (Exception ex)
+                {
+                    log.Error("Something went wrong. Alternative Filter for ReparsePoints and Systemfiles activated");
+                    log.Error(ex.Message);
+                    // As in the drive scan, entries whose attributes cannot be read are dropped.
+                    var entryList = new List<FileEntry>();
+
+                    foreach (FileEntry s in allEntries)
+                    {
+                        try
+                        {
+                            var info = new FileInfo(s.FullPath);
+
+                            if (!info.Attributes.HasFlag(FileAttributes.ReparsePoint) &&
+                                !info.Attributes.HasFlag(FileAttributes.System))
+                            {
+                                entryList.Add(s);
+                            }
+                        }
+                        catch (Exception)
+                        {
+                        }
+                    }
+
+                    allEntries = entryList;
+                }
 
                 currentProgress++;
                 percentage = (currentProgress / progressParts) * 100;
