@@ -104,10 +104,16 @@ namespace FusionScanner.AsyncWorker
 
         private void WorkerFinished(object sender, RunWorkerCompletedEventArgs e)
         {
-            // On cancellation no result is read; e.Result is only cast when the scan was not
-            // cancelled, and both events are assumed to have handlers attached.
-            if (e.Cancelled)
+            // On cancellation or failure no result is read, as reading e.Result would throw; a
+            // failed scan ends like a cancelled one. Both events are assumed to have handlers
+            // attached.
+            if (e.Cancelled || e.Error != null)
             {
+                if (e.Error != null)
+                {
+                    log.Error("Scan failed", e.Error);
+                }
+
                 IsCanceled = true;
                 Analytics.ScanCanceled = true;
                 ProcessCancelEvent(Analytics);
@@ -300,7 +306,7 @@ namespace FusionScanner.AsyncWorker
                     try
                     {
                         // If the long-path query throws, the fallback below uses
-                        // System.IO.FileInfo, skipping files whose info cannot be created.
+                        // System.IO.FileInfo, skipping files whose attributes cannot be read.
                         allEntries = allEntries.Where(x => !new ZlpFileInfo(x.FullPath).Attributes.HasFlag(ZetaLongPaths.Native.FileAttributes.Hidden)).ToList();
                     }
                     catch (Exception)
@@ -313,15 +319,14 @@ namespace FusionScanner.AsyncWorker
                             try
                             {
                                 info = new FileInfo(file.FullPath);
+                                if (!info.Attributes.HasFlag(FileAttributes.Hidden))
+                                {
+                                    list.Add(file);
+                                }
                             }
                             catch (Exception)
                             {
 
-                                continue;
-                            }
-                            if (!info.Attributes.HasFlag(FileAttributes.Hidden))
-                            {
-                                list.Add(file);
                             }
                         }
                         allEntries = list;
@@ -391,9 +396,31 @@ namespace FusionScanner.AsyncWorker
                 log.Info("Scanning Folder: " + count + "/" + config.Sources.Count());
                 log.Info("Current Folder: " + config.Sources[i]);
                 log.Info("Total MFT Items: " + allEntries.Count);
-                // In folder scans the plain FileInfo is used without a fallback, so an exception
-                // here ends the worker with an error.
-                allEntries = allEntries.Where(x => !new FileInfo(x.FullPath).Attributes.HasFlag(FileAttributes.ReparsePoint)).ToList();
+                // In folder scans the plain FileInfo is used; as in the drive scan, one exception
+                // aborts the query, and the per-file loop below drops only the entries that fail.
+                try
+                {
+                    allEntries = allEntries.Where(x => !new FileInfo(x.FullPath).Attributes.HasFlag(FileAttributes.ReparsePoint)).ToList();
+                }
+                catch (Exception)
+                {
+                    var list = new List<FileEntry>();
+                    foreach (var file in allEntries)
+                    {
+                        try
+                        {
+                            if (!new FileInfo(file.FullPath).Attributes.HasFlag(FileAttributes.ReparsePoint))
+                            {
+                                list.Add(file);
+                            }
+                        }
+                        catch (Exception)
+                        {
+
+                        }
+                    }
+                    allEntries = list;
+                }
 
                 log.Info("Total MFT Items (ReparsePoint Filter: " + allEntries.Count);
                 if (worker.CancellationPending)
@@ -477,6 +504,7 @@ namespace FusionScanner.AsyncWorker
                     // different key from the one stored.
                     candidates.TryGetValue(candidates.Keys.Single(x => x.Name == currentDrive.Name), out existingEntries);
                     existingEntries.AddRange(allEntries);
+                    existingEntries.Sort((a, b) => a.RealSize.CompareTo(b.RealSize));
                 }
                 else
                 {

@@ -50,7 +50,7 @@ namespace FusionScanner.Helper
             var dirInfo = new DirectoryInfo(folderPath);
             var root = dirInfo.Root.FullName;
 
-            return this.ntfsScanner.Scan(root, folderPath);
+            return this.ntfsScanner.Scan(root, folderPath.Substring(root.Length - 1));
         }
 
         public List<FileEntry> ScanFolderFileEntries(string folderPath)
