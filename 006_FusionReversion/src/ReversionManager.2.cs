@@ -5,6 +5,7 @@ using System.Linq;
 using AbCommons.Helper;
 using AbCommons.Models;
 using AbLog.Commons.Interfaces;
+using FusionGlobal.Helper;
 using FusionGlobal.Models;
 using FusionReversion.AsyncWorker;
 using FusionReversion.Models;
@@ -35,6 +36,12 @@ public partial class ReversionManager
     {
         add => _revWorker.Cancelled += value;
         remove => _revWorker.Cancelled -= value;
+    }
+
+    public event CommonEvents.OperationFailedEvent Failed
+    {
+        add => _revWorker.Failed += value;
+        remove => _revWorker.Failed -= value;
     }
 
     public bool IsActive => _revWorker.IsActive;
@@ -227,7 +234,7 @@ public partial class ReversionManager
             try
             {
                 // If no entry matches, FindIndex returns -1 and RemoveAt throws, which the inner
-                // catch swallows without logging.
+                // catch logs before giving up the patch.
                 var matchingContainer = entriesList.Find(x => x.SourceFile == itemAnalytics.Entry.SourceFile);
                 var matchIndex = entriesList.FindIndex(x => x.SourceFile == itemAnalytics.Entry.SourceFile);
                 entriesList.RemoveAt(matchIndex);
@@ -237,8 +244,9 @@ public partial class ReversionManager
                 entriesList.Add(matchingContainer);
                 SaveEntries(containerItem.ID, containerItem.BackupPath, entriesList);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                _log?.Error($"Backup ({guid}) couldn't be patched: no entry for {itemAnalytics.Entry.SourceFile}.", ex);
                 return;
             }
         }

@@ -120,8 +120,8 @@ namespace FileFusion.Tests
             };
             var container = manager.SaveBackup(entries, NewAnalytics());
 
-            using var finished = new ManualResetEventSlim();
-            manager.ForwardFinishedEvent = finished.Set;
+            using var finished = new SemaphoreSlim(0);
+            manager.ForwardFinishedEvent = () => finished.Release();
             // Started off the test's synchronization context, so the worker reports on the pool.
             Task.Run(() => manager.RestoreBackup(container)).Wait();
 
@@ -130,6 +130,11 @@ namespace FileFusion.Tests
             Assert.Equal("kept", File.ReadAllText(linked));
             Assert.Equal("other", File.ReadAllText(r1));
             Assert.Equal("other", File.ReadAllText(r2));
+
+            // Restoring again reports the end once, not once for each earlier restore.
+            Task.Run(() => manager.RestoreBackup(container)).Wait();
+            Assert.True(finished.Wait(TimeSpan.FromSeconds(30)));
+            Assert.False(finished.Wait(TimeSpan.FromMilliseconds(200)));
         }
 
         [Fact]

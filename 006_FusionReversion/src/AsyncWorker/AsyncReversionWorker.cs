@@ -74,14 +74,21 @@ namespace FusionReversion.AsyncWorker
                     continue;
                 }
 
+                if (worker.CancellationPending)
+                {
+                    e.Cancel = true;
+                    break;
+                }
+
                 var existingReferences = GetOnlyExistingFiles(analytics.Entry.References);
 
                 log.Info("Found " + existingReferences.Count + " existing references");
 
 
                 // When the recorded source is gone, the first surviving reference becomes the
-                // source and the old path is stored in References[0]. This changes the entry
-                // object held in ReversionEntries.
+                // source and the old path takes that reference's place in References. The new
+                // source leaves existingReferences, so it is not deleted and copied onto itself.
+                // This changes the entry object held in ReversionEntries.
                 if(!File.Exists(analytics.Entry.SourceFile))
                 {
                     log.Info("The declared original file is not available anymore, therefore, it will be switched with an existing link from the references.");
@@ -90,7 +97,8 @@ namespace FusionReversion.AsyncWorker
 
                         var tmpFile = analytics.Entry.SourceFile;
                         analytics.Entry.SourceFile = existingReferences[0];
-                        analytics.Entry.References[0] = tmpFile;
+                        analytics.Entry.References[analytics.Entry.References.IndexOf(analytics.Entry.SourceFile)] = tmpFile;
+                        existingReferences.RemoveAt(0);
                     }
                     else
                     {
@@ -174,15 +182,21 @@ namespace FusionReversion.AsyncWorker
 
         private void WorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            // CancelReversionEvent is invoked without a null check.
+            // After a cancel or an error e.Result would throw, so neither reaches it.
             if(e.Cancelled)
             {
                 IsCanceled = true;
-                CancelReversionEvent();
+                CancelReversionEvent?.Invoke();
                 log.Info("Reversion Operation Canceled");
+                return;
             }
 
-            // If ReverseChanges threw, reading e.Result rethrows as a TargetInvocationException.
+            if(e.Error != null)
+            {
+                log.Error("Unexpected error occurred during Undo.", e.Error);
+                return;
+            }
+
             if(e.Result != null && ReversionEntryCompletedEvent != null)
             {
                 ReversionEntryCompletedEvent((UndoAnalytics)e.Result);
