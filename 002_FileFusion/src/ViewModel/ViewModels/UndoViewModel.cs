@@ -82,6 +82,8 @@ namespace FileFusion.ViewModel.ViewModels
             mediator = Mediator.Instance;
             DialogVisibility = Visibility.Collapsed;
             reversionManager = new ReversionManager(AbstractApplication.AppInformation, AbstractApplication.Log);
+            // A failed restore ends the container's undo state; the run stays not restored.
+            reversionManager.Failed += (error, message) => SelectedContainer.IsUndoing = false;
             try
             {
                 var tmpBackups = reversionManager.LoadBackups();
