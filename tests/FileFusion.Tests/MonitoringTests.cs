@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Security.AccessControl;
+using System.Security.Principal;
 using System.Threading.Tasks;
 using FusionGlobal.Enums;
 using FusionGlobal.Models;
@@ -105,6 +107,35 @@ namespace FileFusion.Tests
             Assert.True(new HardlinkWrapper(null).CreateHardlink(Path.Combine(_dataFolder, "b.txt"), original));
 
             Assert.Empty(RunBaseline(NewController())[0].DuplicateBlocks);
+        }
+
+        [WindowsFact]
+        public void AllowAndDenyOfTheSameRightsHashDifferently()
+        {
+            string AccessRightsHash(string name, AccessControlType type)
+            {
+                var path = Path.Combine(_dataFolder, name);
+                File.WriteAllText(path, "same content");
+                var security = new FileInfo(path).GetAccessControl();
+                security.AddAccessRule(new FileSystemAccessRule(new SecurityIdentifier(WellKnownSidType.WorldSid, null), FileSystemRights.WriteAttributes, type));
+                new FileInfo(path).SetAccessControl(security);
+                return new FileMetaData(path, _dataFolder, ComparisonAlgorithm.SHA256).AccessRightsHash;
+            }
+
+            var deny = AccessRightsHash("b.txt", AccessControlType.Deny);
+            Assert.NotNull(deny);
+            Assert.NotEqual(AccessRightsHash("a.txt", AccessControlType.Allow), deny);
+        }
+
+        [WindowsFact]
+        public void FileSecurityWithRulesDiffersFromOneWithout()
+        {
+            var path = Path.Combine(_dataFolder, "a.txt");
+            File.WriteAllText(path, "content");
+            var none = new FusionFileSecurity(string.Empty);
+
+            Assert.False(new FusionFileSecurity(path).Equals(none));
+            Assert.False(none.Equals(new FusionFileSecurity(path)));
         }
     }
 }

@@ -159,12 +159,11 @@ namespace FusionGlobal.Models
 
         #region Methods
         /// <summary>
-        /// True only for an exact FullControl value; a rule with FullControl plus other bits
-        /// returns false.
+        /// True when the owner's rule allows both reading and writing, as Modify and FullControl do.
         /// </summary>
         public bool HasReadWriteAccess()
         {
-            return CurrentUserAccessRule != null && CurrentUserAccessRule.FileSystemRights == FileSystemRights.FullControl;
+            return CurrentUserAccessRule != null && CurrentUserAccessRule.AccessControlType == AccessControlType.Allow && CurrentUserAccessRule.FileSystemRights.HasFlag(FileSystemRights.Read | FileSystemRights.Write);
         }
 
         /// <summary>
@@ -229,30 +228,30 @@ namespace FusionGlobal.Models
         }
 
         /// <summary>
-        /// Compares only the highest-ranked rule both objects have; if no rule is shared, it
-        /// returns true. Passing null or another type throws.
+        /// Compares the highest-ranked rule either object has; the other object must have a rule for
+        /// the same identity. Two objects without rules are equal. Passing null or another type throws.
         /// </summary>
         public override bool Equals(object obj)
         {
-            if(CurrentUserAccessRule != null && ((FusionFileSecurity)obj).CurrentUserAccessRule != null)
+            if(CurrentUserAccessRule != null || ((FusionFileSecurity)obj).CurrentUserAccessRule != null)
             {
-                if (CurrentUserAccessRule.AccessControlType == ((FusionFileSecurity)obj).CurrentUserAccessRule.AccessControlType && CurrentUserAccessRule.FileSystemRights == ((FusionFileSecurity)obj).CurrentUserAccessRule.FileSystemRights)
+                if (CurrentUserAccessRule != null && ((FusionFileSecurity)obj).CurrentUserAccessRule != null && CurrentUserAccessRule.AccessControlType == ((FusionFileSecurity)obj).CurrentUserAccessRule.AccessControlType && CurrentUserAccessRule.FileSystemRights == ((FusionFileSecurity)obj).CurrentUserAccessRule.FileSystemRights)
                     return true;
                 else
                     return false;
             }
 
-            if (UserAccessRule != null && ((FusionFileSecurity)obj).UserAccessRule != null)
+            if (UserAccessRule != null || ((FusionFileSecurity)obj).UserAccessRule != null)
             {
-                if (UserAccessRule.AccessControlType == ((FusionFileSecurity)obj).UserAccessRule.AccessControlType && UserAccessRule.FileSystemRights == ((FusionFileSecurity)obj).UserAccessRule.FileSystemRights)
+                if (UserAccessRule != null && ((FusionFileSecurity)obj).UserAccessRule != null && UserAccessRule.AccessControlType == ((FusionFileSecurity)obj).UserAccessRule.AccessControlType && UserAccessRule.FileSystemRights == ((FusionFileSecurity)obj).UserAccessRule.FileSystemRights)
                     return true;
                 else
                     return false;
             }
 
-            if (AdminAccessRule != null && ((FusionFileSecurity)obj).AdminAccessRule != null)
+            if (AdminAccessRule != null || ((FusionFileSecurity)obj).AdminAccessRule != null)
             {
-                if (AdminAccessRule.AccessControlType == ((FusionFileSecurity)obj).AdminAccessRule.AccessControlType && AdminAccessRule.FileSystemRights == ((FusionFileSecurity)obj).AdminAccessRule.FileSystemRights)
+                if (AdminAccessRule != null && ((FusionFileSecurity)obj).AdminAccessRule != null && AdminAccessRule.AccessControlType == ((FusionFileSecurity)obj).AdminAccessRule.AccessControlType && AdminAccessRule.FileSystemRights == ((FusionFileSecurity)obj).AdminAccessRule.FileSystemRights)
                     return true;
                 else
                     return false;

@@ -64,7 +64,7 @@ internal static class FileHashHelper
             var accessRightsHash = GetSortedAccessRightsHash(filePath);
 
             // Unknown enum values fall back to SHA-256.
-            HashAlgorithm hashAlgorithm = comparisonAlgorithm switch
+            using HashAlgorithm hashAlgorithm = comparisonAlgorithm switch
             {
                 ComparisonAlgorithm.SHA1 => SHA1.Create(),
                 ComparisonAlgorithm.SHA256 => SHA256.Create(),
@@ -95,8 +95,8 @@ internal static class FileHashHelper
     }
 
     /// <summary>
-    /// Rules are sorted by SID and then by rights, so files with the same rules in a different ACL
-    /// order produce the same hash.
+    /// Rules are sorted by SID, then by rights and then by allow or deny, so files with the same
+    /// rules in a different ACL order produce the same hash.
     /// </summary>
     private static byte[] GetSortedAccessRightsHash(string filePath)
     {
@@ -105,12 +105,13 @@ internal static class FileHashHelper
             .Cast<FileSystemAccessRule>()
             .OrderBy(r => r.IdentityReference.Value)
             .ThenBy(r => r.FileSystemRights)
+            .ThenBy(r => r.AccessControlType)
             .ToList();
 
         var sb = new StringBuilder();
         foreach (var rule in accessRules)
         {
-            sb.AppendLine($"{rule.IdentityReference.Value}:{rule.FileSystemRights}");
+            sb.AppendLine($"{rule.IdentityReference.Value}:{rule.FileSystemRights}:{rule.AccessControlType}");
         }
 
         using var sha256 = SHA256.Create();

@@ -167,11 +167,11 @@ namespace FusionMonitoring.Services
                 // Only rows of the first item's MonitorPath are cleared. Items under other monitor
                 // paths are still inserted, but any of their existing (Name, Path) rows stay, and
                 // the new rows are ignored. An empty list makes First() throw, which is logged,
-                // and nothing is deleted. The delete runs outside the transaction, so it stays
-                // even if the inserts fail.
-                _connection.Execute(deleteQuery, new { MonitorPath = metaDataList.First().MonitorPath });
+                // and nothing is deleted. The delete runs inside the transaction, so it is rolled
+                // back if the transaction cannot begin or commit.
                 using (var transaction = _connection.BeginTransaction())
                 {
+                    _connection.Execute(deleteQuery, new { MonitorPath = metaDataList.First().MonitorPath }, transaction);
                     foreach (var metaData in metaDataList)
                     {
                         // A failing row is logged and skipped, and the remaining rows are still
