@@ -159,11 +159,12 @@ namespace FusionGlobal.Models
 
         #region Methods
         /// <summary>
-        /// True when the owner's rule allows both reading and writing, as Modify and FullControl do.
+        /// True only for an exact FullControl value; a rule with FullControl plus other bits
+        /// returns false.
         /// </summary>
         public bool HasReadWriteAccess()
         {
-            return CurrentUserAccessRule != null && CurrentUserAccessRule.AccessControlType == AccessControlType.Allow && CurrentUserAccessRule.FileSystemRights.HasFlag(FileSystemRights.Read | FileSystemRights.Write);
+            return CurrentUserAccessRule != null && CurrentUserAccessRule.FileSystemRights == FileSystemRights.FullControl;
         }
 
         /// <summary>
