@@ -487,8 +487,10 @@ public class AsyncReplaceWorker
                 // link-2-temp --> link-1
                 File.Replace(tmpFile, targetFile, null);
 
-                // Save network drives for dead references cleanup
-                var driveType = new DriveInfo(Path.GetPathRoot(targetFile)).DriveType;
+                // Save network drives for dead references cleanup; a UNC root (\\server\share) is a
+                // network share, which DriveInfo does not accept.
+                var root = Path.GetPathRoot(targetFile);
+                var driveType = root.StartsWith(@"\\") ? DriveType.Network : new DriveInfo(root).DriveType;
                 if (driveType == DriveType.Network)
                 {
                     _networkFiles.Add(targetFile);

@@ -80,8 +80,8 @@ namespace FusionLogic.AsyncWorker
 
         /// <summary>
         /// Builds one reversion entry per selected block, with the first selected file as source
-        /// and the files after it as references, then saves them. Returns null on cancel, when
-        /// nothing was saved, or when saving failed and the user chose Ignore or Cancel.
+        /// and the selected files after it as references, then saves them. Returns null on cancel,
+        /// when nothing was saved, or when saving failed and the user chose Ignore or Cancel.
         /// </summary>
         private ReversionContainer CreateBackupList(DoWorkEventArgs e)
         {
@@ -99,7 +99,7 @@ namespace FusionLogic.AsyncWorker
                     Duplicate source = null;
                     List<Duplicate> duplicates = new List<Duplicate>();
 
-                    var firstSelected = block.Duplicates.First(x => x.IsSelected);
+                    var firstSelected = block.Duplicates.FirstOrDefault(x => x.IsSelected);
                     var index = block.Duplicates.IndexOf(firstSelected);
                     if (block == null)
                         continue;
@@ -107,7 +107,7 @@ namespace FusionLogic.AsyncWorker
                         continue;
 
                     source = block.Duplicates[index];
-                    duplicates = block.Duplicates.GetRange(index + 1, block.Duplicates.Count - index - 1);
+                    duplicates = block.Duplicates.GetRange(index + 1, block.Duplicates.Count - index - 1).Where(x => x.IsSelected).ToList();
 
                     ReversionEntry entry = new ReversionEntry
                     {
@@ -181,6 +181,7 @@ namespace FusionLogic.AsyncWorker
                                     break;
                                 case BackupOperationDialog.Results.Ignore:
                                     tryBackup = false;
+                                    Analytics.IsUndoAvailable = false;
                                     break;
                                 // CancelAsync sets CancellationPending, which ReplaceAllDuplicates
                                 // checks straight after. e.Cancel makes WorkerCompleted see the
@@ -342,7 +343,8 @@ namespace FusionLogic.AsyncWorker
 
         /// <summary>
         /// A trial cancel is not reported as a cancellation: CancelReplaceEvent is not raised and
-        /// IsCanceled stays false. The finished event fires in every case.
+        /// IsCanceled stays false. A run that failed is reported as cancelled. The finished event
+        /// fires in every case.
         /// </summary>
         private void WorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
@@ -362,6 +364,15 @@ namespace FusionLogic.AsyncWorker
                     log.Info("Trial Version Operation Canceled");
                 }
             }
+            else if (e.Error != null)
+            {
+                log.Error("Replacement Operation failed", e.Error);
+                Analytics.ProcessCanceled = true;
+                CancelReplaceEvent(Analytics);
+            }
+
+            // Entries are cleared so the next Execute starts with an empty list.
+            reversionEntries.Clear();
 
             // Cleanup of leftover temporary links runs on its own thread, so the finished event
             // does not wait for file deletion.
@@ -382,6 +393,7 @@ namespace FusionLogic.AsyncWorker
                 Analytics = new FusionAnalytics();
             }
 
+            IsCanceled = false;
             Duplicates = duplicateBlocks;
             filesToBeDeleted = new List<string>();
             worker.RunWorkerAsync();
@@ -427,13 +439,23 @@ namespace FusionLogic.AsyncWorker
                             // backup name, the old target data is not kept.
                             File.Replace(targetFile + "_hl.tmp", targetFile, null);
 
-                            var drive = new DriveInfo(Path.GetPathRoot(targetFile));
-                            if (drive.DriveType.Equals(DriveType.Network))
+                            // A UNC root (\\server\share) is a network share, which DriveInfo
+                            // does not accept.
+                            var root = Path.GetPathRoot(targetFile);
+                            if (root.StartsWith(@"\\") || new DriveInfo(root).DriveType.Equals(DriveType.Network))
                             {
                                 networkFiles.Add(targetFile);
                                 if (!networkFiles.Contains(sourceFile))
                                     networkFiles.Add(sourceFile);
                             }
+                        }
+                        else
+                        {
+                            // The target is gone since the scan: the temporary link is removed and
+                            // the target is skipped.
+                            File.Delete(targetFile + "_hl.tmp");
+                            Analytics.SkippedFiles.Add(targetFile);
+                            return null;
                         }
                     }
                     catch (Exception ex)
