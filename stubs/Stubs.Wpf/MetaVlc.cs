@@ -156,8 +156,7 @@ namespace Meta.Vlc.Wpf
         public VlcMediaPlayer VlcMediaPlayer { get; }
 
         /// <summary>
-        /// Playback position as a fraction of the length, from 0 to 1. Setting a position within one
-        /// timer tick of the current one, as when the reported position is written back, does not seek.
+        /// Playback position as a fraction of the length, from 0 to 1.
         /// </summary>
         public float Position
         {
@@ -166,8 +165,7 @@ namespace Meta.Vlc.Wpf
                 : 0f;
             set
             {
-                if (_element.NaturalDuration.HasTimeSpan &&
-                    (_element.NaturalDuration.TimeSpan * value - _element.Position).Duration() > _timer.Interval)
+                if (_element.NaturalDuration.HasTimeSpan)
                 {
                     _element.Position = _element.NaturalDuration.TimeSpan * value;
                 }
