@@ -9,20 +9,20 @@ namespace FusionGlobal.Models
     public class ScanProgress : BaseViewModel
     {
         #region Fields
-        public int _max_Value;
+        private int _maxValue;
         private int _currentValue;
         private int _progress;
         #endregion
 
         #region Properties
-        public int MAX_Value {
-            get { return _max_Value; }
-            set { SetProperty(ref _max_Value, value, "MAX_Value"); }
+        public int MaxValue {
+            get { return _maxValue; }
+            set { SetProperty(ref _maxValue, value, "MaxValue"); }
         }
 
         public int CurrentValue {
             get { return _currentValue; }
-            // Progress is recalculated only here, so changing MAX_Value alone leaves Progress
+            // Progress is recalculated only here, so changing MaxValue alone leaves Progress
             // unchanged.
             set { SetProperty(ref _currentValue, value, "CurrentValue"); Progress = CalculateProgress(); }
         }
@@ -37,12 +37,12 @@ namespace FusionGlobal.Models
         private int CalculateProgress()
         {
             // Avoids division by zero before a maximum is known.
-            if (MAX_Value == 0)
+            if (MaxValue == 0)
                 return 0;
 
             // Decimal math rounded down, e.g. max 3, value 2 gives floor(66.67) = 66; values above
             // max go past 100.
-            return (int)Math.Floor(new decimal(100) / MAX_Value * _currentValue);
+            return (int)Math.Floor(new decimal(100) / MaxValue * _currentValue);
         }
         #endregion
     }
