@@ -42,7 +42,7 @@ namespace FusionGlobal.Models
 
             // Decimal math rounded down, e.g. max 3, value 2 gives floor(66.67) = 66; values above
             // max go past 100.
-            return (int)Math.Floor(new decimal(100) / MaxValue * _currentValue);
+            return (int)Math.Floor(100m / MaxValue * _currentValue);
         }
         #endregion
     }

@@ -25,6 +25,6 @@ public class StringConstants
     public const string NetworkDataFileName = "NetworkData.json";
     public const string ReminderParameter = "-remind";
     public const string ScanProcessLogDirectoryName = "Scans";
-    public const string ScanProcessLogFilePrefix = $"Scan_log";
+    public const string ScanProcessLogFilePrefix = "Scan_log";
     public const string VersionRestrictionFileName = "vr.ff";
 }
