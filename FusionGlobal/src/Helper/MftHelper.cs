@@ -101,11 +101,10 @@ public static class MftHelper
     public static IEnumerable<FileEntry> ScanFolderFileEntries(string folderPath, bool includeSubFolders = true)
     {
         DirectoryInfo directory = new(folderPath);
-        var path = folderPath;
 
         // A trailing separator is added so that "C:\Data" does not also match "C:\Data2" in the
         // prefix filter of the fallback.
-        if (!path.EndsWith(Path.DirectorySeparatorChar.ToString()))
+        if (!folderPath.EndsWith(Path.DirectorySeparatorChar.ToString()))
             folderPath = folderPath + Path.DirectorySeparatorChar;
 
         // Gives only the drive letter, for example "C" from "C:\".
@@ -195,9 +194,7 @@ public static class MftHelper
 
     private static IEnumerable<FileEntry> FilterOnlyCurrentFolderFiles(this List<FileEntry> entries, string folderPath)
     {
-        var path = folderPath;
-
-        if (!path.EndsWith(Path.DirectorySeparatorChar.ToString()))
+        if (!folderPath.EndsWith(Path.DirectorySeparatorChar.ToString()))
             folderPath = folderPath + Path.DirectorySeparatorChar;
 
         // Keeps only files whose Path equals the folder exactly, compared without regard to case,
