@@ -38,7 +38,7 @@ namespace FusionScanner
         /// Each relay drops the callback when nobody has subscribed, so the worker can raise it
         /// without a null check of its own.
         /// </summary>
-        private void CancelEvent(ScanAnalytics analytics)
+        private void OnWorkerCancelled(ScanAnalytics analytics)
         {
             if(Cancelled != null)
             {
@@ -46,7 +46,7 @@ namespace FusionScanner
             }
         }
 
-        private void ProgressEvent(int progress, ScanAnalytics analytics)
+        private void OnWorkerProgress(int progress, ScanAnalytics analytics)
         {
             if(ProgressUpdated != null)
             {
@@ -57,7 +57,7 @@ namespace FusionScanner
         /// <summary>
         /// Candidates arrive keyed by drive. Each list holds the entries found on that drive.
         /// </summary>
-        private void ResultEvent(Dictionary<DriveInfo, List<FileEntry>> driveCandidates, ScanAnalytics analytics)
+        private void OnWorkerFinished(Dictionary<DriveInfo, List<FileEntry>> driveCandidates, ScanAnalytics analytics)
         {
             if(Finished != null)
             {
@@ -72,9 +72,9 @@ namespace FusionScanner
         public void Scan(FusionConfiguration config, ScanAnalytics analytics)
         {
             this.scanWorker = new AsyncScanWorker(config, analytics, log, appInfo);
-            this.scanWorker.DuplicateScanFinishedEvent = new AsyncScanWorker.ScanFinishedEvent(ResultEvent);
-            this.scanWorker.ProgressUpdateEvent = new AsyncScanWorker.ScanProgressEvent(ProgressEvent);
-            this.scanWorker.ProcessCancelEvent = new AsyncScanWorker.ScanCancelEvent(CancelEvent);
+            this.scanWorker.DuplicateScanFinishedEvent = OnWorkerFinished;
+            this.scanWorker.ProgressUpdateEvent = OnWorkerProgress;
+            this.scanWorker.ProcessCancelEvent = OnWorkerCancelled;
             scanWorker.Execute();
         }
 

@@ -28,7 +28,7 @@ namespace FusionScanner.AsyncWorker
         private readonly FusionConfiguration config;
         private readonly IAbLog log;
         private readonly BackgroundWorker worker;
-        private readonly NetworkDriveHelper ntHelper;
+        private readonly NetworkDriveHelper networkDriveHelper;
         /// <summary>
         /// Reported once before the loop in computer and folder scans. Later steps compute their
         /// percentage from zero, independent of this value.
@@ -74,7 +74,7 @@ namespace FusionScanner.AsyncWorker
             this.log = log;
             Analytics = analytics;
             config = configuration;
-            ntHelper = new NetworkDriveHelper(appInfo, log, "");
+            networkDriveHelper = new NetworkDriveHelper(appInfo, log, "");
 
             // Handlers are wired once here, so the same worker serves every Execute call on this
             // instance.
@@ -207,7 +207,7 @@ namespace FusionScanner.AsyncWorker
                 {
                     // Paths from the network helper are removed from the result after the
                     // attribute filters, by exact path match.
-                    networkFiles = ntHelper.LoadNetworkFiles(config.Sources[i]);
+                    networkFiles = networkDriveHelper.LoadNetworkFiles(config.Sources[i]);
                 }
 
                 if (worker.CancellationPending)
@@ -477,7 +477,7 @@ namespace FusionScanner.AsyncWorker
 
                 if (currentDrive.DriveType == DriveType.Network)
                 {
-                    networkFiles = ntHelper.LoadNetworkFiles(Path.GetPathRoot(config.Sources[i]));
+                    networkFiles = networkDriveHelper.LoadNetworkFiles(Path.GetPathRoot(config.Sources[i]));
                 }
 
                 int scanStep = i + 1;
@@ -711,11 +711,11 @@ namespace FusionScanner.AsyncWorker
                 // dropped even when no filetype filter is set.
                 if (config.UserConfig.OnlyMediaFiles)
                 {
-                    List<string> exportFilter = new List<string>();
-                    exportFilter.AddRange(FilterList.AUDIOS_VIDEOS);
-                    exportFilter.AddRange(FilterList.IMAGES);
+                    List<string> mediaExtensions = new List<string>();
+                    mediaExtensions.AddRange(FilterList.AUDIOS_VIDEOS);
+                    mediaExtensions.AddRange(FilterList.IMAGES);
 
-                    if (IsNotMediaItem(entry.FullPath, exportFilter))
+                    if (IsNotMediaItem(entry.FullPath, mediaExtensions))
                     {
                         continue;
                     }
@@ -745,12 +745,12 @@ namespace FusionScanner.AsyncWorker
             return false;
         }
 
-        private bool IsNotMediaItem(string path, List<string> blacklist)
+        private bool IsNotMediaItem(string path, List<string> mediaExtensions)
         {
-            foreach (var b in blacklist)
+            foreach (var extension in mediaExtensions)
             {
                 // The dot is added here, so "mp3" matches "song.mp3" but not "song.amp3".
-                if (path.EndsWith("." + b, StringComparison.OrdinalIgnoreCase))
+                if (path.EndsWith("." + extension, StringComparison.OrdinalIgnoreCase))
                 {
                     return false;
                 }
@@ -759,12 +759,12 @@ namespace FusionScanner.AsyncWorker
             return true;
         }
 
-        private bool IsFilterItem(string path, string[] fileList)
+        private bool IsFilterItem(string path, string[] extensions)
         {
-            foreach (var b in fileList)
+            foreach (var extension in extensions)
             {
                 // The dot is added, so "c" matches "main.c" but not "x.doc".
-                if (path.EndsWith("." + b, StringComparison.OrdinalIgnoreCase))
+                if (path.EndsWith("." + extension, StringComparison.OrdinalIgnoreCase))
                 {
                     return true;
                 }
@@ -786,15 +786,15 @@ namespace FusionScanner.AsyncWorker
             }
 
             var entryList = new List<FileEntry>();
-            var entrySelectionFilter = new List<string>();
+            var checkedExtensions = new List<string>();
             foreach (FileFilter fileFilter in filters.Where(x => x.IsSelected))
             {
-                entrySelectionFilter.AddRange(fileFilter.FileExtensions.Where(x => x.IsChecked).Select(x => x.ExtensionName));
+                checkedExtensions.AddRange(fileFilter.FileExtensions.Where(x => x.IsChecked).Select(x => x.ExtensionName));
             }
 
             for (int i = 0; i < allEntries.Count; i++)
             {
-                if (IsFilterItem(allEntries[i].FullPath, entrySelectionFilter.ToArray()))
+                if (IsFilterItem(allEntries[i].FullPath, checkedExtensions.ToArray()))
                 {
                     entryList.Add(allEntries[i]);
                 }
