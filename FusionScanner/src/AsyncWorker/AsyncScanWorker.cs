@@ -440,7 +440,6 @@ namespace FusionScanner.AsyncWorker
         {
             log.Info("Scan Folder Process started");
             var driveCandidates = new Dictionary<DriveInfo, List<FileEntry>>();
-            var candidatesPerDrive = new List<List<FileEntry>>();
 
             // Requires at least one source. An empty Sources throws here.
             Analytics.CurrentScanSource = config.Sources[0];
@@ -632,12 +631,10 @@ namespace FusionScanner.AsyncWorker
                 // second folder on the same drive merges into the first folder's list.
                 if (driveCandidates != null && driveCandidates.Keys.Any(x => x.Name == currentDrive.Name))
                 {
-                    List<FileEntry> masterEntries = new List<FileEntry>();
-
                     // TryGetValue returns the stored list itself, so the AddRange below changes
-                    // the dictionary entry in place. The list created above is discarded. The
-                    // merged list is sorted again, as the comparison expects size order.
-                    driveCandidates.TryGetValue(driveCandidates.Keys.Single(x => x.Name == currentDrive.Name), out masterEntries);
+                    // the dictionary entry in place. The merged list is sorted again, as the
+                    // comparison expects size order.
+                    driveCandidates.TryGetValue(driveCandidates.Keys.Single(x => x.Name == currentDrive.Name), out var masterEntries);
 
                     masterEntries.AddRange(allEntries);
                     masterEntries.Sort((a, b) => a.RealSize.CompareTo(b.RealSize));
@@ -649,7 +646,6 @@ namespace FusionScanner.AsyncWorker
 
 
 
-                candidatesPerDrive.Add(allEntries);
                 Analytics.ScannedSources.Add(config.Sources[i]);
             }
             
