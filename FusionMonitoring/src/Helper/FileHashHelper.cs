@@ -17,20 +17,20 @@ internal static class FileHashHelper
     /// Returns only files that hashed successfully, keyed by full path; unreadable files are left
     /// out and their metadata is left unchanged. A repeated path keeps the last write.
     /// </summary>
-    public static ConcurrentDictionary<string, FileMetaData> ComputeHashes(List<FileMetaData> FileMetaDatas,
+    public static ConcurrentDictionary<string, FileMetaData> ComputeHashes(List<FileMetaData> files,
         ComparisonAlgorithm comparisonAlgorithm)
     {
         var fileMetaDataHashes = new ConcurrentDictionary<string, FileMetaData>();
         var coreCount = Environment.ProcessorCount;
         // Below 100 files parallelism is unbounded (-1). Otherwise one worker per 10 files, capped
         // at the core count: 250 files on 8 cores gives min(25, 8) = 8.
-        var maxDegreeOfParallelism = FileMetaDatas.Count < 100
+        var maxDegreeOfParallelism = files.Count < 100
             ? -1
-            : Math.Min(FileMetaDatas.Count / 10, coreCount);
+            : Math.Min(files.Count / 10, coreCount);
 
         var parallelOptions = new ParallelOptions { MaxDegreeOfParallelism = maxDegreeOfParallelism };
 
-        Parallel.ForEach(FileMetaDatas, parallelOptions, metaData =>
+        Parallel.ForEach(files, parallelOptions, metaData =>
         {
             var (accessRights, accessRightsHash, hash) =
                 GetFileHashAndAccessRights(metaData.FullPath, comparisonAlgorithm);

@@ -198,27 +198,27 @@ namespace FusionMonitoring.Services
         }
 
 
-        public void Delete(string fileName, string filePath)
+        public void Delete(string fileName, string folderPath)
         {
             try
             {
                 EstablishConnection();
                 // Uses the default binary collation, so the name and path must match case exactly.
                 string query = "DELETE FROM FileMetaData WHERE Name = @Name AND Path = @Path;";
-                _connection.Execute(query, new { Name = fileName, Path = filePath });
+                _connection.Execute(query, new { Name = fileName, Path = folderPath });
             }
             catch (Exception ex)
             {
                 _log?.Error("Error deleting record", ex);
             }
         }
-        public void DeleteFromBlacklist(string fileName, string filePath)
+        public void DeleteFromBlacklist(string fileName, string folderPath)
         {
             try
             {
                 EstablishConnection();
                 string query = "DELETE FROM AutoScanBlacklist WHERE Name = @Name AND Path = @Path;";
-                _connection.Execute(query, new { Name = fileName, Path = filePath });
+                _connection.Execute(query, new { Name = fileName, Path = folderPath });
             }
             catch (Exception ex)
             {
@@ -238,14 +238,14 @@ namespace FusionMonitoring.Services
                 _log?.Error("Error deleting record from AutoScan Blacklist", ex);
             }
         }
-        public void DeleteFolder(string filePath)
+        public void DeleteFolder(string folderPath)
         {
             try
             {
                 EstablishConnection();
                 // Exact match on Path only, so rows in subfolders are not removed.
                 string query = "DELETE FROM FileMetaData WHERE Path = @Path;";
-                _connection.Execute(query, new { Path = filePath });
+                _connection.Execute(query, new { Path = folderPath });
             }
             catch (Exception ex)
             {
@@ -259,8 +259,8 @@ namespace FusionMonitoring.Services
             {
                 EstablishConnection();
                 // Identify duplicate groups based on (Hash, RealSize, AccessRightsHash)
-                var duplicates = @"SELECT  Hash, RealSize, AccessRightsHash, COUNT(*) FROM FileMetaData GROUP BY  Hash, RealSize, AccessRightsHash HAVING COUNT(*) > 1;";
-                return _connection.Query<AutoScanDuplicate>(duplicates).ToList();
+                var query = @"SELECT  Hash, RealSize, AccessRightsHash, COUNT(*) FROM FileMetaData GROUP BY  Hash, RealSize, AccessRightsHash HAVING COUNT(*) > 1;";
+                return _connection.Query<AutoScanDuplicate>(query).ToList();
             }
             catch (Exception ex)
             {
@@ -269,13 +269,13 @@ namespace FusionMonitoring.Services
                 return null;
             }
         }
-        public List<FileMetaData>? GetFilesFromFolder(string filePath)
+        public List<FileMetaData>? GetFilesFromFolder(string folderPath)
         {
             try
             {
                 EstablishConnection();
                 string query = "SELECT Name,Path,MonitorPath,RealSize,Hash,CreationTime,ModificationTime,LastAccessTime,AccessRightsHash FROM FileMetaData WHERE Path = @Path;";
-                return _connection.Query<FileMetaData>(query, new { Path = filePath }).ToList();
+                return _connection.Query<FileMetaData>(query, new { Path = folderPath }).ToList();
             }
             catch (Exception ex)
             {
@@ -284,7 +284,7 @@ namespace FusionMonitoring.Services
                 return null;
             }
         }
-        public FileMetaData? GetBlacklistFile(string fileName,string filePath)
+        public FileMetaData? GetBlacklistFile(string fileName,string folderPath)
         {
             try
             {
@@ -292,7 +292,7 @@ namespace FusionMonitoring.Services
                 // COLLATE NOCASE binds only to the Name comparison, so Path is still matched
                 // case-sensitively. NOCASE folds ASCII letters only.
                 string query = "SELECT Name,Path,MonitorPath,Hash FROM AutoScanBlacklist WHERE Path = @Path AND Name = @Name COLLATE NOCASE;";
-                return _connection.Query<FileMetaData>(query, new { Path = filePath, Name=fileName }).FirstOrDefault();
+                return _connection.Query<FileMetaData>(query, new { Path = folderPath, Name=fileName }).FirstOrDefault();
             }
             catch (Exception ex)
             {
