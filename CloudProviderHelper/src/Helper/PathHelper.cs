@@ -163,8 +163,6 @@ namespace CloudProviderHelper.Helper
                     {
                         if (str.Contains("localPath"))
                         {
-                            str.ToString();
-
                             var temp = str.Split("=".ToCharArray());
 
                             var test = temp.Single(x => x.Contains("localPath"));
