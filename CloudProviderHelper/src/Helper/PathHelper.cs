@@ -68,12 +68,12 @@ namespace CloudProviderHelper.Helper
                         {
                             if (fileInfos.Any(x => x.Name.Equals(fInfo.Name)))
                             {
-                                var temp = fileInfos.Single(x => x.Name.Equals(fInfo.Name));
+                                var datFile = fileInfos.Single(x => x.Name.Equals(fInfo.Name));
                                 // The .ini beside the first matching .dat is read; a missing .ini
                                 // stops the whole search with null rather than trying other
                                 // folders.
-                                filePath = Path.Combine(temp.Directory.FullName,
-                                    Path.GetFileNameWithoutExtension(temp.FullName) + ".ini");
+                                filePath = Path.Combine(datFile.Directory.FullName,
+                                    Path.GetFileNameWithoutExtension(datFile.FullName) + ".ini");
                                 break;
                             }
                         }
@@ -90,13 +90,13 @@ namespace CloudProviderHelper.Helper
                             {
                                 // Stripping NUL characters lets text stored as UTF-16 be searched
                                 // as plain text.
-                                var temp = line.Replace("\0", "");
+                                var text = line.Replace("\0", "");
 
-                                if (temp.Contains("library"))
+                                if (text.Contains("library"))
                                 {
                                     // Splitting on quotes isolates quoted values; the first one
                                     // that names an existing directory is returned.
-                                    var paths = temp.Split("\"".ToCharArray());
+                                    var paths = text.Split("\"".ToCharArray());
 
                                     foreach (var path in paths)
                                     {
@@ -163,16 +163,16 @@ namespace CloudProviderHelper.Helper
                     {
                         if (str.Contains("localPath"))
                         {
-                            var temp = str.Split("=".ToCharArray());
+                            var parts = str.Split("=".ToCharArray());
 
-                            var test = temp.Single(x => x.Contains("localPath"));
+                            var keyPart = parts.Single(x => x.Contains("localPath"));
 
-                            var index = temp.ToList().FindIndex(x => x.Equals(test));
+                            var index = parts.ToList().FindIndex(x => x.Equals(keyPart));
 
                             // Takes the value after "localPath=", drops everything from its last
                             // forward slash and converts slashes, e.g. "C:/Users/a/ownCloud/"
                             // becomes "C:\Users\a\ownCloud".
-                            return temp[index + 1].Substring(0, temp[index + 1].LastIndexOf("/")).Replace("/", "\\");
+                            return parts[index + 1].Substring(0, parts[index + 1].LastIndexOf("/")).Replace("/", "\\");
                         }
                     }
                 }
@@ -238,12 +238,12 @@ namespace CloudProviderHelper.Helper
 
         public string getICloudPath()
         {
-            var accountsPath = Path.Combine(
+            var iCloudDrivePath = Path.Combine(
                 Environment.GetFolderPath(Environment.SpecialFolder.UserProfile),
                 "iCloudDrive");
 
-            if (Directory.Exists(accountsPath))
-                return accountsPath;
+            if (Directory.Exists(iCloudDrivePath))
+                return iCloudDrivePath;
 
             return null;
         }
