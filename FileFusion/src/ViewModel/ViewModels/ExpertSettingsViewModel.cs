@@ -4,711 +4,1111 @@ using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Linq;
-using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
 using AbCloud;
 using AbCloud.Models.Enums;
 using AbCommons.Commands;
 using AbCommons.ViewModels;
-using AbDefault;
-using CloudProviderHelper.Helper;
-using FileFusion.Model.Mediator;
-using FileFusion.View.Views;
-using FileFusion.ViewModel.Converter;
-using FileFusion.Helper;
+using AbLanguage;
+using AbLanguage.Interface;
+using AbLanguage.Model;
+using AbLog.Commons.Interfaces;
+using Easy.MessageHub;
+using FileFusion.Interfaces;
+using FileFusion.Model.Enum;
+using FileFusion.Model.Messages;
+using FileFusion.View.Controls.Settings;
+using FusionGlobal;
 using FusionGlobal.Enums;
 using FusionGlobal.Filter;
 using FusionGlobal.Helper;
 using FusionGlobal.Models;
+using FusionMonitoring.Services;
 using Ookii.Dialogs.Wpf;
+using AbstractApplication = AbDefault.AbstractApplication;
 
-namespace FileFusion.ViewModel.ViewModels {
-	public class ExpertSettingsViewModel : BaseViewModel {
-		private PathHelper cloudPathHelper;
-		private IMediator mediator;
-		private FusionConfiguration config;
-		private ExpertConfiguration userConfig;
+namespace FileFusion.ViewModel.ViewModels;
 
-		private List<string> customList;
+public class ExpertSettingsViewModel : BaseViewModel
+{
+    private readonly IAbLog                _log;
+    private readonly IMessageHub           _messageHub;
+    private readonly ILanguage                  _language;
+    private readonly IConfigurationService      _configurationService;
+    private readonly AbCloudManager _cloudManager;
+    private readonly Dispatcher     _dispatcher;
+    private readonly ObservableCollection<string> _blacklist;
+    private readonly MonitoringBlacklistManagerService _monitoringBlacklistManagerService;
 
-		private bool onlyMediaFilesAllowed;
-		private List<string> MediaRestrictions;
-		private List<string> _comparisonAlgorithms;
-		private string _selectedComparisonAlgorithm;
-		private ExpertSettings _expertSettingsView;
-		private ScanLocation _scanLocation;
-		private string _selectedMinSize;
-		private List<string> _minSizeList;
-		private List<FileFilter> _filterList;
-		private ObservableCollection<string> _blacklist;
-		private ObservableCollection<string> _filterCollection;
-		private Dispatcher dispatcher;
+    private ExpertConfiguration   _userConfig;
+    private bool                _onlyMediaFilesAllowed;
+    private List<string>?       _mediaRestrictions;
+    private bool                _isLoaded;
+    private bool                _isAutoScanActive;
+    private ObservableCollection<string>   _comparisonAlgorithms;
+    private string                         _selectedComparisonAlgorithm;
+    private ExpertSettings                 _expertSettingsView;
+    private ScanLocation                   _scanLocation;
+    private string                         _selectedMinSize;
+    private ObservableCollection<string>   _minSizeList;
+    private List<FileFilter>               _filterList;
+    private ObservableCollection<string> _filterCollection;
+    private string[]                       _sources;
+    private string                         _externBackupPath;
 
-		private string[] _sources;
+    private string _safeScanRecommended;
+    private string _addCustomFilterText;
 
-		private string _externBackupPath;
-		private string _safeScanRecommended;
-		private string _addText;
-		private string _filetypeFilterWarning;
-		private bool _safeScan;
-		private bool _includeHiddenFiles;
-		private bool _externBackup;
-		private bool _searchExpanded;
-		private bool _blacklistExpanded;
-		private bool _filetypeExpanded;
-		private FileFilter _documentFilter;
-		private FileFilter _customFilter;
-		private FileFilter _imageFilter;
-		private FileFilter _mediaFilter;
-		private Visibility _cobiVisibility;
-		private AbCloudManager cloudManager;
+    private bool _safeScan;
+    private bool _includeHiddenFiles;
+    private bool _externBackup;
+    private bool _blacklistExpanded = true;
+    private bool _searchExpanded;
+    private bool _filetypeExpanded;
 
-		public ExpertSettings ExpertSettingsView {
-			get => _expertSettingsView;
-			set => SetProperty(ref _expertSettingsView, value);
-		}
+    private FileFilter _documentFilter;
+    private FileFilter _customFilter;
+    private FileFilter _imageFilter;
+    private FileFilter _mediaFilter;
 
-		public string FiletypeFilterWarning {
-			get => _filetypeFilterWarning;
-			set => SetProperty(ref _filetypeFilterWarning, value);
-		}
+    private int      _selectedIndexFileType;
+    private FilterType   _selectedFileType;
+    private bool _isFileTypeFiltered;
 
-		public string SafeScanRecommended {
-			get => _safeScanRecommended;
-			set => SetProperty(ref _safeScanRecommended, value);
-		}
+    public ExpertSettingsViewModel(IAbLog log, IMessageHub messageHub, ILanguage? language, Dispatcher dispatcher, 
+    	IConfigurationService configurationService, 
+    	MonitoringBlacklistManagerService monitoringBlacklistManagerService, AutoScanViewModel autoScanViewModel)
+    {
+        _log  				  = log;
+        _messageHub              = messageHub;
+	    _language                = language;
+        _dispatcher           = dispatcher;
+        _configurationService   = configurationService;
+        _monitoringBlacklistManagerService = monitoringBlacklistManagerService;
 
-		public Visibility CobiVisibility {
-			get => _cobiVisibility;
-			set => SetProperty(ref _cobiVisibility, value);
-		}
+        var userConfig = configurationService.GetExpertConfiguration();
+        var userSettings = new FusionConfiguration(ScanLocation.Both, null, userConfig);
 
-		public string ExternBackupPath {
-			get => _externBackupPath;
-			set => SetProperty(ref _externBackupPath, value);
-		}
+        _language.LanguageChanged += Language_LanguageChanged;
+        ScanLocation = userSettings.ScanLocation;
+        Sources      = userSettings.Sources;
 
-		public bool ExternBackup {
-			get => _externBackup;
-			set => SetProperty(ref _externBackup, value);
-		}
+        CloudProviderItems               =  [];
+        CloudProviderItems.CollectionChanged += ProviderItemChange;
+        _cloudManager = new AbCloudManager(_log);
+        
+        FilterCollection  = [];
+        FilterList        = [];
+        ImageFilter    = FilterHelper.GetFilter(FilterType.Image, _language);
+        DocumentFilter = FilterHelper.GetFilter(FilterType.Document, _language);
+        MediaFilter    = FilterHelper.GetFilter(FilterType.Media, _language);
+        CustomFilter   = FilterHelper.GetFilter(FilterType.Custom, _language);
 
-		public string SelectedComparisonAlgorithm {
-			get => _selectedComparisonAlgorithm;
-			set => SetProperty(ref _selectedComparisonAlgorithm, value);
-		}
+        MediaFilter.PropertyChanged    += UpdateFilter;
+        DocumentFilter.PropertyChanged += UpdateFilter;
+        ImageFilter.PropertyChanged    += UpdateFilter;
 
-		public ObservableCollection<CloudProviderItem> CloudProviderItems { get; set; }
+        SafeScanRecommended = _language?.GetTranslation("FileFusion.ExpertSettings.SafeScan") + ' ' + _language?.GetTranslation("FileFusion.ExpertSettings.Recommended");
 
-		public List<string> MinSizeList {
-			get => _minSizeList;
-			set => SetProperty(ref _minSizeList, value);
-		}
+        // In this edition media restrictions are set up from the document and image lists, but
+        // LoadExpertSettings later overwrites _onlyMediaFilesAllowed with the stored
+        // OnlyMediaFiles value.
+        if (IsLanvenex)
+        {
+            _onlyMediaFilesAllowed = true;
+            _mediaRestrictions     = [];
+            _mediaRestrictions.AddRange(FilterHelper.Documents);
+            _mediaRestrictions.AddRange(FilterHelper.Images);
+        }
+        else
+        {
+            _onlyMediaFilesAllowed = false;
+        }
 
-		public string SelectedMinSize {
-			get => _selectedMinSize;
-			set => SetProperty(ref _selectedMinSize, value);
-		}
+        _blacklist    = [];
+        // The recommended entry carries a translated suffix, so it is never compared as a whole
+        // string. SaveExpertSettings only checks the "4096" prefix, and LoadExpertSettings
+        // rebuilds the same label when the stored threshold is 4096.
+        MinSizeList = [
+	        "0", "1024", "2048", "4096 " + _language?.GetTranslation("FileFusion.ExpertSettings.Recommended")
+        ];
 
-		public bool IncludeHiddenFiles {
-			get => _includeHiddenFiles;
-			set => SetProperty(ref _includeHiddenFiles, value);
-		}
+        // The Hash entry is labelled the same way as the recommended size. SaveExpertSettings maps
+        // any item starting with "Hash" back to ComparisonAlgorithm.Hash and parses the others
+        // with Enum.Parse, so every other entry must be a bare enum name.
+        ComparisonAlgorithms = [
+	        ComparisonAlgorithm.Mtx.ToString(),
+	        ComparisonAlgorithm.Hash + " " + _language?.GetTranslation("FileFusion.ExpertSettings.Recommended"), 
+	        ComparisonAlgorithm.Metadata.ToString(),
+	        ComparisonAlgorithm.Bit.ToString()
+        ];
+        // This must run before the filter loop and InitCloudProviders. It sets _userConfig and
+        // FilterList, which both read. While it runs _isLoaded is still false, so the setters it
+        // calls do not save.
+        LoadExpertSettings();
 
-		public string[] Sources {
-			get => _sources;
-			set => SetProperty(ref _sources, value);
-		}
+        // The loop iterates over a copy because setting IsSelected on a template raises
+        // UpdateFilter, which can add to or remove from FilterList during the loop.
+        foreach (var filter in FilterList.ToList())
+        {
+	        switch (filter.FilterType)
+	        {
+		        case FilterType.Document:
+			        DocumentFilter.IsSelected      = filter.IsSelected;
+			        DocumentFilter.FileExtensions  = filter.FileExtensions;
+			        break;
+		        case FilterType.Image:
+			        ImageFilter.IsSelected      = filter.IsSelected;
+			        ImageFilter.FileExtensions  = filter.FileExtensions;
+			        break;
+		        case FilterType.Media:
+			        MediaFilter.IsSelected      = filter.IsSelected;
+			        MediaFilter.FileExtensions  = filter.FileExtensions;
+			        break;
+		        case FilterType.Custom:
+			        // The stored custom filter replaces the default instance. It has no
+			        // PropertyChanged hook, because UpdateFilter is only attached to the three
+			        // templates.
+			        CustomFilter   = filter;
+			        break;
+	        }
 
-		public ScanLocation ScanLocation {
-			get => _scanLocation;
-			set => SetProperty(ref _scanLocation, value);
-		}
+	        AddFilterTemplateToCollection(filter);
+        }
 
-		public List<string> ComparisonAlgorithms {
-			get => _comparisonAlgorithms;
-			set => SetProperty(ref _comparisonAlgorithms, value);
-		}
+        // Items are created with IsBlacklisted already set from _userConfig.Blacklist. They are
+        // only hooked to BlacklistChange when they are added, so building the list raises no
+        // saves.
+        InitCloudProviders();
+        InitCommands();
 
-		public ObservableCollection<string> Blacklist {
-			get => _blacklist;
-			set => SetProperty(ref _blacklist, value);
-		}
+        // When the running state is broadcast, the auto-scan indicator follows it. This is
+        // independent of the settings stored here.
+        _messageHub.Subscribe<IsAutoScanRunningChanged>(r =>
+        {
+	        SetIsAutoScanActive(r.IsAutoScanRunning);
+        });
+        // A start before this instance existed has already been announced.
+        SetIsAutoScanActive(autoScanViewModel.IsAutoScanRunning);
+    }
 
-		public bool SafeScan {
-			get => _safeScan;
-			set => SetProperty(ref _safeScan, value);
-		}
+  private void InitCloudProviders()
+    {
+        _log?.Info("Populating list of detected cloud providers...");
+        
+        AddCloudProviderItemToBlacklistOptionIfInstalled(CloudProvider.Dropbox);
+        AddCloudProviderItemToBlacklistOptionIfInstalled(CloudProvider.GoogleDrive);
+        AddCloudProviderItemToBlacklistOptionIfInstalled(CloudProvider.OneDrive);
+        AddCloudProviderItemToBlacklistOptionIfInstalled(CloudProvider.NextCloud);
+        AddCloudProviderItemToBlacklistOptionIfInstalled(CloudProvider.MegaSync);
+        AddCloudProviderItemToBlacklistOptionIfInstalled(CloudProvider.ElementsCloud);
+        AddCloudProviderItemToBlacklistOptionIfInstalled(CloudProvider.iCloud);
+    }
+    
+    private void InitCommands()
+    {
+	    RemoveBlacklistItemCommand    = new RelayCommand(RemoveBlacklistItem);
+	    AddBlacklistItemCommand       = new RelayCommand(AddFolder);
+	    RemoveCustomFilterCommand     = new RelayCommand(RemoveCustomFilter);
+	    AddCustomFilterCommand        = new RelayCommand(AddCustomFilter,IsInputValid);
+	    ClearFilterListCommand        = new RelayCommand(Clearlist,HasListItems);
+	    SelectAllCommand              = new RelayCommand(SelectAll,CanClearOrSelectAll);
+	    ToggleFileExtensionCommand    = new RelayCommand(ToggleFileExtension);
+	    ClearAllCommand               = new RelayCommand(ClearAll,CanClearOrSelectAll);
+	    OpenAutoScanCommand           = new RelayCommand(OpenAutoScan);
+    }
+    
+    public ExpertSettings ExpertSettingsView
+    {
+	    get => _expertSettingsView;
+	    set => SetProperty(ref _expertSettingsView, value);
+    }
+    
+    public string SafeScanRecommended
+    {
+	    get => _safeScanRecommended;
+	    set => SetProperty(ref _safeScanRecommended, value);
+    }
+    
+    public string ExternBackupPath
+    {
+	    get => _externBackupPath;
+	    set => SetProperty(ref _externBackupPath, value);
+    }
 
-		public FileFilter DocumentFilter {
-			get => _documentFilter;
-			set => SetProperty(ref _documentFilter, value);
-		}
+    public bool ExternBackup
+    {
+	    get => _externBackup;
+	    set => SetProperty(ref _externBackup, value);
+    }
+    
+    public string SelectedComparisonAlgorithm
+    {
+	    get => _selectedComparisonAlgorithm;
+	    set
+	    {
+		    // Saving happens only after loading, and only when the value actually changes, so
+		    // restoring the settings never writes them back.
+		    if (value != _selectedComparisonAlgorithm && _isLoaded)
+		    {
+			    SetProperty(ref _selectedComparisonAlgorithm, value);
+			    SaveExpertSettings();
+			    // This must come after SaveExpertSettings. The hashes read _userConfig.Algorithm,
+			    // which the save has just rebuilt from the new selection.
+			    UpdateMonitoringBlacklistHashes();
+		    }
+		    else
+		    {
+			    SetProperty(ref _selectedComparisonAlgorithm, value);
+		    }
+	    }
+    }
+    
+	private void UpdateMonitoringBlacklistHashes()
+	{
+	    _monitoringBlacklistManagerService.UpdateHashes(_userConfig.Algorithm);
+	}
+    
+    public ObservableCollection<CloudProviderItem> CloudProviderItems { get; }
+    
+    public ObservableCollection<string> MinSizeList
+    {
+	    get => _minSizeList;
+	    private set => SetProperty(ref _minSizeList, value);
+    }
+    
+    public string SelectedMinSize
+    {
+	    get => _selectedMinSize;
+	    set
+	    {
+		    if (value != _selectedMinSize && _isLoaded)
+		    {
+			    SetProperty(ref _selectedMinSize, value);
+			    SaveExpertSettings();
+		    }
+		    else
+		    {
+			    SetProperty(ref _selectedMinSize, value);
+		    }
+	    }
+    }
+    
+    public bool IncludeHiddenFiles
+    {
+	    get => _includeHiddenFiles;
+	    set
+	    {
+		    if (value != _includeHiddenFiles && _isLoaded)
+		    {
+			    SetProperty(ref _includeHiddenFiles, value);
+			    SaveExpertSettings();
+		    }
+		    else
+		    {
+			    SetProperty(ref _includeHiddenFiles, value);
+		    }
+	    }
+    }
+    
+    public string[] Sources
+    {
+	    get => _sources;
+	    set => SetProperty(ref _sources, value);
+    }
+    
+    public ScanLocation ScanLocation
+    {
+	    get => _scanLocation;
+	    set => SetProperty(ref _scanLocation, value);
+    }
 
-		public FileFilter CustomFilter {
-			get => _customFilter;
-			set => SetProperty(ref _customFilter, value);
-		}
+    public ObservableCollection<string> ComparisonAlgorithms
+    {
+	    get => _comparisonAlgorithms;
+	    private set => SetProperty(ref _comparisonAlgorithms, value);
+    }
+ 
+    public ObservableCollection<string> Blacklist => _blacklist;
+    
+    public bool SafeScan
+    {
+	    get => _safeScan;
+	    set
+	    {
+		    if (value != _safeScan && _isLoaded)
+		    {
+			    SetProperty(ref _safeScan, value);
+			    SaveExpertSettings();
+		    }
+		    else
+		    {
+			    SetProperty(ref _safeScan, value);
+		    }
+	    }
+    }
+    
+    public FileFilter DocumentFilter
+    {
+	    get => _documentFilter;
+	    set => SetProperty(ref _documentFilter, value);
+    }
 
-		public FileFilter ImageFilter {
-			get => _imageFilter;
-			set => SetProperty(ref _imageFilter, value);
-		}
+    public FileFilter CustomFilter
+    {
+	    get => _customFilter;
+	    set => SetProperty(ref _customFilter, value);
+    }
 
-		public FileFilter MediaFilter {
-			get => _mediaFilter;
-			set => SetProperty(ref _mediaFilter, value);
-		}
+    public FileFilter ImageFilter
+    {
+	    get => _imageFilter;
+	    set => SetProperty(ref _imageFilter, value);
+    }
 
-		public ObservableCollection<string> FilterCollection {
-			get => _filterCollection;
-			set => SetProperty(ref _filterCollection, value);
-		}
+    public FileFilter MediaFilter
+    {
+	    get => _mediaFilter;
+	    set => SetProperty(ref _mediaFilter, value);
+    }
 
-		public List<FileFilter> FilterList {
-			get => _filterList;
-			set => SetProperty(ref _filterList, value);
-		}
+    public ObservableCollection<string> FilterCollection
+    {
+	    get => _filterCollection;
+	    private set => SetProperty(ref _filterCollection, value);
+    }
 
-		public bool SearchExpanded {
-			get => _searchExpanded;
-			set => SetProperty(ref _searchExpanded, value);
-		}
+    public List<FileFilter> FilterList
+    {
+	    get => _filterList;
+	    private set => SetProperty(ref _filterList, value);
+    }
 
-		public bool BlacklistExpanded {
-			get => _blacklistExpanded;
-			set => SetProperty(ref _blacklistExpanded, value);
-		}
+    public bool SearchExpanded
+    {
+	    get => _searchExpanded;
+	    set => SetProperty(ref _searchExpanded, value);
+    }
 
-		public bool FileTypeExpanded {
-			get => _filetypeExpanded;
-			set => SetProperty(ref _filetypeExpanded, value);
-		}
+    public bool BlacklistExpanded
+    {
+	    get => _blacklistExpanded;
+	    set => SetProperty(ref _blacklistExpanded, value);
+    }
 
-		public string AddText {
-			get => _addText;
-			set => SetProperty(ref _addText, value);
-		}
+    public bool FileTypeExpanded
+    {
+	    get => _filetypeExpanded;
+	    set => SetProperty(ref _filetypeExpanded, value);
+    }
+    
+    public string AddCustomFilterText
+    {
+	    get => _addCustomFilterText;
+	    set => SetProperty(ref _addCustomFilterText, value);
+    }
+    
+    public int SelectedIndexFileType
+    {
+	    get => _selectedIndexFileType;
+	    set
+	    {
+		    SetProperty(ref _selectedIndexFileType, value);
+		    // The index is cast directly to FilterType, so the order of the file type list must
+		    // match the enum's numeric values.
+		    SelectedFileType = (FilterType)_selectedIndexFileType; 
+	    } 
+    }
+    
+    public FilterType SelectedFileType
+    {
+	    get => _selectedFileType;
+	    set => SetProperty(ref _selectedFileType, value);
+    }
+    
+    public bool IsAutoScanActive
+    {
+	    get => _isAutoScanActive;
+	    set => SetProperty(ref _isAutoScanActive, value);
+    }
 
-		public ICommand GoBackCommand { get; set; }
+    public bool IsLanvenex => App.IsLanvenex || App.IsLanvenexPrint;
 
-		public ICommand RemoveBlacklistItemCommand { get; set; }
+    public bool IsFileTypeFiltered
+    {
+	    get => _isFileTypeFiltered;
+	    set
+	    {
+		    if (value != _isFileTypeFiltered && _isLoaded)
+		    {
+			    SetProperty(ref _isFileTypeFiltered, value);
+			    SaveExpertSettings();
+		    }
+		    else
+		    {
+			    SetProperty(ref _isFileTypeFiltered, value);
+		    }
+	    }
+    }
 
-		public ICommand AddBlacklistItemCommand { get; set; }
+	#region Commands
+	public ICommand RemoveBlacklistItemCommand { get; private set; }
+    public ICommand AddBlacklistItemCommand { get; private set; }
+    public ICommand RemoveCustomFilterCommand { get; private set; }
+    public ICommand AddCustomFilterCommand { get; private set; }
+    public ICommand ClearFilterListCommand { get; private set; }
+    public ICommand SelectAllCommand { get; private set; }
+    public ICommand ToggleFileExtensionCommand { get; private set; }
+    public ICommand ClearAllCommand { get; private set; }
+    public ICommand OpenAutoScanCommand { get; private set; }
 
-		public ICommand RemoveFilterItemCommand { get; set; }
+    #endregion
 
-		public ICommand AddFilterItemCommand { get; set; }
-
-		public ICommand ClearFilterListCommand { get; set; }
-
-		public ExpertSettingsViewModel(FusionConfiguration config) {
-			ScanLocation = config.ScanLocation;
-			Sources = config.Sources;
-			CloudProviderItems = new ObservableCollection<CloudProviderItem>();
-			// Subscribed before Init because Init is what adds the detected cloud items.
-			CloudProviderItems.CollectionChanged += ProviderItemChange;
-			Init();
-		}
-
-		private void ProviderItemChange(object sender, NotifyCollectionChangedEventArgs e) {
-			// Each provider item is hooked as it enters the collection, so only later
-			// IsBlacklisted changes reach Blacklist. The value set in the item's initializer is
-			// not seen by this handler.
-			if (e.NewItems.Count > 0) {
-				foreach (var newProvider in e.NewItems) {
-					((CloudProviderItem)newProvider).PropertyChanged += BlacklistChange;
-				}
+    private void ProviderItemChange(object sender, NotifyCollectionChangedEventArgs e)
+	{
+		// Hooks each provider item as it is added, so that toggling IsBlacklisted in the UI
+		// updates the blacklist.
+		if (e.NewItems.Count > 0)
+		{
+			foreach (var newCloudProviderItem in e.NewItems)
+			{
+				((CloudProviderItem)newCloudProviderItem).PropertyChanged += BlacklistChange;
 			}
-		}
-
-		/// <summary>
-		/// Keeps Blacklist in step with a cloud folder's checkbox. The Contains checks stop a path
-		/// from being listed twice when it also comes from the saved list or was added by hand.
-		/// </summary>
-		private void BlacklistChange(object sender, PropertyChangedEventArgs e) {
-			if (e.PropertyName.Equals("IsBlacklisted", StringComparison.OrdinalIgnoreCase)) {
-				var path = ((CloudProviderItem)sender).Path;
-				if (((CloudProviderItem)sender).IsBlacklisted) {
-					if (!Blacklist.Contains(path)) {
-						Blacklist.Add(path);
-					}
-				} else {
-					if (Blacklist.Contains(path)) {
-						Blacklist.Remove(path);
-					}
-				}
-			}
-		}
-
-		private void Init() {
-			dispatcher = Dispatcher.CurrentDispatcher;
-			mediator = Mediator.Instance;
-			cloudManager = new AbCloudManager(AbstractApplication.Log);
-			FiletypeFilterWarning = "";
-			cloudPathHelper = new PathHelper();
-			GoBackCommand = new RelayCommand(GoBack);
-			RemoveBlacklistItemCommand = new RelayCommand(RemoveBlacklistItem);
-			AddBlacklistItemCommand = new RelayCommand(AddFolder);
-			RemoveFilterItemCommand = new RelayCommand(RemoveItem);
-			AddFilterItemCommand = new RelayCommand(AddItem, IsInputValid);
-			ClearFilterListCommand = new RelayCommand(Clearlist, HasListItems);
-
-			FilterCollection = new ObservableCollection<string>();
-			if (FilterList == null) {
-				FilterList = new List<FileFilter>();
-			}
-
-			customList = new List<string>();
-
-			ImageFilter = FilterHelper.GetFilter(FilterType.Image);
-			DocumentFilter = FilterHelper.GetFilter(FilterType.Document);
-			MediaFilter = FilterHelper.GetFilter(FilterType.Media);
-			CustomFilter = FilterHelper.GetFilter(FilterType.Custom);
-			// The custom filter is not hooked; its extensions are tracked through customList
-			// instead.
-			MediaFilter.PropertyChanged += UpdateFilter;
-			DocumentFilter.PropertyChanged += UpdateFilter;
-			ImageFilter.PropertyChanged += UpdateFilter;
-			List<Dictionary<CloudType, string>> cobiPaths = new List<Dictionary<CloudType, string>>();
-			if (cloudManager.IsInstalled(CloudProvider.Dropbox)) {
-				AddCloudProviderItemToBlacklistOption(CloudProvider.Dropbox);
-			}
-
-			if (cloudManager.IsInstalled(CloudProvider.Google)) {
-				AddCloudProviderItemToBlacklistOption(CloudProvider.Google);
-			}
-
-			if (cloudManager.IsInstalled(CloudProvider.OneDrive)) {
-				AddCloudProviderItemToBlacklistOption(CloudProvider.OneDrive);
-			}
-
-			if (cloudManager.IsInstalled(CloudProvider.Box)) {
-				AddCloudProviderItemToBlacklistOption(CloudProvider.Box);
-			}
-
-			if (cloudManager.IsInstalled(CloudProvider.MegaSync)) {
-				AddCloudProviderItemToBlacklistOption(CloudProvider.MegaSync);
-			}
-
-			if (cloudManager.IsInstalled(CloudProvider.pCloud)) {
-				AddCloudProviderItemToBlacklistOption(CloudProvider.pCloud);
-			}
-
-			SafeScanRecommended = Application.Current.TryFindResource("FileFusion.ExpertSettings.SafeScan") + " " +
-			                      Application.Current.TryFindResource("FileFusion.ExpertSettings.Recommended");
-			SafeScanRecommended = Application.Current.TryFindResource("FileFusion.ExpertSettings.SafeScan") + " " +
-			                      Application.Current.TryFindResource("FileFusion.ExpertSettings.Recommended");
-			SafeScanRecommended = Application.Current.TryFindResource("FileFusion.ExpertSettings.SafeScan") + " " +
-			                      Application.Current.TryFindResource("FileFusion.ExpertSettings.Recommended");
-
-			CobiVisibility = Visibility.Visible;
-			onlyMediaFilesAllowed = false;
-			Blacklist = new ObservableCollection<string>();
-			// The recommended size carries a localized suffix. Load and save match it on the
-			// "4096" prefix rather than the full text, so "4096 <suffix>" maps to 4096 and "1024"
-			// is parsed directly.
-			MinSizeList = new List<string>() {
-				"0", "1024", "2048", $"4096 {Application.Current.TryFindResource("FileFusion.ExpertSettings.Recommended")}"
-			};
-			// Only ByThird gets the suffix. The other entries must equal the enum names exactly
-			// because SaveExpertSettings parses them with Enum.Parse.
-			ComparisonAlgorithms = new List<string>() {
-				ComparisonAlgorithm.Bitwise.ToString(),
-				ComparisonAlgorithm.ByThird + " " + Application.Current.TryFindResource("FileFusion.ExpertSettings.Recommended"),
-				ComparisonAlgorithm.DateTime.ToString(), ComparisonAlgorithm.ByFull.ToString()
-			};
-			// Must run after MinSizeList, ComparisonAlgorithms and Blacklist exist. It selects
-			// entries whose text must match those lists and queues adds to Blacklist.
-			LoadExpertSettings();
-			// Copies the stored selection onto the template filters. Setting IsSelected can raise
-			// UpdateFilter, which moves the template's extensions into FilterCollection.
-			foreach (var item in FilterList) {
-				switch (item.FilterType) {
-					case FilterType.Document:
-						DocumentFilter.IsSelected = item.IsSelected;
-						break;
-					case FilterType.Image:
-						ImageFilter.IsSelected = item.IsSelected;
-						break;
-					case FilterType.Media:
-						MediaFilter.IsSelected = item.IsSelected;
-						break;
-					case FilterType.Custom:
-						// Stored custom extensions go into customList so SaveExpertSettings can
-						// rebuild the custom filter from them.
-						customList.AddRange(item.FileExtensions);
-						break;
-					default:
-
-						break;
-				}
-				AddFilterTemplateToCollection(item);
-			}
-		}
-
-		private void AddCloudProviderItemToBlacklistOption(CloudProvider provider) {
-			foreach (var item in cloudManager.GetPaths(provider)) {
-				var itm = new CloudProviderItem() {
-					Provider = provider,
-					Type = item.Key,
-					Path = item.Value,
-					IsBlacklisted = false
-				};
-				CloudProviderItems?.Add(itm);
-			}
-		}
-
-		/// <summary>
-		/// Clearing is only offered while at least one extension is listed.
-		/// </summary>
-		private bool HasListItems(object obj) {
-			if (FilterCollection.Count > 0) {
-				return true;
-			}
-
-			return false;
-		}
-
-		/// <summary>
-		/// Gates the add command on non-blank text that is not already listed.
-		/// </summary>
-		private bool IsInputValid(object obj) {
-			if (!string.IsNullOrWhiteSpace((string)obj) &&
-			    !FilterCollection.Contains((string)obj)) {
-				return true;
-			}
-
-			return false;
-		}
-
-		/// <summary>
-		/// Deselecting the templates raises UpdateFilter, which removes their entries from
-		/// FilterList.
-		/// </summary>
-		private void Clearlist(object obj) {
-			FilterCollection.Clear();
-			customList.Clear();
-			ImageFilter.IsSelected = false;
-			DocumentFilter.IsSelected = false;
-			MediaFilter.IsSelected = false;
-		}
-
-		private void UpdateFilter(object sender, PropertyChangedEventArgs e) {
-			if (e.PropertyName == "IsSelected") {
-				ManageTemplateConnection((FileFilter)sender);
-			}
-		}
-
-		private void AddItem(object obj) {
-			if (string.IsNullOrWhiteSpace((string)obj)) {
-				return;
-			}
-
-			// Spaces are stripped before splitting, so "jpg, png" gives "jpg" and "png". Commas
-			// are checked first; semicolons are used only when no comma is present.
-			string value = ((string)obj).Replace(" ", "");
-			string[] items = null;
-
-			if (value.Contains(",")) {
-				items = value.Split(",".ToCharArray());
-			} else if (value.Contains(";")) {
-				items = value.Split(";".ToCharArray());
-			}
-
-			if (items != null) {
-				foreach (var itm in items) {
-					if (!FilterCollection.Contains(itm) && IsRestrictedItem(value)) {
-						FilterCollection.Add(itm);
-						customList.Add(itm);
-					}
-				}
-			} else {
-				if (!FilterCollection.Contains(value) && IsRestrictedItem(value)) {
-					FilterCollection.Add(value);
-					customList.Add(value);
-				}
-			}
-
-			// Clears the input box after every attempt.
-			AddText = "";
-		}
-
-		private bool IsRestrictedItem(string item) {
-			return true;
-		}
-
-		/// <summary>
-		/// Removing one extension of a selected template deselects the whole template, then re-adds
-		/// its other extensions as custom entries. Finally the clicked one is removed. For example,
-		/// removing "png" from the image template keeps the remaining image extensions as custom
-		/// ones.
-		/// </summary>
-		private void RemoveItem(object obj) {
-			if (!customList.Contains((string)obj)) {
-				if (ImageFilter.FileExtensions.Contains((string)obj)) {
-					ImageFilter.IsSelected = false;
-					foreach (var ext in ImageFilter.FileExtensions) {
-						if (!customList.Contains(ext)) {
-							customList.Add(ext);
-							FilterCollection.Add(ext);
-						}
-					}
-				} else if (DocumentFilter.FileExtensions.Contains((string)obj)) {
-					DocumentFilter.IsSelected = false;
-					foreach (var ext in DocumentFilter.FileExtensions) {
-						if (!customList.Contains(ext)) {
-							customList.Add(ext);
-							FilterCollection.Add(ext);
-						}
-					}
-				} else if (MediaFilter.FileExtensions.Contains((string)obj)) {
-					MediaFilter.IsSelected = false;
-					foreach (var ext in MediaFilter.FileExtensions) {
-						if (!customList.Contains(ext)) {
-							customList.Add(ext);
-							FilterCollection.Add(ext);
-						}
-					}
-				}
-			}
-
-			if (FilterCollection.Contains((string)obj)) {
-				FilterCollection.Remove((string)obj);
-			}
-
-			if (customList.Contains((string)obj)) {
-				customList.Remove((string)obj);
-			}
-		}
-
-		/// <summary>
-		/// On select, the extensions are first taken out of the custom list so they are not kept
-		/// both as custom and as template entries. On deselect, the template leaves FilterList and
-		/// the collection, then any custom copies go too.
-		/// </summary>
-		private void ManageTemplateConnection(FileFilter filter) {
-			if (filter.IsSelected) {
-				RemoveFilterTemplateFromCustomFilter(filter);
-				AddFilterTemplateToCollection(filter);
-			} else {
-				RemoveFilterTemplateFromCollection(filter);
-				RemoveFilterTemplateFromCustomFilter(filter);
-			}
-		}
-
-		/// <summary>
-		/// FilterList holds at most one filter per FilterType. A template that is added new is
-		/// marked selected.
-		/// </summary>
-		private void AddFilterTemplateToCollection(FileFilter filter) {
-			if (filter != null && filter.FileExtensions != null) {
-				var contained = FilterList.Find(x => (x.FilterType == filter.FilterType));
-				if (contained == null) {
-					contained = filter;
-					contained.IsSelected = true;
-					FilterList.Add(contained);
-				}
-
-				foreach (var ext in filter.FileExtensions) {
-					if (!FilterCollection.Contains(ext)) {
-						FilterCollection.Add(ext);
-					}
-				}
-			}
-		}
-
-		private void RemoveFilterTemplateFromCollection(FileFilter filter) {
-			if (filter != null && filter.FileExtensions != null) {
-				var contained = FilterList.Find(x => (x.FilterType == filter.FilterType));
-				// Find returns null when no filter of this type is stored, and Contains is then
-				// false.
-				if (FilterList.Contains(contained)) {
-					contained.IsSelected = false;
-					FilterList.Remove(contained);
-				}
-
-				foreach (var ext in filter.FileExtensions) {
-					if (FilterCollection.Contains(ext)) {
-						FilterCollection.Remove(ext);
-					}
-				}
-			}
-		}
-
-		private void RemoveFilterTemplateFromCustomFilter(FileFilter filter) {
-			if (filter != null && filter.FileExtensions != null) {
-				foreach (var ext in filter.FileExtensions) {
-					if (customList.Contains(ext)) {
-						customList.Remove(ext);
-					}
-
-					if (FilterCollection.Contains(ext)) {
-						FilterCollection.Remove(ext);
-					}
-				}
-			}
-		}
-
-		private void RemoveBlacklistItem(object obj) {
-			Blacklist.Remove((string)obj);
-		}
-
-		/// <summary>
-		/// Navigation back happens even if saving throws; the failure is only logged.
-		/// </summary>
-		private void GoBack(object obj) {
-			try {
-				SaveExpertSettings();
-				config = new FusionConfiguration(ScanLocation, Sources, userConfig);
-			}
-			catch (Exception e) {
-				AbstractApplication.Log.Error("Could not save expert configuration! - " + e.Message);
-			}
-
-			mediator.NotifyColleagues(MediatorToken.ChangeToLastView, config);
-		}
-
-		private void AddFolder(object obj) {
-			VistaFolderBrowserDialog dialog = new VistaFolderBrowserDialog();
-			if (dialog.ShowDialog() == true) {
-				string path = dialog.SelectedPath;
-				// Picking a folder that is already listed changes nothing.
-				if (!Blacklist.Contains(dialog.SelectedPath)) {
-					Blacklist.Add(dialog.SelectedPath);
-				}
-				AbstractApplication.Log.Info("Add folder to blacklist: " + path);
-			}
-		}
-
-		private void LoadExpertSettings() {
-			userConfig = ExpertConfigHelper.LoadExpertConfiguration(AbstractApplication.AppInformation,
-				AbstractApplication.Log);
-
-			if (userConfig.LastOpenedExpanders != null) {
-				foreach (var expander in userConfig.LastOpenedExpanders) {
-					switch (expander) {
-						case ExpertSettingsExpander.Search:
-							SearchExpanded = true;
-							break;
-						case ExpertSettingsExpander.FileType:
-							FileTypeExpanded = true;
-							break;
-						case ExpertSettingsExpander.Blacklist:
-							BlacklistExpanded = true;
-							break;
-						default:
-							break;
-					}
-				}
-			}
-
-			IncludeHiddenFiles = userConfig.IncludeHiddenFiles;
-
-			SafeScan = userConfig.SafeScan;
-
-			// 4096 is rebuilt with the same suffix so the selection matches the entry in
-			// MinSizeList.
-			if (userConfig.MinSizeThreshold == 4096) {
-				SelectedMinSize = string.Format("{0} {1}", userConfig.MinSizeThreshold,
-					Application.Current.TryFindResource("FileFusion.ExpertSettings.Recommended"));
-			} else {
-				SelectedMinSize = userConfig.MinSizeThreshold.ToString();
-			}
-
-			// Rebuilt the same way as the ByThird entry in ComparisonAlgorithms so the combo box
-			// finds it.
-			if (userConfig.Algorithm == ComparisonAlgorithm.ByThird) {
-				SelectedComparisonAlgorithm = ComparisonAlgorithm.ByThird + " " +
-				                              Application.Current.TryFindResource(
-					                              "FileFusion.ExpertSettings.Recommended");
-			} else {
-				SelectedComparisonAlgorithm = userConfig.Algorithm.ToString();
-			}
-
-			onlyMediaFilesAllowed = userConfig.OnlyMediaFiles;
-
-			if (userConfig.Filters == null) {
-				FilterList = new List<FileFilter>();
-			} else {
-				FilterList = userConfig.Filters;
-			}
-
-			foreach (string path in userConfig.Blacklist) {
-				// These adds and flag changes are queued on the dispatcher, so they run after Init
-				// has returned. Setting IsBlacklisted on a matching cloud item can also reach
-				// BlacklistChange, whose Contains check prevents a second entry for the same path.
-				dispatcher.BeginInvoke(new Action(() => Blacklist.Add(path)));
-				foreach (var item in CloudProviderItems) {
-					if (path.Equals(item.Path)) {
-						dispatcher.BeginInvoke(new Action(() => {
-							item.IsBlacklisted = true;
-						}));
-					}
-				}
-			}
-		}
-
-		private void SaveExpertSettings() {
-			// ByThird is matched by prefix because its label carries the suffix. Any other text
-			// must parse as an enum name, or the exception ends up in GoBack.
-			ComparisonAlgorithm algorithm = ComparisonAlgorithm.ByThird;
-			if (!SelectedComparisonAlgorithm.StartsWith($"{ComparisonAlgorithm.ByThird}"))
-				algorithm = (ComparisonAlgorithm)Enum.Parse(typeof(ComparisonAlgorithm), SelectedComparisonAlgorithm);
-
-			int minSize = 4096;
-			// int.Parse throws on text that is not a plain number, and GoBack then logs it, so
-			// nothing is saved.
-			if (!SelectedMinSize.StartsWith("4096")) {
-				minSize = int.Parse(SelectedMinSize);
-			}
-
-			// The custom filter is replaced on every save. If no custom extensions remain, the old
-			// entry is dropped and nothing is added back.
-			if (customList != null && customList.Count >= 0) {
-				CustomFilter.FileExtensions = customList.ToArray();
-				CustomFilter.IsSelected = true;
-				var contained = FilterList.Find(x => (x.FilterType == FilterType.Custom));
-				if (contained != null) {
-					FilterList.Remove(contained);
-				}
-
-				if (CustomFilter.FileExtensions.Count() > 0) {
-					FilterList.Add(CustomFilter);
-				} else {
-					AbstractApplication.Log.Info("No Custom-Entry is set in CustomFilter!");
-				}
-			}
-
-			// Open sections are stored so the screen reopens with the same expanders.
-			List<ExpertSettingsExpander> expanderList = new List<ExpertSettingsExpander>();
-			if (BlacklistExpanded) {
-				expanderList.Add(ExpertSettingsExpander.Blacklist);
-			}
-
-			if (SearchExpanded) {
-				expanderList.Add(ExpertSettingsExpander.Search);
-			}
-
-			if (FileTypeExpanded) {
-				expanderList.Add(ExpertSettingsExpander.FileType);
-			}
-
-
-			userConfig = new ExpertConfiguration() {
-				IncludeHiddenFiles = IncludeHiddenFiles,
-				SafeScan = SafeScan,
-				Algorithm = algorithm,
-				MinSizeThreshold = minSize,
-				OnlyMediaFiles = onlyMediaFilesAllowed,
-				Blacklist = new List<string>(Blacklist),
-				Filters = FilterList,
-				LastOpenedExpanders = expanderList
-			};
-
-			ExpertConfigHelper.SaveExpertConfiguration(userConfig, AbstractApplication.AppInformation,
-				AbstractApplication.Log);
 		}
 	}
+	private void BlacklistChange(object? sender, PropertyChangedEventArgs e)
+	{
+		if (e.PropertyName.Equals("IsBlacklisted", StringComparison.OrdinalIgnoreCase))
+		{
+			var path = ((CloudProviderItem)sender!).Path;
+				
+			if (((CloudProviderItem)sender!).IsBlacklisted)
+			{
+				// The Contains checks keep each path in the list at most once. They also skip the
+				// save when the list would not change, for example when RemoveBlacklistItem has
+				// already removed the path.
+				if (!Blacklist.Contains(path))
+				{
+					Blacklist.Add(path);
+					SaveExpertSettings();
+				}
+			}
+			else
+			{
+				if (Blacklist.Contains(path))
+				{
+					Blacklist.Remove(path);
+					SaveExpertSettings();
+				}
+			}
+		}
+	}
+	private void AddCloudProviderItemToBlacklistOptionIfInstalled(CloudProvider provider)
+	{
+		// Providers that are not installed add nothing. Any one provider can add several items,
+		// one per detected path.
+		if (!_cloudManager.IsInstalled(provider)) return;
+
+		foreach (var (type, paths) in _cloudManager.GetPaths(provider))
+		{
+			foreach (var path in paths)
+			{
+				var item = new CloudProviderItem
+				{
+					Provider      = provider,
+					Type          = type,
+					Path          = path,
+					IsBlacklisted = _userConfig.Blacklist.Contains(path)
+				};
+
+				CloudProviderItems?.Add(item);
+			}
+		}
+	}
+	
+	#region CommandFunctions
+    private bool HasListItems(object obj)
+    {
+	    return FilterCollection.Count > 0;
+    }
+    
+    private bool IsInputValid(object obj)
+    {
+	    // Spaces are stripped before the duplicate check, but dots are not. ".jpg" therefore
+	    // passes even when "jpg" is already listed, and AddCustomFilter then skips it as a
+	    // duplicate.
+	    return !string.IsNullOrWhiteSpace(AddCustomFilterText) && !FilterCollection.Contains(AddCustomFilterText.Replace(" ", ""));
+    }
+    
+    private void Clearlist(object obj)
+    {
+	    _log?.Info("[CMD] Clearing filter list...");
+	    FilterCollection.Clear();
+	    CustomFilter.FileExtensions.Clear();
+	    ImageFilter.IsSelected    = false;
+	    DocumentFilter.IsSelected = false;
+	    MediaFilter.IsSelected    = false;
+	    SaveExpertSettings();
+    }
+    
+    private void UpdateFilter(object? sender, PropertyChangedEventArgs e)
+    {
+	    if (e.PropertyName == "IsSelected")
+	    {
+		    ManageTemplateConnection((FileFilter)sender!);
+	    }
+
+	    if (e.PropertyName == "FileExtensions")
+	    {
+		    ManageTemplateConnection((FileFilter)sender!);
+	    }
+    }
+    
+        private void AddCustomFilter(object obj)
+    {
+	    // Spaces and dots are removed first. For example, ".jpg, .png" becomes "jpg,png".
+	    var filterText = AddCustomFilterText.Replace(" ", "").Replace(".", "");
+	    string[] filters = null;
+
+	    // A comma takes precedence over a semicolon. In "a,b;c" only commas split, which gives "a"
+	    // and "b;c".
+	    if (filterText.Contains(","))
+	    {
+		    filters = filterText.Split(",".ToCharArray());
+	    }
+	    else if (filterText.Contains(";"))
+	    {
+		    filters = filterText.Split(";".ToCharArray());
+	    }
+
+	    if (filters != null)
+	    {
+		    foreach (var filter in filters)
+		    {
+			    // Empty parts, such as the one produced by a trailing comma, and entries already
+			    // present are skipped.
+			    if (!string.IsNullOrWhiteSpace(filter) && !FilterCollection.Contains(filter))
+			    {
+				    _log?.Info("[CMD] Adding custom filter item: " + filter);
+				    FilterCollection.Add(filter);
+				    CustomFilter.FileExtensions.Add(new FileExtension(filter));
+			    }
+		    }
+	    }
+	    else
+	    {
+		    if (!FilterCollection.Contains(filterText))
+		    {
+			    _log?.Info("[CMD] Adding custom filter item: " + filterText);
+			    FilterCollection.Add(filterText);
+			    CustomFilter.FileExtensions.Add(new FileExtension(filterText));
+		    }
+	    }
+
+	    AddCustomFilterText = "";
+
+	    SaveExpertSettings();
+    }
+    
+    private void RemoveCustomFilter(object obj)
+    {
+	    var filterItem = obj as FileExtension ?? new FileExtension((string)obj);
+	    _log?.Info($"[CMD] Removing filter item: {filterItem}");
+
+	    // If the extension belongs to a template rather than to the custom filter, that template
+	    // is deselected. All of its extensions are then copied into the custom filter, so only the
+	    // one removed below is lost. Only the first matching template, in the order image,
+	    // document, media, is converted.
+	    if (!CustomFilter.FileExtensions.Any(a => a.ExtensionName == filterItem.ExtensionName))
+	    {
+		    if (ImageFilter.FileExtensions.Any(a => a.ExtensionName == filterItem.ExtensionName))
+		    {
+			    ImageFilter.IsSelected = false;
+			    _log?.Info("Moving image filters to custom...");
+			    foreach (var extensionName in ImageFilter.FileExtensions.Select(entry => entry.ExtensionName))
+			    {
+				    if (!CustomFilter.FileExtensions.Any(a => a.ExtensionName == extensionName))
+				    {
+					    CustomFilter.FileExtensions.Add(new FileExtension(extensionName));
+					    FilterCollection.Add(extensionName);
+				    }
+			    }
+		    }
+		    else if (DocumentFilter.FileExtensions.Any(a => a.ExtensionName == filterItem.ExtensionName))
+		    {
+			    DocumentFilter.IsSelected = false;
+			    _log?.Info("Moving document filters to custom...");
+			    foreach (var extensionName in DocumentFilter.FileExtensions.Select(entry => entry.ExtensionName))
+			    {
+				    if (!CustomFilter.FileExtensions.Any(a => a.ExtensionName == extensionName))
+				    {
+					    CustomFilter.FileExtensions.Add(new FileExtension(extensionName));
+					    FilterCollection.Add(extensionName);
+				    }
+			    }
+		    }
+		    else if (MediaFilter.FileExtensions.Any(a => a.ExtensionName == filterItem.ExtensionName))
+		    {
+			    MediaFilter.IsSelected = false;
+			    _log?.Info("Moving media filters to custom...");
+			    foreach (var extensionName in MediaFilter.FileExtensions.Select(entry => entry.ExtensionName))
+			    {
+				    if (!CustomFilter.FileExtensions.Any(a => a.ExtensionName == extensionName))
+				    {
+					    CustomFilter.FileExtensions.Add(new FileExtension(extensionName));
+					    FilterCollection.Add(extensionName);
+				    }
+			    }
+		    }
+	    }
+
+	    if (FilterCollection.Contains(filterItem.ExtensionName))
+	    {
+		    FilterCollection.Remove(filterItem.ExtensionName);
+	    }
+	    if (CustomFilter.FileExtensions.Any(a => a.ExtensionName == filterItem.ExtensionName))
+	    {
+		    CustomFilter.FileExtensions.Remove(CustomFilter.FileExtensions.First(a => a.ExtensionName == filterItem.ExtensionName));
+	    }
+
+	    SaveExpertSettings();
+    }
+    
+    private void ManageTemplateConnection(FileFilter filter)
+    {
+	    if (filter.IsSelected)
+	    {
+		    AddFilterTemplateToCollection(filter);
+	    }
+	    else
+	    {
+		    RemoveFilterTemplateFromCollection(filter);
+	    }
+    }
+    
+    private void AddFilterTemplateToCollection(FileFilter filter)
+    {
+	    if (filter?.FileExtensions != null)
+	    {
+		    // FilterList holds at most one filter per FilterType. An existing entry is kept, and
+		    // only a new one is added, marked as selected.
+		    var template = FilterList.Find(x => x.FilterType == filter.FilterType);
+
+		    if (template == null)
+		    {
+			    template            = filter;
+			    template.IsSelected = true;
+			    FilterList.Add(template);
+		    }
+
+		    // Extensions shared with another filter appear only once in FilterCollection.
+		    foreach (var item in filter.FileExtensions.Select(entry => entry.ExtensionName))
+		    {
+			    if (!FilterCollection.Contains(item))
+			    {
+				    FilterCollection.Add(item);
+			    }
+		    }
+	    }
+    }
+
+    private void RemoveFilterTemplateFromCollection(FileFilter filter)
+    {
+	    if (filter?.FileExtensions != null)
+	    {
+		    var template = FilterList.Find(x => x.FilterType == filter.FilterType);
+		    
+		    if (FilterList.Contains(template))
+		    {
+			    template!.IsSelected = false;
+			    FilterList.Remove(template);
+		    }
+
+		    foreach (var item in filter.FileExtensions.Select(entry => entry.ExtensionName))
+		    {
+			    // Removing a template also removes its extensions from FilterCollection, even if a
+			    // still-selected filter contains the same name.
+			    FilterCollection.Remove(item);
+		    }
+	    }
+    }
+    
+    private void RemoveBlacklistItem(object obj)
+    {
+	    var path = (string)obj;
+	    _log?.Info("[CMD] Removing blacklist item: " + path);
+	    Blacklist.Remove(path);
+	    SaveExpertSettings();
+	    // Clearing the cloud item's flag raises BlacklistChange. Because the path is already gone
+	    // from Blacklist, that change does not trigger a second save.
+	    var entries = CloudProviderItems.Where(a => a.Path == path);
+
+	    if (entries.Any())
+	    {
+		    entries.FirstOrDefault()!.IsBlacklisted = false;
+	    }
+    }
+    
+    private void AddFolder(object obj)
+    {
+	    var browser = new VistaFolderBrowserDialog();
+
+	    // ShowDialog returns a nullable bool, so a cancelled or closed dialog counts as no
+	    // selection.
+	    if (browser.ShowDialog() == true)
+	    {
+		    var path = browser.SelectedPath;
+		    if (!Blacklist.Contains(browser.SelectedPath))
+		    {
+			    Blacklist.Add(browser.SelectedPath);
+			    SaveExpertSettings();
+		    }
+
+		    _log?.Info("[CMD] Add folder to blacklist: " + path);
+	    }
+    }
+    #endregion
+    
+    #region Configuration
+    private void LoadExpertSettings()
+	    {
+		    _userConfig = _configurationService.GetExpertConfiguration();
+		    
+		    // UI stuff
+		    if (_userConfig.LastOpenedExpanders != null)
+		    {
+			    foreach (var expander in _userConfig.LastOpenedExpanders)
+			    {
+				    switch (expander)
+				    {
+					    case ExpertSettingsExpander.Search:
+						    SearchExpanded = true;
+						    break;
+					    case ExpertSettingsExpander.FileType:
+						    FileTypeExpanded = true;
+						    break;
+					    case ExpertSettingsExpander.Blacklist:
+						    BlacklistExpanded = true;
+						    break;
+				    }
+			    }
+		    }
+		    
+		    IncludeHiddenFiles = _userConfig.IncludeHiddenFiles;
+		    IsFileTypeFiltered = _userConfig.IsFileTypeFiltered;
+		    SafeScan           = _userConfig.SafeScan;
+
+		    if (_userConfig.MinSizeThreshold == 4096)
+		    {
+			    SelectedMinSize = "4096 " + _language?.GetTranslation("FileFusion.ExpertSettings.Recommended");
+		    }
+		    else
+		    {
+			    SelectedMinSize = _userConfig.MinSizeThreshold.ToString();
+		    }
+		    
+		    if (_userConfig.Algorithm == ComparisonAlgorithm.Hash)
+		    {
+			    SelectedComparisonAlgorithm = ComparisonAlgorithm.Hash + " " + _language?.GetTranslation("FileFusion.ExpertSettings.Recommended");
+		    }
+		    else
+		    {
+			    SelectedComparisonAlgorithm = _userConfig.Algorithm.ToString();
+		    }
+
+		    _onlyMediaFilesAllowed = _userConfig.OnlyMediaFiles;
+
+		    // An empty stored filter list falls back to the full default set. A saved state with
+		    // no filters is therefore indistinguishable from a first run.
+		    if (_userConfig.Filters.Count == 0)
+		    {
+			    FilterList = FilterHelper.GetAllFilters(AbstractApplication.Language, true);
+		    }
+		    else
+		    {
+			    FilterList = _userConfig.Filters;
+		    }
+
+		    foreach (var path in _userConfig.Blacklist)
+		    {
+			    // Paths are added later, through the dispatcher. During construction
+			    // CloudProviderItems is still empty, so the inner loop finds nothing, and the
+			    // cloud items get their state from _userConfig.Blacklist instead.
+			    _dispatcher.BeginInvoke(() =>
+			    {
+				    Blacklist.Add(path);
+			    });
+
+			    foreach (var item in CloudProviderItems.Where(i => path.Equals(i.Path)))
+			    {
+				    _dispatcher.BeginInvoke(() =>
+				    {
+					    item.IsBlacklisted = true;
+				    });
+			    }
+		    }
+
+		    _isLoaded = true;
+	    }
+
+    private void SaveExpertSettings()
+    {
+	    var comparisonAlgorithm = ComparisonAlgorithm.Hash;
+	    // This reverses the labels built in the constructor. "Hash Recommended" maps to Hash, and
+	    // "Bit" is parsed by name.
+	    if (!SelectedComparisonAlgorithm.StartsWith(ComparisonAlgorithm.Hash.ToString()))
+	    {
+		    comparisonAlgorithm = (ComparisonAlgorithm)Enum.Parse(typeof(ComparisonAlgorithm), SelectedComparisonAlgorithm);
+	    }
+
+	    var minSize = 4096;
+	    // "4096 Recommended" maps to 4096. Any other entry is a plain number, for example "2048"
+	    // gives 2048.
+	    if (!SelectedMinSize.StartsWith("4096"))
+	    {
+		    minSize = int.Parse(SelectedMinSize);
+	    }
+	    
+    	// A Count of zero or more always holds when the list exists, so the custom filter is
+    	// marked selected on every save. It is re-added to FilterList only while it has at least
+    	// one extension.
+    	if (CustomFilter.FileExtensions is { Count: >= 0 })
+	    {
+		    CustomFilter.IsSelected = true;
+		    var customTemplate      = FilterList.Find(x => x.FilterType == FilterType.Custom);
+		    if (customTemplate != null)
+		    {
+			    FilterList.Remove(customTemplate);
+		    }
+
+		    if (CustomFilter.FileExtensions.Any())
+		    {
+			    FilterList.Add(CustomFilter);
+		    }
+		    else
+		    {
+			    _log?.Info("No Custom-Entry is set in CustomFilter!");
+		    }
+	    }
+
+	    // A template is swapped for the live instance only while it is selected. Deselected
+	    // templates keep whatever entry FilterList already holds.
+	    if (ImageFilter.IsSelected)
+	    {
+		    var imageTemplate = FilterList.Find(x => x.FilterType == FilterType.Image);
+		    if (imageTemplate != null)
+		    {
+			    FilterList.Remove(imageTemplate);
+		    }
+
+		    FilterList.Add(ImageFilter);
+	    }
+
+	    if (DocumentFilter.IsSelected)
+	    {
+		    var documentTemplate = FilterList.Find(x => x.FilterType == FilterType.Document);
+		    if (documentTemplate != null)
+		    {
+			    FilterList.Remove(documentTemplate);
+		    }
+
+		    FilterList.Add(DocumentFilter);
+	    }
+
+	    if (MediaFilter.IsSelected)
+	    {
+		    var mediaTemplate = FilterList.Find(x => x.FilterType == FilterType.Media);
+		    if (mediaTemplate != null)
+		    {
+			    FilterList.Remove(mediaTemplate);
+		    }
+
+		    FilterList.Add(MediaFilter);
+	    }
+	    
+	    var lastOpenedExpanders = new List<ExpertSettingsExpander>();
+
+	    if (BlacklistExpanded)
+	    {
+		    lastOpenedExpanders.Add(ExpertSettingsExpander.Blacklist);
+	    }
+	    
+	    if (SearchExpanded)
+	    {
+		    lastOpenedExpanders.Add(ExpertSettingsExpander.Search);
+	    }
+	    
+	    if (FileTypeExpanded)
+	    {
+		    lastOpenedExpanders.Add(ExpertSettingsExpander.FileType);
+	    }
+
+	    // The configuration is rebuilt on every save rather than edited in place. Blacklist is
+	    // copied into a new list, while Filters shares the FilterList instance.
+	    _userConfig = new ExpertConfiguration
+	    {
+		    IncludeHiddenFiles = IncludeHiddenFiles,
+		    SafeScan           = SafeScan,
+		    Algorithm          = comparisonAlgorithm,
+		    MinSizeThreshold   = minSize,
+		    OnlyMediaFiles     = _onlyMediaFilesAllowed,
+		    Blacklist          = [..Blacklist],
+		    Filters            = FilterList,
+		    LastOpenedExpanders = lastOpenedExpanders,
+		    IsFileTypeFiltered = IsFileTypeFiltered
+	    };
+
+	    _configurationService.SaveExpertSettings(_userConfig);
+    }
+
+    #endregion
+    
+    #region ClearAndSelect
+    private bool CanClearOrSelectAll(object obj)
+    {
+	    // In that edition only the media filter can be bulk-selected or cleared. Everywhere else
+	    // every type is allowed.
+	    return !IsLanvenex || (FilterType)obj == FilterType.Media;
+    }
+    
+    private void SelectAll(object obj)
+    {
+	    var filter = (FilterType)obj;
+
+	    switch (filter)
+	    {
+		    case FilterType.Image:
+			    foreach (var item in ImageFilter.FileExtensions)
+			    {
+				    ImageFilter.FileExtensions.FirstOrDefault(a => a.ExtensionName == item.ExtensionName)!.IsChecked =
+					    true;
+			    }
+			    ImageFilter.IsSelected = true;
+			    break;
+		    case FilterType.Document:
+			    foreach (var item in DocumentFilter.FileExtensions)
+			    {
+				    DocumentFilter.FileExtensions.FirstOrDefault(a => a.ExtensionName == item.ExtensionName)!
+					    .IsChecked = true;
+			    }
+			    DocumentFilter.IsSelected = true;
+			    break;
+		    case FilterType.Media:
+			    foreach (var item in MediaFilter.FileExtensions)
+			    {
+				    MediaFilter.FileExtensions.FirstOrDefault(a => a.ExtensionName == item.ExtensionName)!.IsChecked =
+					    true;
+			    }
+			    MediaFilter.IsSelected = true;
+			    break;
+		    case FilterType.Custom:
+			    foreach (var item in CustomFilter.FileExtensions)
+			    {
+				    CustomFilter.FileExtensions.FirstOrDefault(a => a.ExtensionName == item.ExtensionName)!.IsChecked =
+					    true;
+			    }
+			    CustomFilter.IsSelected = true;
+			    break;
+	    }
+	    
+	    SaveExpertSettings();
+    }
+    
+    private void ToggleFileExtension(object obj)
+    {
+	    var extension = (FileExtension)obj;
+	    // The custom filter is checked first, so a name that also appears in a template updates
+	    // only the custom copy.
+	    if (CustomFilter.FileExtensions.Any(a => a.ExtensionName == extension.ExtensionName))
+	    {
+		    CustomFilter.FileExtensions.FirstOrDefault(a => a.ExtensionName == extension.ExtensionName)!.IsChecked =
+			    extension.IsChecked;
+		    CustomFilter.IsSelected = true;
+	    }
+	    else if (ImageFilter.FileExtensions.Any(a => a.ExtensionName == extension.ExtensionName))
+	    {
+		    ImageFilter.FileExtensions.FirstOrDefault(a => a.ExtensionName == extension.ExtensionName)!.IsChecked = extension.IsChecked;
+		    ImageFilter.IsSelected = true;
+	    }
+	    else if (DocumentFilter.FileExtensions.Any(a => a.ExtensionName == extension.ExtensionName))
+	    {
+		    DocumentFilter.FileExtensions.FirstOrDefault(a => a.ExtensionName == extension.ExtensionName)!.IsChecked =
+			    extension.IsChecked;
+		    DocumentFilter.IsSelected = true;
+	    }
+	    else if (MediaFilter.FileExtensions.Any(a => a.ExtensionName == extension.ExtensionName))
+	    {
+		    MediaFilter.FileExtensions.FirstOrDefault(a => a.ExtensionName == extension.ExtensionName)!.IsChecked =
+			    extension.IsChecked;
+		    MediaFilter.IsSelected = true;
+	    }
+	    
+	    SaveExpertSettings();
+    }
+    
+    private void ClearAll(object obj)
+    {
+	    var filter = (FilterType)obj;
+
+	    switch (filter)
+	    {
+		    case FilterType.Image:
+			    foreach (var item in ImageFilter.FileExtensions)
+			    {
+				    ImageFilter.FileExtensions.FirstOrDefault(a => a.ExtensionName == item.ExtensionName)!.IsChecked =
+					    false;
+			    }
+			    // Clearing unchecks every extension but keeps the filter selected, so it stays in
+			    // the saved filter list with nothing checked.
+			    ImageFilter.IsSelected = true;
+			    break;
+		    case FilterType.Document:
+			    foreach (var item in DocumentFilter.FileExtensions)
+			    {
+				    DocumentFilter.FileExtensions.FirstOrDefault(a => a.ExtensionName == item.ExtensionName)!
+					    .IsChecked = false;
+			    }
+			    DocumentFilter.IsSelected = true;
+			    break;
+		    case FilterType.Media:
+			    foreach (var item in MediaFilter.FileExtensions)
+			    {
+				    MediaFilter.FileExtensions.FirstOrDefault(a => a.ExtensionName == item.ExtensionName)!.IsChecked =
+					    false;
+			    }
+			    MediaFilter.IsSelected = true;
+			    break;
+		    case FilterType.Custom:
+			    foreach (var item in CustomFilter.FileExtensions)
+			    {
+				    CustomFilter.FileExtensions.FirstOrDefault(a => a.ExtensionName == item.ExtensionName)!.IsChecked =
+					    false;
+			    }
+			    CustomFilter.IsSelected = true;
+			    break;
+	    }
+	    
+	    SaveExpertSettings();
+    }
+    #endregion
+
+    private void Language_LanguageChanged(LanguageMeta newLanguage)
+    {
+	    // Only this label is refreshed. The "Recommended" suffixes in the size and algorithm lists
+	    // keep the language they were built with. Saving still works because it matches those
+	    // entries by prefix.
+	    SafeScanRecommended = _language?.GetTranslation("FileFusion.ExpertSettings.SafeScan") + " " + _language?.GetTranslation("FileFusion.ExpertSettings.Recommended");
+    }
+    
+    private void OpenAutoScan(object obj)
+    {
+	    // Trigger GoToView with AutoScanView
+	    _messageHub.Publish(new GoToView(FileFusion.Model.Enum.View.AutoScan));
+    }
+    
+        private void SetIsAutoScanActive(bool isAutoScanRunning)
+    {
+	    IsAutoScanActive = isAutoScanRunning;
+    }
 }
