@@ -1,38 +1,87 @@
 using System;
-using System.Globalization;
-using System.Text;
-using System.Windows;
+using System.Diagnostics;
+using System.Windows.Input;
+using AbCommons.Commands;
+using AbCommons.Helper;
+using AbCommons.Models;
 using AbCommons.ViewModels;
-using AbDefault;
+using AbLanguage.Interface;
+using AbLog.Commons.Interfaces;
 using FileFusion.Helpers;
-using FileFusion.Model.Mediator;
-using FileFusion.ViewModel.Converter;
+using FileFusion.View.Windows;
+using System.Windows;
 
-namespace FileFusion.ViewModel.ViewModels {
+namespace FileFusion.ViewModel.ViewModels
+{
 	/// <summary>
-	/// Chooses the reminder text from the total bytes earlier cleanups saved.
+	/// Popup model that reports disk space already freed and can launch the main application.
 	/// </summary>
-	public partial class ReminderPopupViewModel : BaseViewModel {
-		private long _historySavings;
-		public long HistorySavings
+	public partial class ReminderPopupViewModel : BaseViewModel
+	{
+		private readonly IAbLog _log;
+		private readonly ILanguage _language;
+		private readonly AppInformation _appInformation;
+
+		public string InfoText { get; }
+
+		public ICommand OpenFileFusionCommand { get; }
+
+		public ReminderPopupViewModel(IAbLog log, ILanguage language, AppInformation appInformation)
 		{
-			get => _historySavings;
-			set => SetProperty(ref _historySavings, value);
-		}
+			_log = log;
+			_language = language;
+			_appInformation = appInformation;
 
-		public ReminderPopupViewModel() : this(AbstractApplication.Log, AbstractApplication.Language, AbstractApplication.AppInformation) {
-			HistorySavings = HistoryHelper.LoadHistorySavings().FreedSpace;
+			// A missing history counts as zero freed bytes, which selects the generic text below.
+			var savings = Convert.ToInt64(HistoryHelper.LoadHistorySavings()?.FreedSpace ?? 0L);
 
-			// Only a positive total shows an amount; zero or less falls back to the generic text.
-			if (HistorySavings > 0) {
-				string historyTmp = Application.Current.TryFindResource("FileFusion.Reminder.SaveHistorySpace") as string;
-				// The byte count is formatted for display and placed into the resource's format
-				// string.
-				string tmp = DataSizeStringHelper.GetStringForDataSize(HistorySavings, culture: CultureInfo.CurrentCulture);
-				InfoText = string.Format(historyTmp, tmp);
-			} else {
-				InfoText = (string)Application.Current.Resources["FileFusion.Reminder.SaveSpace"];
+			var hasReminders = false;
+
+			if (savings > 0)
+			{
+				var infoText = language.GetTranslation("FileFusion.Reminder.SaveHistorySpace");
+				var savedSpace = DataSizeStringHelper.GetStringForDataSize(savings, DataSizeStringHelper.DataSizeUnit.Bytes, language);
+				// The translated text must contain a {0} placeholder for the formatted size.
+				InfoText = string.Format(infoText, savedSpace);
+
+				hasReminders = true;
 			}
+
+			if (!hasReminders)
+			{
+				InfoText = _language.GetTranslation("FileFusion.Reminder.SaveSpace");
+			}
+
+			OpenFileFusionCommand = new RelayCommand(OpenFileFusion);
 		}
-	}
+
+        private void OpenFileFusion(object obj)
+        {
+            _log?.Info("[CMD] Opening FF");
+
+            try
+            {
+                var startInfo = new ProcessStartInfo(ApplicationPathHelper.GetAbLauncherPath(_appInformation, true, _log))
+                {
+                    UseShellExecute = true
+                };
+                // Launch failures are only logged, so the popup still closes and the process still
+                // exits.
+                Process.Start(startInfo);
+            }
+            catch (Exception ex)
+            {
+                _log?.Error("Error while starting FileFusion from Reminder popup", ex);
+            }
+            
+            // close popup
+            if (obj is ReminderPopup window)
+            {
+                window.Close();
+            }
+
+            // ensure Reminder app exit 
+            Application.Current.Shutdown();                    
+        }
+    }
 }
