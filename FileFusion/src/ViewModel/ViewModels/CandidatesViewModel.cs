@@ -121,7 +121,7 @@ namespace FileFusion.ViewModel.ViewModels
             // the setter does not refresh anything yet.
             SearchKeyword = (String)Application.Current.Resources[@"FileFusion.Search"];
 
-            SortCommand = new AbCommons.Commands.RelayCommand(SortScanlist);
+            SortCommand = new AbCommons.Commands.RelayCommand(SortScanList);
             SelectAllEntriesCommand = new AbCommons.Commands.RelayCommand(SelectAllEntries);
             UnselectAllEntriesCommand = new AbCommons.Commands.RelayCommand(UnselectAllEntries);
             NextCommand = new AbCommons.Commands.RelayCommand(FuseDuplicates, CheckForSelection);
@@ -196,7 +196,7 @@ namespace FileFusion.ViewModel.ViewModels
             }
         }
 
-        private async void SortScanlist(object obj)
+        private async void SortScanList(object obj)
         {
             ScanSearchSortCriteria criteria = (ScanSearchSortCriteria)obj;
             System.ComponentModel.ListSortDirection srtDirection = System.ComponentModel.ListSortDirection.Ascending;
@@ -232,7 +232,7 @@ namespace FileFusion.ViewModel.ViewModels
 
                 // The criterion and direction must agree. For example, BLOCKNAME_ASC with
                 // Descending falls to the default branch and returns an empty collection.
-                // SortScanlist derives the direction from the name, so calls through it always
+                // SortScanList derives the direction from the name, so calls through it always
                 // agree.
                 if (sortDirection == System.ComponentModel.ListSortDirection.Ascending)
                 {

@@ -159,7 +159,7 @@ public class DevViewViewModel : BaseViewModel
         StartScanCommand = new RelayCommand(StartScan, CanStartScan);
         DeletePathCommand = new RelayCommand(DeletePath, CanStartScan);
         SyncCommand = new RelayCommand(SyncFiles, CanStartScan);
-        CompareCommand = new RelayCommand(CompareAlgorithums, CanStartScan);
+        CompareCommand = new RelayCommand(CompareAlgorithms, CanStartScan);
         AddJobCommand = new RelayCommand(AddJob, CanStartScan);
         ShowGeneralDialogCommand = new RelayCommand(ShowGeneralDialog);
         ShowOkCancelDialogCommand = new RelayCommand(ShowOkCancelDialog);
@@ -376,7 +376,7 @@ public class DevViewViewModel : BaseViewModel
         _log?.Debug($"Scan InMemory progress. {progress}");
     }
 
-    private void CompareAlgorithums(object obj)
+    private void CompareAlgorithms(object obj)
     {
         IsScanning = true;
 

@@ -212,7 +212,7 @@ public class ExpertSettingsViewModel : BaseViewModel
 	    AddBlacklistItemCommand       = new RelayCommand(AddFolder);
 	    RemoveCustomFilterCommand     = new RelayCommand(RemoveCustomFilter);
 	    AddCustomFilterCommand        = new RelayCommand(AddCustomFilter,IsInputValid);
-	    ClearFilterListCommand        = new RelayCommand(Clearlist,HasListItems);
+	    ClearFilterListCommand        = new RelayCommand(ClearFilterList,HasListItems);
 	    SelectAllCommand              = new RelayCommand(SelectAll,CanClearOrSelectAll);
 	    ToggleFileExtensionCommand    = new RelayCommand(ToggleFileExtension);
 	    ClearAllCommand               = new RelayCommand(ClearAll,CanClearOrSelectAll);
@@ -541,7 +541,7 @@ public class ExpertSettingsViewModel : BaseViewModel
 	    return !string.IsNullOrWhiteSpace(AddCustomFilterText) && !FilterCollection.Contains(AddCustomFilterText.Replace(" ", ""));
     }
     
-    private void Clearlist(object obj)
+    private void ClearFilterList(object obj)
     {
 	    _log?.Info("[CMD] Clearing filter list...");
 	    FilterCollection.Clear();

@@ -71,7 +71,7 @@ namespace FileFusion.ViewModel.ViewModels
             // Handlers receive the raw mediator payload as object, so each one checks the type
             // itself.
             mediator.Register(MediatorToken.ChangeView, ChangeView);
-            mediator.Register(MediatorToken.ChangeToScanView, ChangetoScanViewWithSource);
+            mediator.Register(MediatorToken.ChangeToScanView, ChangeToScanViewWithSource);
             mediator.Register(MediatorToken.ChangeToUndoDetails, ChangeToUndoDetails);
             mediator.Register(MediatorToken.ChangeViewToExpertSettings, ChangeToExpertSettingsViewWithSource);
             mediator.Register(MediatorToken.ChangeToReportView, ChangeToReportView);
@@ -80,7 +80,7 @@ namespace FileFusion.ViewModel.ViewModels
             mediator.Register(MediatorToken.ChangetoDriveConnectView, ChangeToDriveConnectView);
             mediator.Register(MediatorToken.ChangeToLastView, ChangeToLastView);
             mediator.Register(MediatorToken.ChangeToTrialExpiredView, ChangeToTrialView);
-            mediator.Register(MediatorToken.ChangeToDeduplication, ChanteToDeduplicationView);
+            mediator.Register(MediatorToken.ChangeToDeduplication, ChangeToDeduplicationView);
             mediator.Register(MediatorToken.Eclipse, EclipseWindow);
             mediator.Register(MediatorToken.Sunrise, SunriseWindow);
             ToggleNavigationPanelCommand = new RelayCommand(ToggleNavigationPanel);
@@ -111,7 +111,7 @@ namespace FileFusion.ViewModel.ViewModels
         ///     and store the current active view in the LastView property.
         /// </summary>
         /// <param name="config"></param>
-        private void ChangetoScanViewWithSource(object config)
+        private void ChangeToScanViewWithSource(object config)
         {
             // LastView is recorded even when the payload does not match and no view change
             // follows.
@@ -165,7 +165,7 @@ namespace FileFusion.ViewModel.ViewModels
             if (analytics.GetType() == typeof(ScanAnalytics)) ViewChanged?.Invoke(View.Candidates, (ScanAnalytics)analytics);
         }
 
-        private void ChanteToDeduplicationView(object analytics)
+        private void ChangeToDeduplicationView(object analytics)
         {
             LastView = ActualView;
             if (analytics.GetType() == typeof(ScanAnalytics)) ViewChanged?.Invoke(View.Deduplication, (ScanAnalytics)analytics);
