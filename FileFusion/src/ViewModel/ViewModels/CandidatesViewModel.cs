@@ -199,13 +199,13 @@ namespace FileFusion.ViewModel.ViewModels
         private async void SortScanList(object obj)
         {
             ScanSearchSortCriteria criteria = (ScanSearchSortCriteria)obj;
-            System.ComponentModel.ListSortDirection srtDirection = System.ComponentModel.ListSortDirection.Ascending;
+            System.ComponentModel.ListSortDirection sortDirection = System.ComponentModel.ListSortDirection.Ascending;
 
             // The direction is taken from the enum name. Any criterion whose name contains "DESC"
             // sorts descending; all others sort ascending.
-            if (criteria.ToString().Contains(@"DESC")) srtDirection = System.ComponentModel.ListSortDirection.Descending;
+            if (criteria.ToString().Contains(@"DESC")) sortDirection = System.ComponentModel.ListSortDirection.Descending;
 
-            await SetSorting(criteria, srtDirection);
+            await SetSorting(criteria, sortDirection);
         }
 
         /// <summary>

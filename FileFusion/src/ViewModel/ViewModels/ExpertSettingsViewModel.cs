@@ -65,7 +65,7 @@ public class ExpertSettingsViewModel : BaseViewModel
     private bool _externBackup;
     private bool _blacklistExpanded = true;
     private bool _searchExpanded;
-    private bool _filetypeExpanded;
+    private bool _fileTypeExpanded;
 
     private FileFilter _documentFilter;
     private FileFilter _customFilter;
@@ -399,8 +399,8 @@ public class ExpertSettingsViewModel : BaseViewModel
 
     public bool FileTypeExpanded
     {
-	    get => _filetypeExpanded;
-	    set => SetProperty(ref _filetypeExpanded, value);
+	    get => _fileTypeExpanded;
+	    set => SetProperty(ref _fileTypeExpanded, value);
     }
     
     public string AddCustomFilterText

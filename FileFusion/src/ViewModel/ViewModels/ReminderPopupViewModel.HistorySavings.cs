@@ -25,11 +25,11 @@ namespace FileFusion.ViewModel.ViewModels {
 
 			// Only a positive total shows an amount; zero or less falls back to the generic text.
 			if (HistorySavings > 0) {
-				string historyTmp = Application.Current.TryFindResource("FileFusion.Reminder.SaveHistorySpace") as string;
+				string historyText = Application.Current.TryFindResource("FileFusion.Reminder.SaveHistorySpace") as string;
 				// The byte count is formatted for display and placed into the resource's format
 				// string.
-				string tmp = DataSizeStringHelper.GetStringForDataSize(HistorySavings, culture: CultureInfo.CurrentCulture);
-				InfoText = string.Format(historyTmp, tmp);
+				string savedSpace = DataSizeStringHelper.GetStringForDataSize(HistorySavings, culture: CultureInfo.CurrentCulture);
+				InfoText = string.Format(historyText, savedSpace);
 			} else {
 				InfoText = (string)Application.Current.Resources["FileFusion.Reminder.SaveSpace"];
 			}

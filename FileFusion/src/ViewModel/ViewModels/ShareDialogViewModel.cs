@@ -23,7 +23,7 @@ namespace FileFusion.ViewModel.ViewModels
         #region [Fields]
         private readonly IMediator mediator;
         private Visibility _dialogVisibility;
-        private long actualsavings;
+        private long _actualSavings;
         private string _shareInformation;
         #endregion
 
@@ -75,7 +75,7 @@ namespace FileFusion.ViewModel.ViewModels
             // Builds plain text with real line breaks. The mail body in SendMail uses the
             // URL-encoded resource instead.
             System.Windows.Forms.Clipboard.SetDataObject((string)Application.Current.FindResource("FileFusion.ShareDialog.Email.Greeting") + Environment.NewLine +
-                                            String.Format((string)Application.Current.FindResource("FileFusion.ShareDialog.Savings"), DataSizeStringHelper.GetStringForDataSize(actualsavings, culture: System.Globalization.CultureInfo.CurrentCulture)) + Environment.NewLine + Environment.NewLine +
+                                            String.Format((string)Application.Current.FindResource("FileFusion.ShareDialog.Savings"), DataSizeStringHelper.GetStringForDataSize(_actualSavings, culture: System.Globalization.CultureInfo.CurrentCulture)) + Environment.NewLine + Environment.NewLine +
                                             (string)Application.Current.FindResource("FileFusion.ShareDialog.Savings.Clipboard.Interest") + Environment.NewLine + Environment.NewLine +
                                             (string)Application.Current.FindResource("FileFusion.ShareDialog.Savings.Clipboard.RedeemHere") + " https://go.vendor.example/filefusion-tell-a-friend-20");
         }
@@ -86,7 +86,7 @@ namespace FileFusion.ViewModel.ViewModels
             string greeting = (string)Application.Current.FindResource("FileFusion.ShareDialog.Email.Greeting");
             string subject = (string)Application.Current.FindResource("FileFusion.ShareDialog.Email.Subject");
 
-            string message = String.Format((string)Application.Current.FindResource("FileFusion.ShareDialog.Savings.URLEncoded"), DataSizeStringHelper.GetStringForDataSize(actualsavings, culture: System.Globalization.CultureInfo.CurrentCulture));
+            string message = String.Format((string)Application.Current.FindResource("FileFusion.ShareDialog.Savings.URLEncoded"), DataSizeStringHelper.GetStringForDataSize(_actualSavings, culture: System.Globalization.CultureInfo.CurrentCulture));
 
             // %0D%0A is a URL-encoded CR LF, so the greeting is followed by one empty line in the
             // mailto body.
@@ -129,7 +129,7 @@ namespace FileFusion.ViewModel.ViewModels
         {
             // The payload must be a boxed long, or the cast throws. The stored value also feeds
             // the later clipboard and mail texts.
-            actualsavings = (long)obj;
+            _actualSavings = (long)obj;
             ShareInformation = String.Format((string)Application.Current.FindResource("FileFusion.ShareDialog.Savings"), DataSizeStringHelper.GetStringForDataSize((long)obj, culture: System.Globalization.CultureInfo.CurrentCulture));
         }
         #endregion

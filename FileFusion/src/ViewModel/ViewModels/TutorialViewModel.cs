@@ -33,7 +33,7 @@ namespace FileFusion.ViewModel.ViewModels
         /// <summary>
         /// Volume saved on mute. It stays 0 until the first mute happens.
         /// </summary>
-        private int _cached_temp_Volume;
+        private int _cachedVolume;
         private string _muteStatus;
         private Visibility _playerVisibility;
 
@@ -186,7 +186,7 @@ namespace FileFusion.ViewModel.ViewModels
             _mediaPlayer.VlcMediaPlayer.MediaChanged += MediaChangedInPlayer;
             _mediaPlayer.MouseDoubleClick += OnPlayerDoubleClick;
 
-            var getVideo = AbstractApplication.Language.IsGermanSelected
+            var videoUrl = AbstractApplication.Language.IsGermanSelected
                                ? "https://mediadata.example/filefusion/intro-de.mp4"
                                : "https://mediadata.example/filefusion/intro-en.mp4";
 
@@ -194,7 +194,7 @@ namespace FileFusion.ViewModel.ViewModels
             // the media is never loaded.
             if (InternetHelper.IsOnline)
             {
-                _mediaPlayer.LoadMedia(getVideo);
+                _mediaPlayer.LoadMedia(videoUrl);
             }
             else
             {
@@ -300,12 +300,12 @@ namespace FileFusion.ViewModel.ViewModels
         {
             if (_mediaPlayer.IsMute)
             {
-                _cached_temp_Volume = _mediaPlayer.Volume;
+                _cachedVolume = _mediaPlayer.Volume;
                 _mediaPlayer.Volume = 0;
             }
             else
             {
-                _mediaPlayer.Volume = _cached_temp_Volume;
+                _mediaPlayer.Volume = _cachedVolume;
             }
         }
 
