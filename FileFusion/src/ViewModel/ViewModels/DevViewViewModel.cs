@@ -108,7 +108,7 @@ public class DevViewViewModel : BaseViewModel
         GetAllBlacklistItems(null);
         _dispatcher = dispatcher;
         // Jobs are persisted under this file name through the config service.
-        _autoScanConfigService = autoScanJobConfigFactory.Invoke("AutoScanJobs.json", null);
+        _autoScanConfigService = autoScanJobConfigFactory.Invoke(StringConstants.AutoScanConfigurationFileName, null);
         InitCommands();
 
         // Jobs must exist before LoadJobs fills it, and before InitializeControllers reads its

@@ -33,7 +33,7 @@ namespace FileFusion.ViewModel.ViewModels
 			_appInformation = appInformation;
 
 			// A missing history counts as zero freed bytes, which selects the generic text below.
-			var savings = Convert.ToInt64(HistoryHelper.LoadHistorySavings()?.FreedSpace ?? 0L);
+			var savings = HistoryHelper.LoadHistorySavings()?.FreedSpace ?? 0L;
 
 			var hasReminders = false;
 

@@ -1,4 +1,3 @@
-using AbCommons.Interfaces;
 using AbDefault.ViewModel.ViewModels.Settings;
 using FileFusion;
 
@@ -13,7 +12,7 @@ namespace FileFusion.ViewModel.ViewModels
         public SettingsViewModel() : 
             base(
                 AbDefault.AbstractApplication.AppInformation, 
-                App.Settings as ISettings, 
+                App.Settings, 
                 AbDefault.AbstractApplication.Log, 
                 AbDefault.AbstractApplication.Language,
                 AbRegistration.AbRegistrationFacade.GetUserEmail())

@@ -186,7 +186,7 @@ namespace FileFusion.ViewModel.ViewModels
 			// calling.
 			_appSettings.Save();
 
-			_messageHub.Publish(new AppSettingsChanged(propertyName, value.ToString(), true));
+			_messageHub.Publish(new AppSettingsChanged(propertyName, value, true));
 		}
 
 		private void SetAdditionalLogfiles()

@@ -249,10 +249,10 @@ namespace FileFusion.ViewModel.ViewModels
 
         private void MediaChangedInPlayer(object sender, MediaPlayerMediaChangedEventArgs e)
         {
-            if ((object)e.NewMedia != null)
-                _log?.Info(string.Format("{0} is available", (object)e.NewMedia));
+            if (e.NewMedia != null)
+                _log?.Info(string.Format("{0} is available", e.NewMedia));
             else
-                _log?.Warn(string.Format("{0} is not available", (object)e.NewMedia));
+                _log?.Warn(string.Format("{0} is not available", e.NewMedia));
         }
 
         private void PlayTimeChanged(object sender, EventArgs e)
