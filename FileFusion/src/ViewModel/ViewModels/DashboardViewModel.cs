@@ -47,7 +47,7 @@ namespace FileFusion.ViewModel.ViewModels
             set => SetProperty(ref _generalStatistics, value);
         }
 
-        public bool IsWebSite { get; }
+        public bool IsWebsite { get; }
 
         public bool IsPromotionOrShop { get; }
 
@@ -83,7 +83,7 @@ namespace FileFusion.ViewModel.ViewModels
             } 
             else if (_appInformation.Purpose == Purpose.Website) 
             {
-                IsWebSite = true;
+                IsWebsite = true;
             }
         }
 
