@@ -1,579 +1,615 @@
-using FusionGlobal.Models;
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Threading;
-using System.Collections.ObjectModel;
-using System.Windows;
-using AbCommons.Models;
-using AbLog.Commons.Interfaces;
-using FusionGlobal;
+using System.Windows.Threading;
+using AbLanguage.Interface;
+using AbLog.Commons;
 using FusionGlobal.Dialogs;
 using FusionGlobal.Helper;
+using FusionGlobal.Models;
 using FusionHardlink;
 using FusionReversion;
 using FusionReversion.Models;
 
-namespace FusionLogic.AsyncWorker
+namespace FusionLogic.AsyncWorker;
+
+/// <summary>
+/// Runs deduplication on a BackgroundWorker: first records undo entries and saves a backup, then
+/// replaces each selected duplicate with a hard link to the first selected file of its block.
+/// </summary>
+public class AsyncReplaceWorker
 {
-    /// <summary>
-    /// Runs the backup and hard-link replacement on a BackgroundWorker. Execute may not be called
-    /// again while IsActive, because BackgroundWorker throws when started while busy.
-    /// </summary>
-    public class AsyncReplaceWorker
+    public delegate void ReplaceDuplicateProgressEvent(int progress, FusionAnalytics analytics);
+
+    public delegate void ReplaceDuplicateFinishedEvent(FusionAnalytics analytics);
+
+    public delegate void CancelReplaceProcessEvent(FusionAnalytics analytics);
+
+    private readonly ILanguage _language;
+    private readonly Dispatcher _dispatcher;
+    private readonly IHardlinkManager _hardlinkManager;
+    private readonly BackgroundWorker _worker;
+    private readonly NetworkDriveHelper _ntHelper;
+    private readonly List<ReversionEntry> _reversionEntries;
+    private readonly ReversionManager _reversionManager;
+
+    private readonly List<string> _networkFiles;
+    private List<string> _filesToBeDeleted;
+
+    public ObservableCollection<DuplicateBlock> Duplicates { get; private set; }
+
+    public event ReplaceDuplicateProgressEvent ProgressUpdated;
+
+    public event ReplaceDuplicateFinishedEvent Finished;
+
+    public event CancelReplaceProcessEvent Cancelled;
+
+    public event CommonEvents.OperationFailedEvent Failed;
+
+    public bool IsActive => _worker.IsBusy;
+
+    public bool IsTrial { get; internal set; }
+
+    public FusionAnalytics Analytics { get; private set; }
+
+    public bool IsCancelled { get; private set; }
+
+    public AsyncReplaceWorker(ILanguage language, IHardlinkManager hardlinkManager,
+        NetworkDriveHelper.Factory networkDriveHelperFactory, ReversionManager reversionManager, Dispatcher dispatcher)
     {
-        private ResourceDictionary AppResources;
-        private readonly IAbLog log;
-        private readonly HardlinkWrapper hlWrapper;
-        private readonly BackgroundWorker worker;
-        private readonly NetworkDriveHelper ntHelper;
-        private readonly List<ReversionEntry> reversionEntries;
-        private readonly ReversionManager reversionManager;
-        private readonly List<string> networkFiles;
-        private List<string> filesToBeDeleted;
+        _language = language;
+        _dispatcher = dispatcher;
+        // The helper is created with a null argument; after a run it records the files linked on
+        // network drives and forgets dead ones.
+        _ntHelper = networkDriveHelperFactory.Invoke(null);
+        _hardlinkManager = hardlinkManager;
+        _reversionManager = reversionManager;
 
-        public delegate void ReplaceDuplicateProgressEvent(int progress, FusionAnalytics analytics);
-        public ReplaceDuplicateProgressEvent ReplaceDuplicatesUpdateEvent;
+        _reversionEntries = [];
+        _networkFiles = [];
 
-        public delegate void ReplaceDuplicateFinishedEvent(FusionAnalytics analytics);
-        public ReplaceDuplicateFinishedEvent ReplaceDuplicatesFinishedEvent;
+        // Handlers are wired once here; the same BackgroundWorker is reused for every Execute
+        // call, so a new run can only start once IsBusy is false.
+        _worker = new BackgroundWorker { WorkerReportsProgress = true, WorkerSupportsCancellation = true };
+        _worker.ProgressChanged += ProgressChanged;
+        _worker.RunWorkerCompleted += WorkerCompleted;
+        _worker.DoWork += ReplaceAllDuplicates;
+    }
 
-        public delegate void CancelReplaceProcessEvent(FusionAnalytics analytics);
-        public CancelReplaceProcessEvent CancelReplaceEvent;
+    private ReversionContainer CreateBackupList(DoWorkEventArgs e)
+    {
+        ReversionContainer backupList = null;
 
-        public ObservableCollection<DuplicateBlock> Duplicates { get; set; }
-
-        public bool IsActive => worker.IsBusy;
-
-        public bool IsTrial { get; set; }
-
-        public FusionAnalytics Analytics { get; set; }
-
-
-        public bool IsCanceled { get; set; }
-
-
-        public AsyncReplaceWorker(AppInformation appInfo, IAbLog log, ResourceDictionary appResources)
+        try
         {
-            AppResources = appResources;
-            this.log = log;
-            ntHelper = new NetworkDriveHelper(appInfo, log, "");
-            hlWrapper = new HardlinkWrapper(log);
-            reversionManager = new ReversionManager(appInfo, log);
-            reversionEntries = new List<ReversionEntry>();
-            networkFiles = new List<string>();
+            var itemProcessed = 0;
+            decimal progress;
 
-            worker = new BackgroundWorker
+            foreach (var duplicateBlock in Duplicates)
             {
-                WorkerReportsProgress = true,
-                WorkerSupportsCancellation = true
-            };
-
-            // Handlers are attached once. ProgressChanged and WorkerCompleted run on the thread
-            // that called Execute if it has a synchronization context, such as the WPF UI thread.
-            worker.ProgressChanged += ProgressChanged;
-            worker.RunWorkerCompleted += WorkerCompleted;
-            worker.DoWork += ReplaceAllDuplicates;
-        }
-
-        /// <summary>
-        /// Builds one reversion entry per selected block, with the first selected file as source
-        /// and the selected files after it as references, then saves them. Returns null on cancel,
-        /// when nothing was saved, or when saving failed and the user chose Ignore or Cancel.
-        /// </summary>
-        private ReversionContainer CreateBackupList(DoWorkEventArgs e)
-        {
-            ReversionContainer container = null;
-
-            try
-            {
-                int currentProgress = 0;
-                decimal progress = 0;
-                foreach (var block in Duplicates)
+                if (duplicateBlock.IsSelected)
                 {
-                    if (!block.IsSelected)
-                        continue;
+                    var duplicates = duplicateBlock.Duplicates.Where(x => x.IsSelected).ToArray();
+                    // A block needs a kept copy plus at least one reference, so blocks with fewer
+                    // than two selected files are skipped and add no progress.
+                    if (duplicates.Count() < 2) continue;
 
-                    Duplicate source = null;
-                    List<Duplicate> duplicates = new List<Duplicate>();
+                    // The first selected file becomes the hard link source; all later selected
+                    // files will point at its data.
+                    var firstElement = duplicates[0];
+                    var entry = new ReversionEntry { SourceFile = firstElement.FilePath };
+                    List<string> referenceFiles = [];
 
-                    var firstSelected = block.Duplicates.FirstOrDefault(x => x.IsSelected);
-                    var index = block.Duplicates.IndexOf(firstSelected);
-                    if (block == null)
-                        continue;
-                    if (block.Duplicates.Where(x => x.IsSelected).Count() <= 1)
-                        continue;
-
-                    source = block.Duplicates[index];
-                    duplicates = block.Duplicates.GetRange(index + 1, block.Duplicates.Count - index - 1).Where(x => x.IsSelected).ToList();
-
-                    ReversionEntry entry = new ReversionEntry
+                    for (var i = 1; i < duplicates.Length; i++)
                     {
-                        SourceFile = source.FilePath
-                    };
-                    List<string> referenceFiles = new List<string>();
-
-                    for (int duplicateIndex = 0; duplicateIndex < duplicates.Count; duplicateIndex++)
-                    {
-                        if (worker.CancellationPending)
+                        if (_worker.CancellationPending)
                         {
-                            return null;
+                            // Returns before any backup is saved, so a cancel during this phase
+                            // leaves no backup and ReplaceAllDuplicates stops before replacing
+                            // anything.
+                            return backupList;
                         }
 
                         try
                         {
-                            referenceFiles.Add(duplicates[duplicateIndex].FilePath);
+                            referenceFiles.Add(duplicates[i].FilePath);
                         }
-                        catch (PathTooLongException pathEx)
+                        catch (PathTooLongException tooLongException)
                         {
-                            log.Error(pathEx.Message);
+                            Analytics?.ScanAnalytics?.Log?.Error(tooLongException);
                         }
                     }
 
                     if (referenceFiles.Count > 0)
                     {
                         entry.References = referenceFiles;
-                        reversionEntries.Add(entry);
+                        _reversionEntries.Add(entry);
                     }
 
-                    currentProgress++;
-                    // Only blocks that pass the checks above advance currentProgress, but the
-                    // divisor counts every block. With 8 blocks, the third gives 100/8*3 = 37.5,
-                    // which Math.Round rounds to even as 38.
-                    progress = ((100 / (decimal)Duplicates.Count) * (decimal)currentProgress);
-                    worker.ReportProgress((int)Math.Round(progress));
-                    // Trial stops after the block that brings progress to 25 or more. With 8
-                    // blocks, that is the second one.
-                    if (IsTrial && progress >= 25)
+                    itemProcessed++;
+                    // The divisor is all blocks, not just selected ones, so this phase may end
+                    // below 100; e.g. 3 selected of 6 blocks reaches 50.
+                    progress = (decimal)itemProcessed / Duplicates.Count * 100;
+                    _worker.ReportProgress((int)Math.Round(progress));
+                }
+            }
+
+            if (_reversionEntries.Count > 0)
+            {
+                Analytics?.ScanAnalytics?.Log?.Info("Save Backup");
+
+                ((FusionGlobal.Models.Analytics)Analytics).IsUndoAvailable = true;
+
+                var option = true;
+                do
+                {
+                    backupList = TrySaveBackup();
+                    if (backupList == null)
                     {
-                        log.Info("Trial Version: backup loop exited at 25% of overall files");
-                        break;
+                        BackupOperationDialog dialog = null;
+                        // The dialog must be built and shown on the UI thread; Invoke blocks this
+                        // worker thread until the user answers, so dialog.Result is set when read
+                        // below.
+                        _dispatcher.Invoke(() =>
+                        {
+                            Analytics?.ScanAnalytics?.Log?.Info("Displaying BackupError dialog...");
+
+                            dialog = new BackupOperationDialog(_language,
+                                _language.GetTranslation("FileFusion.Dialog.BackupError.Title"),
+                                _language.GetTranslation("FileFusion.Dialog.BackupError.Description"));
+
+                            ((System.Windows.Window)dialog).ShowDialog();
+                        });
+
+                        // Retry loops back to TrySaveBackup; Ignore proceeds with no backup
+                        // (backupList stays null); Cancel sets the pending flag that
+                        // ReplaceAllDuplicates checks next.
+                        switch (dialog.Result)
+                        {
+                            case BackupOperationDialog.Results.Retry:
+                                Analytics?.ScanAnalytics?.Log?.Info("User chose to retry.");
+                                option = true;
+                                break;
+                            case BackupOperationDialog.Results.Ignore:
+                                Analytics?.ScanAnalytics?.Log?.Info("User chose to ignore error.");
+                                option = false;
+                                ((FusionGlobal.Models.Analytics)Analytics).IsUndoAvailable = false;
+                                break;
+                            case BackupOperationDialog.Results.Cancel:
+                                Analytics?.ScanAnalytics?.Log?.Info("User chose to cancel backup.");
+                                option = false;
+                                _worker.CancelAsync();
+                                e.Cancel = true;
+                                break;
+                        }
                     }
+                    else
+                    {
+                        option = false;
+                    }
+                } while (option);
+            }
+            else
+            {
+                ((FusionGlobal.Models.Analytics)Analytics).IsUndoAvailable = false;
+            }
+        }
+        catch (Exception exception)
+        {
+            Analytics?.ScanAnalytics?.Log?.Error("Could not create backup list", exception);
+            // Rethrown so the BackgroundWorker reports it through e.Error and WorkerCompleted
+            // raises Failed.
+            throw;
+        }
+
+        return backupList;
+    }
+
+    // Saves the backup created by CreateBackupList()
+    private ReversionContainer TrySaveBackup()
+    {
+        // Exceptions are swallowed and turned into null so the caller can offer retry, ignore or
+        // cancel.
+        try
+        {
+            return _reversionManager.SaveBackup(_reversionEntries, Analytics);
+        }
+        catch (Exception e)
+        {
+            Analytics?.ScanAnalytics?.Log?.Error(e);
+        }
+
+        return null;
+    }
+
+    private void ReplaceAllDuplicates(object sender, DoWorkEventArgs e)
+    {
+        var reversionContainer = CreateBackupList(e);
+
+        if (_worker.CancellationPending)
+        {
+            // Nothing was replaced, so a backup saved just before the cancel is not kept as a run.
+            if (reversionContainer != null) _reversionManager.RemoveBackup(reversionContainer);
+            e.Result = Analytics;
+            e.Cancel = true;
+            return;
+        }
+
+        var itemProcessed = 0;
+
+        Analytics?.ScanAnalytics?.Log?.Info(
+            $"Starting deduplication process for {Duplicates.Count} candidates ({_reversionEntries.Count} entries)...");
+
+        // Analytics.Replacements counts the kept source once plus each reference linked to it;
+        // e.g. a source with 3 linked references adds 4.
+        foreach (var revision in _reversionEntries)
+        {
+            var replacedFileList = new List<string>();
+            var notFoundList = new List<string>();
+
+            var hardlinkRef = false;
+
+            for (var i = 0; i < revision.References.Count; i++)
+            {
+                if (_worker.CancellationPending)
+                {
+                    e.Result = Analytics;
+                    // This break only leaves the inner loop; the results so far are still recorded
+                    // and the check below sets e.Cancel. The references not reached leave the entry.
+                    notFoundList.AddRange(revision.References.Skip(i));
+                    break;
                 }
 
-                // save entries if there are any
-                if (reversionEntries.Count > 0)
+                try
                 {
-                    log.Info("Save Backup");
-                    Analytics.IsUndoAvailable = true;
-                    bool tryBackup = true;
+                    var replacedFile = ReplaceFile(revision.SourceFile, revision.References[i]);
 
-                    do
+                    if (!string.IsNullOrWhiteSpace(replacedFile))
                     {
-                        container = TrySaveBackup();
-                        if (container == null)
-                        {
-                            BackupOperationDialog wnd = null;
-                            // Invoke blocks this worker thread until the dialog closes, so
-                            // wnd.Result is set by the time the switch reads it.
-                            Application.Current.Dispatcher.Invoke(() =>
-                            {
-                                wnd = new BackupOperationDialog(AppResources, (string) AppResources["FileFusion.Dialog.BackupError.Title"], (string) AppResources["FileFusion.Dialog.BackupError.Description"]);
-                                wnd.ShowDialog();
-                            });
+                        replacedFileList.Add(replacedFile);
 
-                            switch (wnd.Result)
-                            {
-                                case BackupOperationDialog.Results.Retry:
-                                    tryBackup = true;
-                                    break;
-                                case BackupOperationDialog.Results.Ignore:
-                                    tryBackup = false;
-                                    Analytics.IsUndoAvailable = false;
-                                    break;
-                                // CancelAsync sets CancellationPending, which ReplaceAllDuplicates
-                                // checks straight after. e.Cancel makes WorkerCompleted see the
-                                // run as cancelled.
-                                case BackupOperationDialog.Results.Cancel:
-                                    tryBackup = false;
-                                    worker.CancelAsync();
-                                    e.Cancel = true;
-                                    break;
-                            }
-                        }
-                        else
+                        Analytics.Replacements++;
+
+                        // for each sourcefile +1 to hardlink refs
+                        if (!hardlinkRef)
                         {
-                            tryBackup = false;
+                            Analytics.Replacements++;
+                            hardlinkRef = true;
                         }
-                    } while (tryBackup);
-                    
+                    }
+                    else
+                    {
+                        // file could not be replaced so it is not a hardlink
+                        notFoundList.Add(revision.References[i]);
+                        Analytics?.ScanAnalytics?.Log?.Warn("Failed to create hardlink: '" + revision.References[i] + "'");
+                    }
+                }
+                catch (PathTooLongException pathTooLongException)
+                {
+                    Analytics?.ScanAnalytics?.Log?.Warn(pathTooLongException);
+                }
+            }
+
+            // add replaced files to analytics data
+            if (replacedFileList.Count > 0)
+            {
+                // A source may already have entries from an earlier run on the same Analytics;
+                // Union merges them without duplicate paths.
+                if (Analytics.ReplacedFiles.TryGetValue(revision.SourceFile, out var existingList))
+                {
+                    var count = existingList.Count;
+                    var newList = existingList.Union(replacedFileList).ToList();
+                    Analytics.ReplacedFiles[revision.SourceFile] = newList;
+
+                    Analytics?.ScanAnalytics?.Log?.Info(
+                        $"{count} entries were already recorded for '{revision.SourceFile}'. Added {newList.Count - count} new replacements...");
                 }
                 else
                 {
-                    Analytics.IsUndoAvailable = false;
+                    Analytics.ReplacedFiles.Add(revision.SourceFile, replacedFileList);
                 }
             }
-            catch (Exception exBackup)
-            {
-                log.Error("Could not create backuplist", exBackup);
-                throw;
-            }
-            return container;
-        }
 
-        /// <summary>
-        /// Any save failure, including OutOfMemoryException, is logged and turned into null so the
-        /// caller can offer a retry.
-        /// </summary>
-        private ReversionContainer TrySaveBackup()
-        {
-            try
+            // remove ghost files
+            if (notFoundList.Count > 0)
             {
-                return reversionManager.SaveBackup(reversionEntries, Analytics);
-            }
-            catch (OutOfMemoryException memEx)
-            {
-                log.Error(memEx.Message);
-            }
-            catch (Exception saveEx)
-            {
-                log.Error(saveEx.Message);
+                foreach (var file in notFoundList)
+                {
+                    // Failed references are dropped from the entry so the updated backup lists
+                    // only files that really became hard links.
+                    revision.References.Remove(file);
+                }
             }
 
-            return null;
-        }
+            itemProcessed++;
+            var progress = (decimal)itemProcessed / _reversionEntries.Count * 100;
+            _worker.ReportProgress((int)Math.Round(progress));
 
-        /// <summary>
-        /// DoWork handler. Replacement starts only after the backup step, so each link made here
-        /// already has a reversion entry.
-        /// </summary>
-        private void ReplaceAllDuplicates(object sender, DoWorkEventArgs e)
-        {
-            var container = CreateBackupList(e);
-
-            if (worker.CancellationPending)
+            if (_worker.CancellationPending)
             {
                 e.Result = Analytics;
                 e.Cancel = true;
-                return;
-            }
 
-            int currentProgress = 0;
-            foreach (var entry in reversionEntries)
-            {
-                List<string> replacedFiles = new List<string>();
-                List<string> filesWithError = new List<string>();
-
-                var successReplacement = false;
-
-                for (int dupIndex = 0; dupIndex < entry.References.Count; dupIndex++)
-                {
-                    if (worker.CancellationPending)
-                    {
-                        e.Result = Analytics;
-                        break;
-                    }
-                    try
-                    {
-                        var result = ReplaceFile(entry.SourceFile, entry.References[dupIndex]);
-                        if (!string.IsNullOrWhiteSpace(result))
-                        {
-                            replacedFiles.Add(result);
-                            // replacements count
-                            Analytics.Replacements++;
-                            // The first successful link of an entry also counts its kept source
-                            // file, so an entry with three linked references adds four.
-                            if (!successReplacement)
-                            {
-                                Analytics.Replacements++;
-                                successReplacement = true;
-                            }
-                        }
-                        else
-                        {
-                            filesWithError.Add(entry.References[dupIndex]);
-                            log.Info("Failed to create hardlink: " + entry.References[dupIndex]);
-                        }
-                    }
-                    catch (PathTooLongException pathEx)
-                    {
-                        log.Error(pathEx.Message);
-                    }
-                }
-
-                if (replacedFiles.Count > 0)
-                {
-                    Analytics.ReplacedFiles.Add(entry.SourceFile, replacedFiles);
-                }
-
-                if (filesWithError.Count > 0)
-                {
-                    // Failed references are dropped from the entry so the backup update below
-                    // holds only files that were linked.
-                    foreach (var file in filesWithError)
-                    {
-                        entry.References.Remove(file);
-                    }
-                }
-
-                currentProgress++;
-                decimal progress = 0;
-                if (IsTrial)
-                {
-                    // Trial progress is scaled to the 25 percent handled. With 4 entries, the
-                    // second reports 25/4*2 = 12.5, which rounds to even as 12.
-                    progress = (25 / (decimal)reversionEntries.Count) * (decimal)currentProgress;
-                }
-                else
-                {
-                    progress = (100 / (decimal)reversionEntries.Count) * (decimal)currentProgress;
-                }
-                worker.ReportProgress((int)Math.Round(progress));
-
-                if (worker.CancellationPending)
-                {
-                    e.Result = Analytics;
-                    e.Cancel = true;
-                    break;
-                }
-            }
-            if (container != null)
-            {
-                reversionManager.UpdateBackup(container, reversionEntries);
+                break;
             }
         }
 
-        private void ProgressChanged(object sender, ProgressChangedEventArgs e)
+        // Runs even after a cancel, so the backup reflects only the references actually replaced:
+        // the entries not reached and those left without a reference are dropped, and a run that
+        // linked nothing leaves no record.
+        _reversionEntries.RemoveRange(itemProcessed, _reversionEntries.Count - itemProcessed);
+        _reversionEntries.RemoveAll(x => x.References.Count == 0);
+        if (reversionContainer != null)
         {
-            log.Debug(e.ProgressPercentage + " %");
-            ReplaceDuplicatesUpdateEvent(e.ProgressPercentage, Analytics);
+            if (_reversionEntries.Count > 0) _reversionManager.UpdateBackup(reversionContainer, _reversionEntries);
+            else _reversionManager.RemoveBackup(reversionContainer);
         }
+    }
 
-        /// <summary>
-        /// A trial cancel is not reported as a cancellation: CancelReplaceEvent is not raised and
-        /// IsCanceled stays false. A run that failed is reported as cancelled. The finished event
-        /// fires in every case.
-        /// </summary>
-        private void WorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+    private void ProgressChanged(object sender, ProgressChangedEventArgs e)
+    {
+        Analytics?.ScanAnalytics?.Log?.Debug($"{e.ProgressPercentage} %");
+        ProgressUpdated?.Invoke(e.ProgressPercentage, Analytics);
+    }
+
+    private void WorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+    {
+        // In trial mode a cancel raises Finished instead of Cancelled and leaves IsCancelled false.
+        if (e.Cancelled)
         {
-            if (e.Cancelled)
+            if (!IsTrial)
             {
-                if (!IsTrial)
-                {
-                    IsCanceled = true;
-                    Analytics.ProcessCanceled = true;
-                    log.Info("Replacement Operation Canceled");
-                    CancelReplaceEvent(Analytics);
-                }
-                else
-                {
-                    IsCanceled = false;
-                    Analytics.ProcessCanceled = false;
-                    log.Info("Trial Version Operation Canceled");
-                }
-            }
-            else if (e.Error != null)
-            {
-                log.Error("Replacement Operation failed", e.Error);
-                Analytics.ProcessCanceled = true;
-                CancelReplaceEvent(Analytics);
-            }
+                IsCancelled = true;
+                ((FusionGlobal.Models.Analytics)Analytics).ProcessCancelled = true;
+                Analytics?.ScanAnalytics?.Log?.Info("Replacement Operation Cancelled");
 
-            // Entries are cleared so the next Execute starts with an empty list.
-            reversionEntries.Clear();
-
-            // Cleanup of leftover temporary links runs on its own thread, so the finished event
-            // does not wait for file deletion.
-            var cleanupThread = new Thread(CleanupFiles);
-            cleanupThread.Start();
-
-            ReplaceDuplicatesFinishedEvent(Analytics);
-        }
-
-        public void Execute(ObservableCollection<DuplicateBlock> duplicateBlocks, FusionAnalytics analytics)
-        {
-            if (analytics != null)
-            {
-                Analytics = analytics;
+                Cancelled?.Invoke(Analytics);
             }
             else
             {
-                Analytics = new FusionAnalytics();
+                IsCancelled = false;
+                ((FusionGlobal.Models.Analytics)Analytics).ProcessCancelled = false;
+                Analytics?.ScanAnalytics?.Log?.Info("Trial Version Operation Cancelled");
+                Finished?.Invoke(Analytics);
             }
-
-            IsCanceled = false;
-            Duplicates = duplicateBlocks;
-            filesToBeDeleted = new List<string>();
-            worker.RunWorkerAsync();
+        }
+        else if (e.Error != null)
+        {
+            Analytics?.ScanAnalytics?.Log?.Error("Deduplication worker completed with an error.", e.Error);
+            Failed?.Invoke(e.Error, null);
+        }
+        else
+        {
+            Analytics?.ScanAnalytics?.Log?.Info("Deduplication worker completed successfully.");
+            Finished?.Invoke(Analytics);
         }
 
-        public void Cancel()
+        // Entries are cleared so the next Execute starts with an empty list; the cleanup thread
+        // starts regardless of how the run ended.
+        _reversionEntries.Clear();
+        _ntHelper.SaveNetworkFiles(_networkFiles);
+        _networkFiles.Clear();
+
+        // cleanup duplicate files in the background
+        var cleanupThread = new Thread(CleanupFiles);
+        cleanupThread.Start();
+    }
+
+    public void Execute(ObservableCollection<DuplicateBlock> duplicateBlocks, FusionAnalytics analytics)
+    {
+        // A null analytics object gets a fresh one; WorkerCompleted and CreateBackupList cast it
+        // to FusionGlobal.Models.Analytics, which the passed instance must support.
+        Analytics = analytics ?? new FusionAnalytics();
+        Analytics.ScanAnalytics ??= new ScanAnalytics();
+        IsCancelled = false;
+
+        Duplicates = duplicateBlocks;
+        foreach (var duplicateBlock in duplicateBlocks)
         {
-            worker.CancelAsync();
+            Analytics?.ScanAnalytics?.Log?.Info("Duplicate list of files in BlockName " + duplicateBlock.BlockName +
+                                                " to replace in worker " + string.Join(" | ",
+                                                    duplicateBlock.Duplicates.Select(c => c.FilePath)));
         }
 
-        /// <summary>
-        /// Returns targetFile on the success path and null when the file was skipped. Every skip
-        /// except a null source is added to SkippedFiles.
-        /// </summary>
-        private string ReplaceFile(string sourceFile, string targetFile)
+        // Reset per run; entries are added on the worker thread and read later by CleanupFiles on
+        // its own thread.
+        _filesToBeDeleted = [];
+        _worker.RunWorkerAsync();
+    }
+
+    public void Cancel()
+    {
+        _worker.CancelAsync();
+    }
+
+    /// <summary>
+    /// Returns targetFile when it now shares data with sourceFile, otherwise null after logging and
+    /// usually adding targetFile to SkippedFiles.
+    /// </summary>
+    private string ReplaceFile(string sourceFile, string targetFile)
+    {
+        if (sourceFile == null)
         {
-            if (sourceFile == null)
-            {
-                log.Info("sourceFile is null");
-                return null;
-            }
+            Analytics?.ScanAnalytics?.Log?.Info("sourceFile is null");
+            return null;
+        }
 
-            // A target with more than one link already shares its data with another name, so it is
-            // left alone.
-            if (hlWrapper.GetFileInfo(targetFile).NumberOfLinks > 1)
-            {
-                log.Info(targetFile + " is already a hardlink");
-                Analytics.SkippedFiles.Add(targetFile);
-                return null;
-            }
+        // Check if file is already hard-linked
+        if (((IHardlinkDetector)_hardlinkManager).IsHardlink(targetFile))
+        {
+            Analytics?.ScanAnalytics?.Log?.Info($"'{targetFile}' is already a hardlink");
+            Analytics.SkippedFiles.Add(targetFile);
+            return null;
+        }
 
-            if (!IsFileLocked(new FileInfo(sourceFile)))
+        // check if file is locked
+        if (IsFileLocked(new FileInfo(sourceFile)))
+        {
+            Analytics?.ScanAnalytics?.Log?.Info("File is locked: '" + sourceFile + "'");
+            Analytics.SkippedFiles.Add(targetFile);
+            return null;
+        }
+
+        // 1. Create hardlink temp copy
+        // link-1 --> link-2-temp
+        var tmpFile = targetFile + "_hl.tmp";
+
+        var success = false;
+        try
+        {
+            // Create hard link file; may throw if the file is already taken.
+            success = _hardlinkManager.CreateHardlink(tmpFile, sourceFile);
+        }
+        catch (Exception e)
+        {
+            Analytics?.ScanAnalytics?.Log?.Error("Exception while creating hardlink temp copy of: " + sourceFile, e);
+        }
+
+        // skip to next duplicate if file is not hardlink
+        if (!success)
+        {
+            Analytics?.ScanAnalytics?.Log?.Warn($"Failed to create hardlink: '{targetFile}'");
+            Analytics.SkippedFiles.Add(targetFile);
+            return null;
+        }
+
+        // Replace File
+        try
+        {
+            // Both names must exist for File.Replace; if either is missing the target is skipped.
+            if (File.Exists(targetFile) && File.Exists(tmpFile))
             {
-                // The link is made under a temporary name first, so the original target stays in
-                // place if creation fails.
-                if (hlWrapper.CreateHardlink(targetFile + "_hl.tmp", sourceFile))
+                // 2. Replace the temp copy with the file itself using File.Replace()
+                // link-2-temp --> link-1
+                File.Replace(tmpFile, targetFile, null);
+
+                // Save network drives for dead references cleanup; a UNC root (\\server\share) is a
+                // network share, which DriveInfo does not accept.
+                var root = Path.GetPathRoot(targetFile);
+                var driveType = root.StartsWith(@"\\") ? DriveType.Network : new DriveInfo(root).DriveType;
+                if (driveType == DriveType.Network)
                 {
-                    try
-                    {
-                        if (File.Exists(targetFile) && File.Exists(targetFile + "_hl.tmp"))
-                        {
-                            // File.Replace swaps the temporary link in for the target. With a null
-                            // backup name, the old target data is not kept.
-                            File.Replace(targetFile + "_hl.tmp", targetFile, null);
-
-                            // A UNC root (\\server\share) is a network share, which DriveInfo
-                            // does not accept.
-                            var root = Path.GetPathRoot(targetFile);
-                            if (root.StartsWith(@"\\") || new DriveInfo(root).DriveType.Equals(DriveType.Network))
-                            {
-                                networkFiles.Add(targetFile);
-                                if (!networkFiles.Contains(sourceFile))
-                                    networkFiles.Add(sourceFile);
-                            }
-                        }
-                        else
-                        {
-                            // The target is gone since the scan: the temporary link is removed and
-                            // the target is skipped.
-                            File.Delete(targetFile + "_hl.tmp");
-                            Analytics.SkippedFiles.Add(targetFile);
-                            return null;
-                        }
-                    }
-                    catch (Exception ex)
-                    {
-                        log.Error(ex.Message);
-                        log.Error("Replace File failed: " + targetFile + "_hl.tmp to " + targetFile);
-                        log.Info("Hardlink Creation failed for " + targetFile);
-                        // A temporary link that cannot be deleted now is queued for CleanupFiles
-                        // after the run.
-                        try
-                        {
-                            File.Delete(targetFile + "_hl.tmp");
-                            Analytics.SkippedFiles.Add(targetFile);
-                            return null;
-                        }
-                        catch (Exception exCleanHL)
-                        {
-                            log.Fatal("Undo Process failed : " + exCleanHL.Message);
-                            filesToBeDeleted.Add(targetFile + "_hl.tmp");
-                            Analytics.SkippedFiles.Add(targetFile);
-                            return null;
-                        }
-                    }
-                }
-                else
-                {
-                    log.Info("Failed to create hardlink:" + targetFile);
-                    Analytics.SkippedFiles.Add(targetFile);
-                    return null;
+                    _networkFiles.Add(targetFile);
+                    if (!_networkFiles.Contains(sourceFile))
+                        _networkFiles.Add(sourceFile);
                 }
             }
             else
             {
-                log.Info("File is locked: " + sourceFile);
+                Analytics?.ScanAnalytics?.Log?.Warn(
+                    $"Cannot replace:\n{targetFile} exists: {File.Exists(targetFile)}\n{tmpFile} exists: {File.Exists(tmpFile)}");
+                File.Delete(tmpFile);
                 Analytics.SkippedFiles.Add(targetFile);
                 return null;
             }
-
-            //Check Replacement
-            if (!File.Exists(targetFile))
-            {
-                log.Fatal(targetFile + " does not exist anymore");
-            }
-
-
-            // Savings grow by the source size for each replaced target, because the target had no
-            // other link and its old copy is freed.
-            Analytics.ActualSavings += new FileInfo(sourceFile).Length;
-
-            return targetFile;
         }
-
-        private void CleanupFiles()
+        catch (Exception e)
         {
-            log.Info("Clean up Files: " + filesToBeDeleted.Count);
-            for (int i = 0; i < filesToBeDeleted.Count; i++)
-            {
-                if (!IsFileLocked(new FileInfo(filesToBeDeleted[i])))
-                {
-                    try
-                    {
-                        if (!hlWrapper.RemoveHardlink(filesToBeDeleted[i]))
-                        {
-                            log.Info("file cannot be deleted");
-                        }
-                    }
-                    catch (Exception e)
-                    {
-                        log.Info(e.Message);
-                        // When removal throws, the file is moved to the temp folder under its own
-                        // name instead. A failed move is only logged.
-                        MoveFilesToTemp(filesToBeDeleted[i]);
-                    }
-                }
-                else
-                {
-                    log.Info("Cleanup Routine: File cannot be deleted. " + filesToBeDeleted[i]);
-                }
-            }
-
-            ntHelper.CleanDeadReferences("");
-        }
-
-        private void MoveFilesToTemp(string path)
-        {
-            try
-            {
-                File.Move(path, Path.Combine(Path.GetTempPath(), Path.GetFileName(path)));
-            }
-            catch (Exception e)
-            {
-                log.Info(e.Message);
-            }
-        }
-
-        /// <summary>
-        /// Treats a file as locked when it cannot be opened for reading with no sharing. Any
-        /// failure, including a missing file, counts as locked.
-        /// </summary>
-        protected virtual bool IsFileLocked(FileInfo file)
-        {
-            FileStream stream = null;
+            Analytics?.ScanAnalytics?.Log?.Error($"Replace File failed: '{tmpFile} to '{targetFile}'", e);
+            Analytics?.ScanAnalytics?.Log?.Warn($"Hardlink Creation failed for '{targetFile}'");
 
             try
             {
-                stream = file.Open(FileMode.Open, FileAccess.Read, FileShare.None);
+                // Removes the temp link so no stray name is left beside the target; if that fails,
+                // CleanupFiles retries it after the run.
+                File.Delete(tmpFile);
             }
-            catch (Exception)
+            catch (Exception exception)
             {
-                return true;
-            }
-            finally
-            {
-                if (stream != null)
-                    stream.Close();
+                Analytics?.ScanAnalytics?.Log?.Fatal("Undo Process failed!", exception);
+
+                // remove failed files later
+                _filesToBeDeleted.Add(tmpFile);
             }
 
-            return false;
+            // skip duplicate
+            Analytics.SkippedFiles.Add(targetFile);
+            return null;
         }
+
+        // File.Replace() may still delete the original file in some scenarios
+        if (!File.Exists(targetFile))
+        {
+            Analytics?.ScanAnalytics?.Log?.Fatal($"'{targetFile}' does not exist anymore");
+        }
+
+        // Savings are the source file's size per replaced reference; e.g. two 10 MB duplicates
+        // linked to one source add 20 MB.
+        Analytics.ActualSavings += new FileInfo(sourceFile).Length;
+
+        return targetFile;
+    }
+
+    private void CleanupFiles()
+    {
+        var files = _filesToBeDeleted;
+        Analytics?.ScanAnalytics?.Log?.Info($"Clean up Files: {files.Count}");
+        for (var i = 0; i < files.Count; i++)
+        {
+            // Locked files are skipped and stay on disk; unlocking files that throw on removal are
+            // moved to the temp folder instead.
+            if (!IsFileLocked(new FileInfo(files[i])))
+            {
+                // Cleanup after replacing files; may throw.
+                try
+                {
+                    if (!_hardlinkManager.RemoveHardlink(files[i]))
+                    {
+                        Analytics?.ScanAnalytics?.Log?.Info("file cannot be deleted");
+                    }
+                }
+                catch (Exception e)
+                {
+                    Analytics?.ScanAnalytics?.Log?.Warn(e);
+                    MoveFilesToTemp(files[i]);
+                }
+            }
+            else
+            {
+                Analytics?.ScanAnalytics?.Log?.Info($"Cleanup Routine: File cannot be deleted. '{files[i]}'");
+            }
+        }
+
+        _ntHelper.CleanDeadReferences("");
+    }
+
+    private void MoveFilesToTemp(string path)
+    {
+        try
+        {
+            File.Move(path, Path.Combine(Path.GetTempPath(), Path.GetFileName(path)));
+        }
+        catch (Exception e)
+        {
+            Analytics?.ScanAnalytics?.Log?.Warn(e);
+        }
+    }
+
+    /// <summary>
+    /// Treats any failure to open with exclusive access as locked, including a missing file or a
+    /// denied permission.
+    /// </summary>
+    protected virtual bool IsFileLocked(FileInfo file)
+    {
+        FileStream stream = null;
+
+        try
+        {
+            stream = file.Open(FileMode.Open, FileAccess.Read, FileShare.None);
+        }
+        catch (Exception)
+        {
+            // File is locked
+            return true;
+        }
+        finally
+        {
+            stream?.Close();
+        }
+        return false;
     }
 }

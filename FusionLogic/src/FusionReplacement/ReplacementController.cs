@@ -1,99 +1,62 @@
 using System.Collections.ObjectModel;
-using System.Windows;
-using AbCommons.Models;
-using AbLog.Commons.Interfaces;
+using FusionGlobal.Helper;
 using FusionGlobal.Models;
 using FusionLogic.AsyncWorker;
 
-namespace FusionReplacement
+namespace FusionReplacement;
+
+/// <summary>
+/// Thin facade over one AsyncReplaceWorker; every event and property forwards to it, so subscribers
+/// attach directly to the worker's events.
+/// </summary>
+public class ReplacementController(AsyncReplaceWorker replaceWorker)
 {
-    /// <summary>
-    /// Wraps one AsyncReplaceWorker and passes its progress, finish and cancel callbacks on to
-    /// subscribers of its own delegates.
-    /// </summary>
-    public class ReplacementController
+    public event AsyncReplaceWorker.ReplaceDuplicateProgressEvent ProgressUpdated
     {
-        private readonly AsyncReplaceWorker replaceWorker;
-        private ResourceDictionary AppResources;
+        add => _replaceWorker.ProgressUpdated += value;
+        remove => _replaceWorker.ProgressUpdated -= value;
+    }
 
-        public delegate void ReplaceDuplicateProgressEvent(int progress, FusionAnalytics analytics);
+    public event AsyncReplaceWorker.ReplaceDuplicateFinishedEvent Finished
+    {
+        add => _replaceWorker.Finished += value;
+        remove => _replaceWorker.Finished -= value;
+    }
 
-        public ReplaceDuplicateProgressEvent ReplaceDuplicatesUpdateEvent;
+    public event AsyncReplaceWorker.CancelReplaceProcessEvent Cancelled
+    {
+        add => _replaceWorker.Cancelled += value;
+        remove => _replaceWorker.Cancelled -= value;
+    }
 
-        public delegate void ReplaceDuplicateFinishedEvent(FusionAnalytics analytics);
+    public event CommonEvents.OperationFailedEvent Failed
+    {
+        add => _replaceWorker.Failed += value;
+        remove => _replaceWorker.Failed -= value;
+    }
 
-        public ReplaceDuplicateFinishedEvent ReplaceDuplicatesFinishedEvent;
+    public bool IsTrial
+    {
+        get => _replaceWorker.IsTrial;
+        set => _replaceWorker.IsTrial = value;
+    }
 
-        public delegate void CancelReplaceProcessEvent(FusionAnalytics analytics);
+    public bool IsActive => _replaceWorker.IsActive;
 
-        public CancelReplaceProcessEvent CancelReplaceEvent;
+    private readonly AsyncReplaceWorker _replaceWorker = replaceWorker;
 
-        #region Constructor
+    public void ReplaceFiles(ObservableCollection<DuplicateBlock> duplicateBlocks, FusionAnalytics analytics)
+    {
+        _replaceWorker.Execute(duplicateBlocks, analytics);
+    }
 
-        public ReplacementController(AppInformation appInfo, IAbLog log, ResourceDictionary appResources)
+    public void Cancel()
+    {
+        // Only forwards cancellation while a run is in progress and not already marked cancelled,
+        // so repeated calls or calls when idle do nothing.
+        if (_replaceWorker.IsActive && !_replaceWorker.IsCancelled)
         {
-            AppResources = appResources;
-            // The worker raises its callbacks without a null check, so all three are wired here
-            // before any run can start.
-            replaceWorker = new AsyncReplaceWorker(appInfo, log, appResources)
-            {
-                CancelReplaceEvent = CancelReplacement,
-                ReplaceDuplicatesUpdateEvent = UpdateReplacement,
-                ReplaceDuplicatesFinishedEvent = FinishReplacement
-            };
+            _replaceWorker.Cancel();
         }
-
-        #endregion
-
-        #region Workflow Methods
-
-        private void FinishReplacement(FusionAnalytics analytics)
-        {
-            if (ReplaceDuplicatesFinishedEvent != null) ReplaceDuplicatesFinishedEvent(analytics);
-        }
-
-        private void UpdateReplacement(int progress, FusionAnalytics analytics)
-        {
-            if (ReplaceDuplicatesUpdateEvent != null) ReplaceDuplicatesUpdateEvent(progress, analytics);
-        }
-
-        private void CancelReplacement(FusionAnalytics analytics)
-        {
-            if (CancelReplaceEvent != null) CancelReplaceEvent(analytics);
-        }
-
-        #endregion
-
-
-        #region Replacement
-
-        /// <summary>
-        /// Replaces all duplicate files with hardlinks of a testified source file
-        /// </summary>
-        public void ReplaceFiles(ObservableCollection<DuplicateBlock> duplicateBlocks, FusionAnalytics analytics)
-        {
-            // Trial is only ever switched on here, and it has to be set before Execute starts the
-            // background run.
-            if (IsTrial)
-            {
-                replaceWorker.IsTrial = true;
-            }
-            replaceWorker.Execute(duplicateBlocks, analytics);
-        }
-
-        public void Cancel()
-        {
-            // Cancel is sent only while a run is active and has not already been marked canceled.
-            if (replaceWorker.IsActive && !replaceWorker.IsCanceled)
-            {
-                replaceWorker.Cancel();
-            }
-        }
-
-        #endregion
-
-        public bool IsTrial { get; set; }
-
-        public bool IsActive => replaceWorker.IsActive;
     }
 }
