@@ -142,7 +142,7 @@ public class AsyncReplaceWorker
             {
                 Analytics?.ScanAnalytics?.Log?.Info("Save Backup");
 
-                ((FusionGlobal.Models.Analytics)Analytics).IsUndoAvailable = true;
+                Analytics.IsUndoAvailable = true;
 
                 var option = true;
                 do
@@ -162,7 +162,7 @@ public class AsyncReplaceWorker
                                 _language.GetTranslation("FileFusion.Dialog.BackupError.Title"),
                                 _language.GetTranslation("FileFusion.Dialog.BackupError.Description"));
 
-                            ((System.Windows.Window)dialog).ShowDialog();
+                            dialog.ShowDialog();
                         });
 
                         // Retry loops back to TrySaveBackup; Ignore proceeds with no backup
@@ -177,7 +177,7 @@ public class AsyncReplaceWorker
                             case BackupOperationDialog.Results.Ignore:
                                 Analytics?.ScanAnalytics?.Log?.Info("User chose to ignore error.");
                                 option = false;
-                                ((FusionGlobal.Models.Analytics)Analytics).IsUndoAvailable = false;
+                                Analytics.IsUndoAvailable = false;
                                 break;
                             case BackupOperationDialog.Results.Cancel:
                                 Analytics?.ScanAnalytics?.Log?.Info("User chose to cancel backup.");
@@ -195,7 +195,7 @@ public class AsyncReplaceWorker
             }
             else
             {
-                ((FusionGlobal.Models.Analytics)Analytics).IsUndoAvailable = false;
+                Analytics.IsUndoAvailable = false;
             }
         }
         catch (Exception exception)
@@ -364,7 +364,7 @@ public class AsyncReplaceWorker
             if (!IsTrial)
             {
                 IsCancelled = true;
-                ((FusionGlobal.Models.Analytics)Analytics).ProcessCancelled = true;
+                Analytics.ProcessCancelled = true;
                 Analytics?.ScanAnalytics?.Log?.Info("Replacement Operation Cancelled");
 
                 Cancelled?.Invoke(Analytics);
@@ -372,7 +372,7 @@ public class AsyncReplaceWorker
             else
             {
                 IsCancelled = false;
-                ((FusionGlobal.Models.Analytics)Analytics).ProcessCancelled = false;
+                Analytics.ProcessCancelled = false;
                 Analytics?.ScanAnalytics?.Log?.Info("Trial Version Operation Cancelled");
                 Finished?.Invoke(Analytics);
             }
@@ -401,8 +401,7 @@ public class AsyncReplaceWorker
 
     public void Execute(ObservableCollection<DuplicateBlock> duplicateBlocks, FusionAnalytics analytics)
     {
-        // A null analytics object gets a fresh one; WorkerCompleted and CreateBackupList cast it
-        // to FusionGlobal.Models.Analytics, which the passed instance must support.
+        // A null analytics object gets a fresh one.
         Analytics = analytics ?? new FusionAnalytics();
         Analytics.ScanAnalytics ??= new ScanAnalytics();
         IsCancelled = false;
@@ -439,7 +438,7 @@ public class AsyncReplaceWorker
         }
 
         // Check if file is already hard-linked
-        if (((IHardlinkDetector)_hardlinkManager).IsHardlink(targetFile))
+        if (_hardlinkManager.IsHardlink(targetFile))
         {
             Analytics?.ScanAnalytics?.Log?.Info($"'{targetFile}' is already a hardlink");
             Analytics.SkippedFiles.Add(targetFile);
