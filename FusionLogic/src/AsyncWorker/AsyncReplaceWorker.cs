@@ -33,7 +33,7 @@ public class AsyncReplaceWorker
     private readonly Dispatcher _dispatcher;
     private readonly IHardlinkManager _hardlinkManager;
     private readonly BackgroundWorker _worker;
-    private readonly NetworkDriveHelper _ntHelper;
+    private readonly NetworkDriveHelper _networkDriveHelper;
     private readonly List<ReversionEntry> _reversionEntries;
     private readonly ReversionManager _reversionManager;
 
@@ -65,7 +65,7 @@ public class AsyncReplaceWorker
         _dispatcher = dispatcher;
         // The helper is created with a null argument; after a run it records the files linked on
         // network drives and forgets dead ones.
-        _ntHelper = networkDriveHelperFactory.Invoke(null);
+        _networkDriveHelper = networkDriveHelperFactory.Invoke(null);
         _hardlinkManager = hardlinkManager;
         _reversionManager = reversionManager;
 
@@ -144,7 +144,7 @@ public class AsyncReplaceWorker
 
                 Analytics.IsUndoAvailable = true;
 
-                var option = true;
+                var retry = true;
                 do
                 {
                     backupList = TrySaveBackup();
@@ -172,16 +172,16 @@ public class AsyncReplaceWorker
                         {
                             case BackupOperationDialog.Results.Retry:
                                 Analytics?.ScanAnalytics?.Log?.Info("User chose to retry.");
-                                option = true;
+                                retry = true;
                                 break;
                             case BackupOperationDialog.Results.Ignore:
                                 Analytics?.ScanAnalytics?.Log?.Info("User chose to ignore error.");
-                                option = false;
+                                retry = false;
                                 Analytics.IsUndoAvailable = false;
                                 break;
                             case BackupOperationDialog.Results.Cancel:
                                 Analytics?.ScanAnalytics?.Log?.Info("User chose to cancel backup.");
-                                option = false;
+                                retry = false;
                                 _worker.CancelAsync();
                                 e.Cancel = true;
                                 break;
@@ -189,9 +189,9 @@ public class AsyncReplaceWorker
                     }
                     else
                     {
-                        option = false;
+                        retry = false;
                     }
-                } while (option);
+                } while (retry);
             }
             else
             {
@@ -246,27 +246,27 @@ public class AsyncReplaceWorker
 
         // Analytics.Replacements counts the kept source once plus each reference linked to it;
         // e.g. a source with 3 linked references adds 4.
-        foreach (var revision in _reversionEntries)
+        foreach (var entry in _reversionEntries)
         {
             var replacedFileList = new List<string>();
             var notFoundList = new List<string>();
 
             var hardlinkRef = false;
 
-            for (var i = 0; i < revision.References.Count; i++)
+            for (var i = 0; i < entry.References.Count; i++)
             {
                 if (_worker.CancellationPending)
                 {
                     e.Result = Analytics;
                     // This break only leaves the inner loop; the results so far are still recorded
                     // and the check below sets e.Cancel. The references not reached leave the entry.
-                    notFoundList.AddRange(revision.References.Skip(i));
+                    notFoundList.AddRange(entry.References.Skip(i));
                     break;
                 }
 
                 try
                 {
-                    var replacedFile = ReplaceFile(revision.SourceFile, revision.References[i]);
+                    var replacedFile = ReplaceFile(entry.SourceFile, entry.References[i]);
 
                     if (!string.IsNullOrWhiteSpace(replacedFile))
                     {
@@ -284,8 +284,8 @@ public class AsyncReplaceWorker
                     else
                     {
                         // file could not be replaced so it is not a hardlink
-                        notFoundList.Add(revision.References[i]);
-                        Analytics?.ScanAnalytics?.Log?.Warn("Failed to create hardlink: '" + revision.References[i] + "'");
+                        notFoundList.Add(entry.References[i]);
+                        Analytics?.ScanAnalytics?.Log?.Warn("Failed to create hardlink: '" + entry.References[i] + "'");
                     }
                 }
                 catch (PathTooLongException pathTooLongException)
@@ -299,18 +299,18 @@ public class AsyncReplaceWorker
             {
                 // A source may already have entries from an earlier run on the same Analytics;
                 // Union merges them without duplicate paths.
-                if (Analytics.ReplacedFiles.TryGetValue(revision.SourceFile, out var existingList))
+                if (Analytics.ReplacedFiles.TryGetValue(entry.SourceFile, out var existingList))
                 {
                     var count = existingList.Count;
                     var newList = existingList.Union(replacedFileList).ToList();
-                    Analytics.ReplacedFiles[revision.SourceFile] = newList;
+                    Analytics.ReplacedFiles[entry.SourceFile] = newList;
 
                     Analytics?.ScanAnalytics?.Log?.Info(
-                        $"{count} entries were already recorded for '{revision.SourceFile}'. Added {newList.Count - count} new replacements...");
+                        $"{count} entries were already recorded for '{entry.SourceFile}'. Added {newList.Count - count} new replacements...");
                 }
                 else
                 {
-                    Analytics.ReplacedFiles.Add(revision.SourceFile, replacedFileList);
+                    Analytics.ReplacedFiles.Add(entry.SourceFile, replacedFileList);
                 }
             }
 
@@ -321,7 +321,7 @@ public class AsyncReplaceWorker
                 {
                     // Failed references are dropped from the entry so the updated backup lists
                     // only files that really became hard links.
-                    revision.References.Remove(file);
+                    entry.References.Remove(file);
                 }
             }
 
@@ -391,7 +391,7 @@ public class AsyncReplaceWorker
         // Entries are cleared so the next Execute starts with an empty list; the cleanup thread
         // starts regardless of how the run ended.
         _reversionEntries.Clear();
-        _ntHelper.SaveNetworkFiles(_networkFiles);
+        _networkDriveHelper.SaveNetworkFiles(_networkFiles);
         _networkFiles.Clear();
 
         // cleanup duplicate files in the background
@@ -573,7 +573,7 @@ public class AsyncReplaceWorker
             }
         }
 
-        _ntHelper.CleanDeadReferences("");
+        _networkDriveHelper.CleanDeadReferences("");
     }
 
     private void MoveFilesToTemp(string path)
