@@ -1,287 +1,234 @@
-using FusionGlobal.Models;
-using AbLog.Commons.Interfaces;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
-using System.Reflection;
+using System.Security.AccessControl;
+using AbLog.Commons.Interfaces;
+using FusionGlobal.Helper;
+using FusionGlobal.Models;
 using FusionHardlink;
+using static System.Math;
 
-namespace FusionReversion.AsyncWorker
+namespace FusionReversion.AsyncWorker;
+
+/// <summary>
+/// Runs reversion on a BackgroundWorker, so a second Execute while it is busy throws from
+/// RunWorkerAsync.
+/// </summary>
+public class AsyncReversionWorker
 {
-    /// <summary>
-    /// Undoes the entries on a BackgroundWorker thread. A BackgroundWorker throws if RunWorkerAsync
-    /// is called again while it is still busy.
-    /// </summary>
-    public class AsyncReversionWorker
+    private readonly IAbLog _log;
+    private readonly IHardlinkDetector _hardlinkDetector;
+    private readonly BackgroundWorker _worker;
+    public delegate void ReversionProgressEvent(int progress);
+    public delegate void ReversionFinishedEvent();
+    public delegate void ReversionEntryFinishedEvent(UndoAnalytics analytics);
+    public delegate void ReversionCancelledEvent();
+
+    public event ReversionProgressEvent ProgressUpdated;
+    public event ReversionFinishedEvent Finished;
+    public event ReversionEntryFinishedEvent EntryFinished;
+    public event ReversionCancelledEvent Cancelled;
+    public event CommonEvents.OperationFailedEvent Failed;
+    public bool IsActive => _worker.IsBusy;
+    public bool IsCancelled { get; private set; }
+
+
+    public AsyncReversionWorker(IAbLog log, IHardlinkDetector hardlinkDetector)
     {
-        public List<ReversionEntry> ReversionEntries { get; set; }
-        public bool IsCanceled { get; set; }
+        _log = log;
+        _hardlinkDetector = hardlinkDetector;
+        _worker = new BackgroundWorker {WorkerReportsProgress = true, WorkerSupportsCancellation = true};
+        _worker.ProgressChanged += ProgressChanged;
+        _worker.RunWorkerCompleted += WorkerCompleted;
+        _worker.DoWork += ReverseChanges;
+    }
 
-        //Delegates
-        public delegate void ReversionProgressEvent(int progress);
-        public ReversionProgressEvent ReversionUpdateEvent;
+    public void Execute(List<ReversionEntry> entries)
+    {
+        // The flag is reset on each run, because WorkerCompleted only ever sets it to true.
+        IsCancelled = false;
+        _worker.RunWorkerAsync(entries);
+    }
 
-        public delegate void ReversionFinishedEvent();
-        public ReversionFinishedEvent ReversionCompletedEvent;
+    public void Cancel()
+    {
+        if (_worker.IsBusy) _worker.CancelAsync();
+    }
 
-        public delegate void ReversionEntryFinishedEvent(UndoAnalytics analytics);
-        public ReversionEntryFinishedEvent ReversionEntryCompletedEvent;
+    private void ReverseChanges(object sender, DoWorkEventArgs e)
+    {
+        if (e.Argument is not List<ReversionEntry> entries)
+            throw new ArgumentNullException();
 
-        public delegate void CancelReversionProcessEvent();
-        public CancelReversionProcessEvent CancelReversionEvent;
+        // One analytics object is reused across entries, so after the loop it describes only the
+        // last entry. It is returned only when there is a single entry.
+        var itemAnalytics = new UndoAnalytics();
 
-        //Objects
-        private readonly IAbLog log;
-        private readonly BackgroundWorker worker;
-        private readonly HardlinkWrapper hlWrapper;
-        public AsyncReversionWorker(List<ReversionEntry> entries, IAbLog log)
+        for (var i = 0;
+             i <
+             entries.Count;
+             i++)
         {
-            this.log = log;
-            ReversionEntries = entries;
-            hlWrapper = new HardlinkWrapper(log);
+            itemAnalytics.Entry = entries[i];
+            itemAnalytics.FailedFiles = new List<string>();
+            itemAnalytics.PassedFiles = new List<string>();
+            itemAnalytics.IsCompletelyRemoved = true;
 
-            worker = new BackgroundWorker();
-
-
-            worker.WorkerReportsProgress = true;
-            worker.WorkerSupportsCancellation = true;
-            worker.ProgressChanged += new ProgressChangedEventHandler(ProgressChanged);
-            worker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(WorkerCompleted);
-            worker.DoWork += new DoWorkEventHandler(ReverseChanges);
-        }
-
-        /// <summary>
-        /// Runs on the worker thread. One UndoAnalytics object is reset for each entry, and only
-        /// the last entry's state survives the loop.
-        /// </summary>
-        private void ReverseChanges(object sender, DoWorkEventArgs e)
-        {
-            UndoAnalytics analytics = new UndoAnalytics();
-
-            for (int i = 0; i < ReversionEntries.Count; i++)
+            // An entry with no references is skipped before the cancel check and without progress
+            // being reported.
+            if (itemAnalytics.Entry.References == null || itemAnalytics.Entry.References.Count == 0)
             {
-                analytics.Entry = ReversionEntries[i];
-                analytics.FailedFiles = new List<string>();
-                analytics.PassedFiles = new List<string>();
-                analytics.IsCompletelyRemoved = true;
+                _log?.Fatal(
+                    "No reference entry for Reversion entry has been found. Check why this has happened. This should definitely not happen.");
+                continue;
+            }
 
-                // Entries without references are skipped, and no progress is reported for them.
-                if(analytics.Entry.References == null || analytics.Entry.References.Count == 0)
+            if (_worker.CancellationPending)
+            {
+                e.Cancel = true;
+                break;
+            }
+
+            var existingReferences = GetOnlyExistingFiles(itemAnalytics.Entry.References);
+
+            _log?.Info($"Found {existingReferences.Count()} existing references");
+
+            // When the source file is gone, the first existing reference becomes the copy source.
+            // The old source path takes that reference's place, so it is recorded and the new
+            // source drops out of the lazy existingReferences below.
+            if (!File.Exists(itemAnalytics.Entry.SourceFile))
+            {
+                _log?.Info(
+                    "The declared original file is not available anymore, therefore, " +
+                    "it will be switched with an existing link from the references.");
+                if (existingReferences.Any())
                 {
-                    log.Fatal("No reference entry for Reversionentry has been found. Check why this has happened. This should definitely not happen.");
-                    continue;
+                    var winner = itemAnalytics.Entry.SourceFile;
+                    itemAnalytics.Entry.SourceFile = existingReferences.First();
+                    itemAnalytics.Entry.References[itemAnalytics.Entry.References.IndexOf(itemAnalytics.Entry.SourceFile)] = winner;
                 }
+                else
+                {
+                    _log?.Info($"No references for {itemAnalytics.Entry.SourceFile} are existing. Maybe they were deleted lately.");
+                }
+            }
 
-                if (worker.CancellationPending)
+            foreach (var element in existingReferences)
+            {
+                if (_worker.CancellationPending)
                 {
                     e.Cancel = true;
-                    break;
+                    // Returning here skips setting e.Result, so a cancelled single-entry run
+                    // reports no analytics.
+                    return;
                 }
 
-                var existingReferences = GetOnlyExistingFiles(analytics.Entry.References);
-
-                log.Info("Found " + existingReferences.Count + " existing references");
-
-
-                // When the recorded source is gone, the first surviving reference becomes the
-                // source and the old path takes that reference's place in References. The new
-                // source leaves existingReferences, so it is not deleted and copied onto itself.
-                // This changes the entry object held in ReversionEntries.
-                if(!File.Exists(analytics.Entry.SourceFile))
-                {
-                    log.Info("The declared original file is not available anymore, therefore, it will be switched with an existing link from the references.");
-                    if(existingReferences.Count > 0)
-                    {
-
-                        var tmpFile = analytics.Entry.SourceFile;
-                        analytics.Entry.SourceFile = existingReferences[0];
-                        analytics.Entry.References[analytics.Entry.References.IndexOf(analytics.Entry.SourceFile)] = tmpFile;
-                        existingReferences.RemoveAt(0);
-                    }
-                    else
-                    {
-                        log.Info("No references for " + analytics.Entry.SourceFile + " are existing. Maybe they were deleted lately."); 
-                        continue;
-                    }
-                }
-
-
-
-                // A false result from ReplaceFile counts as a failure. That includes candidates
-                // that are no longer hardlinks.
-                foreach (var candidate in existingReferences)
-                {
-                    try
-                    {
-                        if (ReplaceFile(analytics.Entry.SourceFile, candidate))
-                        {
-                            
-                           analytics.PassedFiles.Add(candidate);
-                        }
-                        else
-                        {
-                            analytics.FailedFiles.Add(candidate);
-                            analytics.IsCompletelyRemoved = false;
-                        }
-                            
-
-                        
-                        
-                    }
-                    catch (ArgumentOutOfRangeException)
-                    {
-                        log.Warn("Undone: " + candidate);
-                        analytics.PassedFiles.Add(candidate);
-                        analytics.IsCompletelyRemoved = false;
-                    }
-                    catch(TargetInvocationException)
-                    {
-                        log.Warn("Undone: " + candidate);
-                        analytics.PassedFiles.Add(candidate);
-                        analytics.IsCompletelyRemoved = false;
-                    }
-                }
-                
-                // Uses the index before this entry is counted. With 4 entries it reports 0, 25, 50
-                // and 75, and never 100 from here.
-                double progress = (double)i / (double)ReversionEntries.Count * 100;
-
-                worker.ReportProgress((int)Math.Round(progress, 0));
-
-            }
-
-            // Only a single-entry run returns its analytics. Longer runs end through
-            // ReversionCompletedEvent.
-            if(ReversionEntries.Count==1)
-                e.Result = analytics;
-            
-        }
-
-        private List<string> GetOnlyExistingFiles(List<string> files)
-        {
-            var result = new List<string>();
-
-            foreach(var file in files)
-            {
-                if (File.Exists(file))
-                    result.Add(file);
-            }
-
-            return result;
-        }
-
-        private void ProgressChanged(object sender, ProgressChangedEventArgs e)
-        {
-            log.Debug(e.ProgressPercentage + " %");
-            // Called without a null check, so ReversionUpdateEvent must be set before Execute, as
-            // both ReversionManager paths do.
-            ReversionUpdateEvent(e.ProgressPercentage);
-        }
-
-        private void WorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
-        {
-            // After a cancel or an error e.Result would throw, so neither reaches it.
-            if(e.Cancelled)
-            {
-                IsCanceled = true;
-                CancelReversionEvent?.Invoke();
-                log.Info("Reversion Operation Canceled");
-                return;
-            }
-
-            if(e.Error != null)
-            {
-                log.Error("Unexpected error occurred during Undo.", e.Error);
-                return;
-            }
-
-            if(e.Result != null && ReversionEntryCompletedEvent != null)
-            {
-                ReversionEntryCompletedEvent((UndoAnalytics)e.Result);
-                return;
-            }
-
-            ReversionCompletedEvent?.Invoke();
-        }
-
-        /// <summary>
-        /// Returns true only when the candidate has been replaced by its own copy of the original.
-        /// A plain file with a single link returns false.
-        /// </summary>
-        private bool ReplaceFile(string original, string candidate)
-        {
-            // A link count above 1 means other names share this file's data. Paths on network
-            // drives are always rewritten, whatever the link count.
-            if(hlWrapper.GetFileInfo(candidate).NumberOfLinks > 1 || new DriveInfo(Path.GetPathRoot(candidate)).DriveType == DriveType.Network)
-            {
-                // Replace the linked file with an independent copy of the original
                 try
                 {
-                    // Deleting first removes only this name's link, so the copy creates new data
-                    // rather than writing through the shared file. If Copy fails after this, the
-                    // candidate path has no file.
-                    File.Delete(candidate);
-                    File.Copy(original, candidate ,true);
-                    
+                    if (ReplaceFile(itemAnalytics.Entry.SourceFile, element))
+                        itemAnalytics.PassedFiles.Add(element);
+                    else
+                    {
+                        itemAnalytics.FailedFiles.Add(element);
+                        itemAnalytics.IsCompletelyRemoved = false;
+                    }
                 }
-                catch (UnauthorizedAccessException ex)
+                catch (Exception ex) when (ex is ArgumentOutOfRangeException or System.Reflection.TargetInvocationException)
                 {
-                    log.Error(ex.GetType() + ": " + candidate + " failed to restore - " + ex.Message);
-                    return false;
-                }
-                catch (PathTooLongException ex)
-                {
-                    log.Error(ex.GetType() + ": " + candidate + " failed to restore - " + ex.Message);
-                    return false;
-                }
-
-                catch (ArgumentException ex)
-                {
-                    log.Error(ex.GetType() + ": " + candidate + " failed to restore - " + ex.Message);
-                    return false;
-                }
-
-                catch (DirectoryNotFoundException ex)
-                {
-                    log.Error(ex.GetType() + ": " + candidate + " failed to restore - " + ex.Message);
-                    return false;
-                }
-                catch (FileNotFoundException ex)
-                {
-                    log.Error(ex.GetType() + ": " + candidate + " failed to restore - " + ex.Message);
-                    return false;
-                }
-                catch (IOException ex)
-                {
-                    log.Error(ex.GetType() + ": " + candidate + " failed to restore - " + ex.Message);
-                    return false;
-                }
-                catch (NotSupportedException ex)
-                {
-                    log.Error(ex.GetType() + ": " + candidate + " failed to restore - " + ex.Message);
-                    return false;
+                    _log?.Warn("Undone: " + element + " (\"" + ex.Message + "\")");
+                    itemAnalytics.PassedFiles.Add(element);
+                    itemAnalytics.IsCompletelyRemoved = false;
                 }
             }
-            else
+
+            // Progress uses i before it is incremented, so it never reaches 100. For example, with
+            // 4 entries it reports 0, 25, 50 and 75.
+            var progress = (double) i / entries.Count * 100;
+            _worker.ReportProgress((int) Round(progress, 0));
+        }
+
+        // A non-null Result is what makes WorkerCompleted raise EntryFinished instead of Finished.
+        if (entries.Count == 1)
+            e.Result = itemAnalytics;
+
+        if (_worker.CancellationPending)
+        {
+            e.Cancel = true;
+        }
+    }
+
+    private IEnumerable<string> GetOnlyExistingFiles(IEnumerable<string> files)
+    {
+        return files.Where(path => File.Exists(path));
+    }
+
+    private void ProgressChanged(object sender, ProgressChangedEventArgs e)
+    {
+        _log?.Debug($"{e.ProgressPercentage} %");
+        ProgressUpdated?.Invoke(e.ProgressPercentage);
+    }
+
+    private void WorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+    {
+        if (e.Cancelled)
+        {
+            IsCancelled = true;
+            Cancelled?.Invoke();
+            _log?.Info("Reversion Operation Cancelled");
+        }
+        else if (e.Error != null)
+        {
+            _log?.Error("Unexpected error occurred during Undo.", e.Error);
+            Failed?.Invoke(e.Error, null);
+        }
+
+        // After a cancel or an error only Cancelled or Failed is raised: e.Result would throw.
+        // Finished runs when there is no single-entry result or no EntryFinished subscriber.
+        else if (e.Result != null && EntryFinished != null)
+            EntryFinished.Invoke((UndoAnalytics) e.Result);
+        else
+            Finished?.Invoke();
+    }
+
+    /// <summary>
+    /// Returns true only when the candidate was replaced by an independent copy. A file that is not
+    /// a link, or a failure, counts as failed.
+    /// </summary>
+    private bool ReplaceFile(string original, string candidate)
+    {
+        // Files on network drives are always copied, whether or not they are links.
+        if (_hardlinkDetector.IsHardlink(candidate) ||
+            new DriveInfo(Path.GetPathRoot(candidate)).DriveType == DriveType.Network)
+        {
+            try
             {
-                log.Info("No need to restore, because it is no hardlink: " + candidate);
+                // The link is deleted first so that the copy creates a new file, not a write
+                // through the shared link into the original.
+                File.Delete(candidate);
+                File.Copy(original, candidate, true);
+                var originalInfo = new FileInfo(original);
+                var candidateInfo = new FileInfo(candidate);
+                var security = originalInfo.GetAccessControl();
+                // Inheritance is turned back on, and the inherited rules are kept as explicit
+                // ones, before the ACL is applied to the copy.
+                security.SetAccessRuleProtection(false, true);
+                candidateInfo.SetAccessControl(security);
+            }
+            catch (Exception ex)
+            {
+                _log?.Error(candidate + " failed to restore", ex);
                 return false;
             }
-
-            log.Info(candidate + " restored successfully");
-            return true;
         }
-
-        public void Execute()
+        else
         {
-            worker.RunWorkerAsync();
-        }
-        public void Cancel()
-        {
-            worker.CancelAsync();
+            _log?.Info("No need to restore, because it is no hardlink: " + candidate);
+            return false;
         }
 
+        _log?.Info(candidate + " restored successfully");
+        return true;
     }
 }

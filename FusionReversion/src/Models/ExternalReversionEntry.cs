@@ -1,15 +1,10 @@
-namespace FusionReversion.Models
+namespace FusionReversion.Models;
+
+/// <summary>
+/// Holds a backup file and the paths that referred to it.
+/// </summary>
+public class ExternalReversionEntry
 {
-    /// <summary>
-    /// Pairs one backup file with the reference paths recorded for it.
-    /// </summary>
-    public class ExternalReversionEntry
-    {
-        public string BackupFile { get; set; }
-        public string[] ReferencePaths { get; set; }
-        public ExternalReversionEntry()
-        {
-        
-        }
-    }
+    public string BackupFile { get; set; }
+    public string[] ReferencePaths { get; set; }
 }

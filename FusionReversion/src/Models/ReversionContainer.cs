@@ -1,71 +1,58 @@
-using AbCommons.ViewModels;
-using FusionGlobal.Models;
 using System;
-using System.Runtime.Serialization;
+using System.Text.Json.Serialization;
+using FusionGlobal.Enums;
+using FusionGlobal.Models;
 
-namespace FusionReversion.Models
+namespace FusionReversion.Models;
+
+/// <summary>
+/// One recorded merge run. ReversionProgress and IsUndoing are runtime UI state and are left out of
+/// the JSON.
+/// </summary>
+public class ReversionContainer : BaseModel
 {
-    /// <summary>
-    /// One deduplication run as listed in backup.json; BackupPath points to the separate file
-    /// holding that run's entries.
-    /// </summary>
-    public class ReversionContainer : BaseViewModel
+    private bool _isUndoing;
+    private int _reversionProgress;
+    private bool _isRestored;
+
+    public event EventHandler IsUndoingChanged;
+    public Guid ID { get; set; }
+    public DateTime Date { get; set; }
+    public string BackupPath { get; set; }
+    public ScanType OperationScanType { get; set; }
+    public TimeSpan OperationDuration { get; set; }
+    public FusionAnalytics Analytics { get; set; }
+
+    public bool IsRestored
     {
-        public Guid ID { get; set; }
-        public DateTime Date { get; set; }
-        public string BackupPath { get; set; }
-        public TimeSpan OperationDuration { get; set; }
-        public FusionAnalytics Analytics { get; set; }
+        get => _isRestored;
+        set => SetProperty(ref _isRestored, value, nameof(IsRestored));
+    }
 
+    [JsonIgnore]
+    public int ReversionProgress
+    {
+        get => _reversionProgress;
+        set => SetProperty(ref _reversionProgress, value, nameof(ReversionProgress));
+    }
 
-        private bool _isUndoing;
-        /// <summary>
-        /// Marked IgnoreDataMember, so serializers honouring that attribute leave it out of the
-        /// saved list, unlike IsRestored and ReversionProgress.
-        /// </summary>
-        [IgnoreDataMember]
-        public bool IsUndoing
+    [JsonIgnore]
+    public bool IsUndoing
+    {
+        get => _isUndoing;
+        set
         {
-            get
-            {
-                return _isUndoing;
-            }
-            set
-            {
-                SetProperty(ref _isUndoing, value, "IsUndoing");
-            }
+            // IsUndoingChanged fires only when the value really changes, because SetProperty
+            // reports whether it changed anything.
+            if (SetProperty(ref _isUndoing, value, nameof(IsUndoing)))
+                IsUndoingChanged?.Invoke(this, EventArgs.Empty);
         }
+    }
 
-        private bool _isRestored;
-        public bool IsRestored
-        {
-            get
-            {
-                return _isRestored;
-            }
-            set
-            {
-                SetProperty(ref _isRestored, value, "IsRestored");
-            }
-        }
-
-
-        private int _reversionProgress;
-        public int ReversionProgress
-        {
-            get
-            { 
-                return _reversionProgress; 
-            }
-            set
-            { 
-                SetProperty(ref _reversionProgress, value, "ReversionProgress");
-            }
-        }
-
-        public int CompareTo(object obj)
-        {
-            return Date.CompareTo(obj);
-        }
+    public int CompareTo(object obj)
+    {
+        // This passes obj itself to DateTime.CompareTo, so obj has to be a DateTime, not another
+        // container.
+        return Date.CompareTo(obj);
     }
 }
