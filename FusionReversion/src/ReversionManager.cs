@@ -235,13 +235,13 @@ public partial class ReversionManager
             {
                 // If no entry matches, FindIndex returns -1 and RemoveAt throws, which the inner
                 // catch logs before giving up the patch.
-                var matchingContainer = entriesList.Find(x => x.SourceFile == itemAnalytics.Entry.SourceFile);
+                var matchingEntry = entriesList.Find(x => x.SourceFile == itemAnalytics.Entry.SourceFile);
                 var matchIndex = entriesList.FindIndex(x => x.SourceFile == itemAnalytics.Entry.SourceFile);
                 entriesList.RemoveAt(matchIndex);
-                matchingContainer.References = itemAnalytics.FailedFiles;
+                matchingEntry.References = itemAnalytics.FailedFiles;
                 // The updated entry goes to the end of the list, so the saved order changes on
                 // each patch.
-                entriesList.Add(matchingContainer);
+                entriesList.Add(matchingEntry);
                 SaveEntries(containerItem.ID, containerItem.BackupPath, entriesList);
             }
             catch (Exception ex)
@@ -256,10 +256,10 @@ public partial class ReversionManager
         }
     }
 
-    public void RemoveBackup(ReversionContainer obj)
+    public void RemoveBackup(ReversionContainer container)
     {
         var backupList = LoadBackups();
-        var backup = backupList?.FirstOrDefault(x => x.ID == obj.ID);
+        var backup = backupList?.FirstOrDefault(x => x.ID == container.ID);
         if (backup != null) backupList.Remove(backup);
         else
         {

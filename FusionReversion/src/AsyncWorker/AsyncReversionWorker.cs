@@ -105,9 +105,9 @@ public class AsyncReversionWorker
                     "it will be switched with an existing link from the references.");
                 if (existingReferences.Any())
                 {
-                    var winner = itemAnalytics.Entry.SourceFile;
+                    var oldSource = itemAnalytics.Entry.SourceFile;
                     itemAnalytics.Entry.SourceFile = existingReferences.First();
-                    itemAnalytics.Entry.References[itemAnalytics.Entry.References.IndexOf(itemAnalytics.Entry.SourceFile)] = winner;
+                    itemAnalytics.Entry.References[itemAnalytics.Entry.References.IndexOf(itemAnalytics.Entry.SourceFile)] = oldSource;
                 }
                 else
                 {
