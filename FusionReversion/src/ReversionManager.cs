@@ -280,8 +280,7 @@ public partial class ReversionManager
             {
                 try
                 {
-                    var deserializingResult = SerializationHelper.JsonDeserializeFromFile<List<ReversionContainer>>(filePath);
-                    return deserializingResult;
+                    return SerializationHelper.JsonDeserializeFromFile<List<ReversionContainer>>(filePath);
                 }
                 catch (Exception ex)
                 {
