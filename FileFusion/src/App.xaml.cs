@@ -102,7 +102,6 @@ namespace FileFusion
         {
             var builder = new ContainerBuilder();
 
-            // area: frame
             builder.RegisterInstance(Log).As<IAbLog>();
             builder.RegisterInstance((AbLanguage.Language)Language).As<ILanguage>().AsSelf();
             builder.RegisterType<MessageHub>().As<IMessageHub>().SingleInstance();
@@ -114,7 +113,6 @@ namespace FileFusion
             builder.RegisterType<NavigationPanelViewModel>().SingleInstance();
             builder.RegisterType<MainWindow>();
 
-            // area: scan pages
             builder.RegisterType<FusionDrive>();
             builder.RegisterType<DashboardViewModel>();
             builder.RegisterType<DriveSelectionViewModel>();
@@ -123,15 +121,12 @@ namespace FileFusion
             builder.RegisterType<ScanViewModel>().SingleInstance();
             builder.RegisterType<CandidatesViewModel>();
 
-            // area: undo
             builder.RegisterType<UndoViewModel>();
             builder.RegisterType<UndoDetailsViewModel>();
 
-            // area: replace+report
             builder.RegisterType<DeduplicationViewModel>();
             builder.RegisterType<ReportViewModel>();
 
-            // area: autoscan/notifications/devview
             builder.RegisterType<AbNotification.NotificationManager>().SingleInstance();
             builder.RegisterType<FileFusion.ViewModel.Notifications.NotificationViewModel>();
             builder.RegisterType<FileFusion.Services.NotificationService>().As<IStartable>().SingleInstance();
@@ -140,14 +135,12 @@ namespace FileFusion
             // Single: it attaches handlers to the shared MonitorController, once.
             builder.RegisterType<DevViewViewModel>().SingleInstance();
 
-            // area: settings
             builder.RegisterType<Services.ConfigurationService>().As<Interfaces.IConfigurationService>().SingleInstance();
             // Created with the container, so it hears GoToSettingsViewItem before its page exists.
             builder.RegisterType<SettingsViewModel>().SingleInstance().AutoActivate();
             builder.RegisterType<ExpertSettingsViewModel>().SingleInstance();
             builder.RegisterType<ReminderSettingsViewModel>();
 
-            // area: trial/tutorial/reminder
             // Created with the container, so the restriction is tied to this version at start.
             builder.RegisterType<FileFusion.Services.SavingsLimitationService>().As<FileFusion.Interfaces.ISavingsLimitationService>().SingleInstance()
                    .AutoActivate().OnActivated(e => e.Instance.LimitVersion(FileFusion.Properties.Settings.Default.Version));
@@ -155,7 +148,6 @@ namespace FileFusion
             builder.RegisterType<TrialExpertSettingsViewModel>();
             builder.RegisterType<ReminderPopupViewModel>();
 
-            // area: engine
             builder.RegisterType<FusionHardlink.HardlinkWrapper>().As<FusionHardlink.IHardlinkManager, FusionHardlink.IHardlinkDetector>().SingleInstance();
             builder.RegisterType<FusionReversion.AsyncWorker.AsyncReversionWorker>();
             builder.RegisterType<FusionReversion.ReversionManager>();

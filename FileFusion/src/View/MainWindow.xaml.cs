@@ -67,7 +67,6 @@ namespace FileFusion.View
             FrameworkElement page = null;
             switch (view)
             {
-                // area: scan pages
                 case View.OneClick:
                     page = CreatePage<Views.OneClickView, DashboardViewModel>(parameter);
                     break;
@@ -87,7 +86,6 @@ namespace FileFusion.View
                     page = CreatePage<Views.CandidatesView, CandidatesViewModel>(parameter);
                     break;
 
-                // area: undo
                 case View.Undo:
                     page = CreatePage<Views.UndoView, UndoViewModel>(parameter);
                     break;
@@ -95,7 +93,6 @@ namespace FileFusion.View
                     page = CreatePage<Views.UndoDetailsView, UndoDetailsViewModel>(parameter);
                     break;
 
-                // area: replace+report
                 case View.Deduplication:
                     page = CreatePage<Views.DeduplicationView, DeduplicationViewModel>(parameter);
                     break;
@@ -103,7 +100,6 @@ namespace FileFusion.View
                     page = CreatePage<Views.ReportView, ReportViewModel>(parameter);
                     break;
 
-                // area: autoscan/notifications/devview
                 case View.AutoScan:
                     page = CreatePage<Views.AutoScanView, AutoScanViewModel>(parameter);
                     break;
@@ -111,7 +107,6 @@ namespace FileFusion.View
                     page = CreatePage<Views.DevView, DevViewViewModel>(parameter);
                     break;
 
-                // area: settings
                 case View.Settings:
                 case View.ExpertSettings:
                     var settingsPage = CreatePage<Views.SettingsView, SettingsViewModel>(null);
@@ -126,7 +121,6 @@ namespace FileFusion.View
                     page = settingsPage;
                     break;
 
-                // area: trial/tutorial/reminder
                 case View.TrialExpired:
                     page = CreatePage<Views.TrialExpiredView, TrialExpiredViewModel>(parameter);
                     break;
