@@ -113,17 +113,17 @@ namespace FileFusion.Services
 
                     var filterExtensions = filter.FileExtensions;
 
-                    // In Cobi only the extensions of filter type 2 are restored. Other stored
+                    // In Cobi only the extensions of the Media filter are restored. Other stored
                     // filters are marked selected but their extensions are left as they are.
-                    if (!IsCobi || filtertype == 2)
+                    if (!IsCobi || filtertype == (int)FilterType.Media)
                     {
                         foreach (JsonElement extensionItem in filterItem.GetProperty("FileExtensions").EnumerateArray())
                         {
-                            // Extensions stored under type 5 are looked up across every filter.
+                            // Custom filter extensions are looked up across every filter.
                             // The loops never stop early, so if several filters hold the name, the
                             // last match is the one checked. A name no filter knows is added to
-                            // the type 5 filter as checked.
-                            if (filtertype == 5)
+                            // the Custom filter as checked.
+                            if (filtertype == (int)FilterType.Custom)
                             {
                                 FileExtension foundList = null;
                                 FilterType foundFilter = 0;
@@ -174,7 +174,7 @@ namespace FileFusion.Services
                     MinSizeThreshold = Convert.ToInt32(json.GetProperty("MinSizeThreshold").GetRawText()),
                     OnlyMediaFiles = Convert.ToBoolean(json.GetProperty("OnlyMediaFiles").GetRawText()),
                     LastOpenedExpanders = new List<ExpertSettingsExpander>(),
-                    Blacklist = json.GetProperty("Blacklist").EnumerateArray().Cast<object>().Select(x => x.ToString()).ToList(),
+                    Blacklist = json.GetProperty("Blacklist").EnumerateArray().Select(x => x.ToString()).ToList(),
                     Filters = allFilters,
                     IsFileTypeFiltered = allFilters.Any(f => f.IsSelected)
                 };
