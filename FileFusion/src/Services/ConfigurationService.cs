@@ -125,27 +125,27 @@ namespace FileFusion.Services
                             // the Custom filter as checked.
                             if (filtertype == (int)FilterType.Custom)
                             {
-                                FileExtension foundList = null;
+                                FileExtension foundExtension = null;
                                 FilterType foundFilter = 0;
-                                allFilters.ForEach(innerList =>
+                                allFilters.ForEach(fileFilter =>
                                 {
-                                    innerList.FileExtensions.ToList().ForEach(item =>
+                                    fileFilter.FileExtensions.ToList().ForEach(item =>
                                     {
                                         if (item.ExtensionName.Equals(extensionItem.GetString()))
                                         {
-                                            foundList = item;
-                                            foundFilter = innerList.FilterType;
+                                            foundExtension = item;
+                                            foundFilter = fileFilter.FilterType;
                                         }
                                     });
                                 });
 
-                                if (foundList != null)
+                                if (foundExtension != null)
                                 {
                                     // In Cobi a known extension is checked only when it belongs to
                                     // the Media filter.
                                     if (!IsCobi || foundFilter == FilterType.Media)
                                     {
-                                        foundList.IsChecked = true;
+                                        foundExtension.IsChecked = true;
                                     }
                                 }
                                 else
