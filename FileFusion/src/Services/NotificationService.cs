@@ -90,7 +90,7 @@ public class NotificationService : BaseNotificationService, IStartable
 
         // Working copy used to hand each notification the blocks not yet shown; the caller's list
         // is never modified.
-        var duplicateBlocks1 = new List<DuplicateBlock>(duplicateBlocks);
+        var remainingBlocks = new List<DuplicateBlock>(duplicateBlocks);
 
         // One notification is created per block, so an empty list shows nothing and the model
         // fields set above go unused.
@@ -102,10 +102,10 @@ public class NotificationService : BaseNotificationService, IStartable
             vm.Duplicates = new(duplicateBlock.Duplicates);
             // Each view model gets the current block plus every later block; with blocks A, B, C
             // it sees [A,B,C], then [B,C], then [C].
-            vm.DuplicateBlocks = new List<DuplicateBlock>(duplicateBlocks1);
+            vm.DuplicateBlocks = new List<DuplicateBlock>(remainingBlocks);
             // Removed after copying so the next notification's list starts after the current
             // block.
-            duplicateBlocks1.Remove(vm.CurrentBlock);
+            remainingBlocks.Remove(vm.CurrentBlock);
 
             // Only Detection notifications offer fuse, skip and remember; auto-scan, monitoring
             // and fused notifications are informational only.
