@@ -6,6 +6,7 @@ using AbCommons.Helper;
 using AbCommons.Models;
 using AbDefault;
 using AbLanguage.Interface;
+using FusionGlobal.Models;
 using System;
 
 namespace FileFusion.Helpers;
@@ -18,14 +19,14 @@ internal class TaskSchedulerHelper
     public static AutostartTaskSchedulerEntry GetTaskSchedulerEntry(AppInformation appInformation, ILanguage language)
     {
         // The trigger starts now; the meaning of the other two arguments lies in the library.
-        var timeTrigger = new DailyTimeTrigger(DateTime.Now, (short)28, true);
+        var timeTrigger = new DailyTimeTrigger(DateTime.Now, 28, true);
 
         string taskName = nameof(FileFusion);
         // The task runs the launcher rather than this executable, resolved against the selected
         // version.
         string executablePath = ApplicationPathHelper.GetAbLauncherPath(appInformation, compareToSelectedVersion: true);
         // Silent reminder start, so a scheduled run does not open the main window.
-        string parameter = "-remind " + AbstractApplication.SilentParameter;
+        string parameter = StringConstants.ReminderParameter + " " + AbstractApplication.SilentParameter;
         string description = language.GetTranslation("FileFusion.TaskSchedulerDescription");
 
         var autostartTaskSchedulerEntry = AutostartEntryFactory.GetAutostartTaskSchedulerEntry(appInformation,
