@@ -22,7 +22,7 @@ namespace FileFusion.View.Views
         {
             InitializeComponent();
             Loaded += ViewLoaded;
-            DataContextChanged += StartScanning;
+            DataContextChanged += ViewDataContextChanged;
         }
 
         private void ViewLoaded(object sender, RoutedEventArgs e)
@@ -37,7 +37,7 @@ namespace FileFusion.View.Views
 
         }
 
-        private void StartScanning(object sender, DependencyPropertyChangedEventArgs dependencyPropertyChangedEventArgs)
+        private void ViewDataContextChanged(object sender, DependencyPropertyChangedEventArgs dependencyPropertyChangedEventArgs)
         {
             contextChanged = true;
 
