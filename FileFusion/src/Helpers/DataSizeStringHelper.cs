@@ -36,24 +36,24 @@ public static class DataSizeStringHelper
     {
         language ??= AbstractApplication.Language;
 
-        var refactored = Refactor(dataSize, unit);
+        var scaled = Scale(dataSize, unit);
         // The translation key is built from the enum name, so renaming a member breaks its lookup.
-        var unitTranslation = language.GetTranslation($"FileFusion.Units.{refactored.Unit}");
-        return (refactored.Value, unitTranslation);
+        var unitTranslation = language.GetTranslation($"FileFusion.Units.{scaled.Unit}");
+        return (scaled.Value, unitTranslation);
     }
 
     /// <summary>
-    /// Iterates over the <see cref="DataSizeUnit"/> and refactors the <paramref name="dataSize"/>
+    /// Iterates over the <see cref="DataSizeUnit"/> and scales the <paramref name="dataSize"/>
     /// Example: 104857600 => 100 MB
     /// </summary>
-    private static (double Value, DataSizeUnit Unit) Refactor(double dataSize, DataSizeUnit unit)
+    private static (double Value, DataSizeUnit Unit) Scale(double dataSize, DataSizeUnit unit)
     {
         // Steps up one unit while the value is at least 1024; YottaByte stops the recursion, so
         // larger values stay in YB. Negative values are never scaled.
         if (unit != DataSizeUnit.YottaByte && dataSize / _factor >= 1)
         {
             var newUnit = (DataSizeUnit)(((int)unit) + 1);
-            return Refactor(dataSize / _factor, newUnit);
+            return Scale(dataSize / _factor, newUnit);
         }
 
         return (dataSize, unit);
