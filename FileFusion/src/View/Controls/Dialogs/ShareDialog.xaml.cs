@@ -18,7 +18,7 @@ namespace FileFusion.View.Controls.Dialogs
         {
             InitializeComponent();
             this.mediator = Mediator.Instance;
-            this.mediator.Register(MediatorToken.SwitchShareMethod, switchShareMethod);
+            this.mediator.Register(MediatorToken.SwitchShareMethod, SwitchShareMethod);
             this.mediator.Register(MediatorToken.SwitchShareMethodBack, SwitchShareMethodBack);
         }
 
@@ -30,7 +30,7 @@ namespace FileFusion.View.Controls.Dialogs
             storyboardBack.Begin();
         }
 
-        private void switchShareMethod(object obj)
+        private void SwitchShareMethod(object obj)
         {
             var storyboard = (System.Windows.Media.Animation.Storyboard)SharingUserControl.Resources["SwitchShareMethod"];
             storyboard.Begin();
