@@ -1,5 +1,5 @@
 // Stand-in for the AbCloud library, which finds the local folders of cloud sync clients. It hands
-// on to CloudProviderHelper (001); clients that helper cannot find count as not installed.
+// on to CloudProviderHelper; clients that helper cannot find count as not installed.
 using System.Collections.Generic;
 using AbCloud.Models.Enums;
 using AbLog.Commons.Interfaces;

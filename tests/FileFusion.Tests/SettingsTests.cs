@@ -74,7 +74,7 @@ namespace FileFusion.Tests
     }
 
     /// <summary>
-    /// The cloud folders the expert settings offer for the blacklist (001, through the AbCloud
+    /// The cloud folders the expert settings offer for the blacklist (CloudProviderHelper, through the AbCloud
     /// stand-in). The helper finds the client files through the LocalAppData and AppData
     /// environment folders, which each test points at its own temporary folders.
     /// </summary>
